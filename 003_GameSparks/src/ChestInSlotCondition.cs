@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// True when the given slot holds the chest with id ChestId.
+/// </summary>
+public class ChestInSlotcondition : TutorialCondition
+{
+    public int ChestSlot;
+    public int ChestId;
+
+    private BrickWarsUser m_user;
+
+    protected override bool m_isSatisfied
+    {
+        get
+        {
+            if (m_user == null)
+            {
+                m_user = BrickWarsUser.GetLocalUser();
+            }
+            return m_user.GetChestIdInSlot(ChestSlot) == ChestId;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// True when the linked popup shows ChestSlot. Popup must be assigned.
+/// </summary>
+public class PopupForChestSlotCondition : TutorialCondition
+{
+    public ChestPopup Popup;
+    public int ChestSlot;
+
+    protected override bool m_isSatisfied
+    {
+        get
+        {
+            return Popup.SlotIndex == ChestSlot;
+        }
+    }
+}

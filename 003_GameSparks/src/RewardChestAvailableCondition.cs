@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class RewardChestAvailableCondition : TutorialCondition
+{
+    protected override bool m_isSatisfied
+    {
+        get
+        {
+            BrickWarsUser user = BrickWarsUser.GetLocalUser();
+            // Compares the count of item 2999 with the progression threshold from the game config.
+            return user.GetItemCount(2999) >= GlobalConfig.Instance.GetGameConfig().SpecialBrickChestProgression;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// This class configures a layout of images.
+/// Helps to show a layout of troops you desire to place on the grid
+/// </summary>
+public class UIFormationLayout : MonoBehaviour
+{
+    public Image[] m_LayoutBlocks;
+
+    void Start()
+    {
+        for (int i = 0; i < m_LayoutBlocks.Length; ++i)
+        {
+            m_LayoutBlocks[i].enabled = false;
+        }
+    }
+
+    public void Configure(int[] data)
+    {
+        // The layout is built from the data but the layout blocks are not touched here.
+        BlockLayout layout = new BlockLayout();
+        layout.Configure(data, false);
+    }
+}
