@@ -17,6 +17,7 @@ namespace Ixrero.Analytics
         public string session_id;
         public string install_id;
         public int sequence;
+        public int foreground_sequence_id;
         public string client_utc;
         public string client_utc_offset;
         public string event_type;
@@ -33,6 +34,7 @@ namespace Ixrero.Analytics
             data = eventData.Event;
             session_id = eventData.SessionId.ToString();
             sequence = eventData.Sequence;
+            foreground_sequence_id = eventData.ForegroundSequenceId;
             client_utc = eventData.ClientUtc.ToString(SerializationUtils.utcFormat);
             client_utc_offset = eventData.ClientUtcOffset;
             event_type = attrib.Name;
