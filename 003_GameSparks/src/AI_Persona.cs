@@ -95,9 +95,9 @@ public class AI_Persona : ScriptableObject
     public void LoadFromGameSparks(GSData data)
     {
         // Display name is always replaced with a random one here, ignoring any value set in the
-        // asset. Random.Range(0, 100) yields 0..99, so values 51..99 (49 of 100) pick Human and
-        // the rest Robot.
-        m_DisplayName = PlayerAINames.GetRandomName((UnityEngine.Random.Range(0, 100) > 50) ? PlayerAINames.Type.Human : PlayerAINames.Type.Robot);
+        // asset. Random.Range(0, 100) yields 0..99, so values 51..99 (49 of 100) pick a name from
+        // the list and the rest a guest name.
+        m_DisplayName = PlayerAINames.GetRandomName((UnityEngine.Random.Range(0, 100) > 50) ? PlayerAINames.Type.FromNameList : PlayerAINames.Type.RandomGuestName);
 
         // General
         m_PersonaId = data.GetInt("persona_id") ?? 0;

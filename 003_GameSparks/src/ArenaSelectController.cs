@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BrickWars.Analytics;
+using Events = BrickWars.Analytics.Events;
 using System.Collections;
 using TMPro;
 using UnityEngine;

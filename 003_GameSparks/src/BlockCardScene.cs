@@ -45,7 +45,7 @@ public class BlockCardScene : MonoBehaviour
 
 	public void SetFormation(BlockLayout layout)
 	{
-		m_BlockFormation.Configure(layout.AsFlatArray(), notMirrored: false, playerOne: false);
+		m_BlockFormation.Configure(layout.AsFlatArray(), flipFormation: false, haveCannotPlaceIndicators: false);
 
 		// The layer is applied to the whole hierarchy so that only the preview camera sees the
 		// formation.

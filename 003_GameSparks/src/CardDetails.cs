@@ -16,6 +16,17 @@ public class CardDetails
     public const int CardTypeBuilding = 2;
     public const int CardTypeBlock = 3;
 
+    /// <summary>
+    /// The same card types by the names the AI builds its deck with; Deployable cards are the
+    /// blocks a player deploys on the board.
+    /// </summary>
+    public static class Type
+    {
+        public const int Unit = CardTypeUnit;
+        public const int Magic = CardTypeMagic;
+        public const int Deployable = CardTypeBlock;
+    }
+
 	CardAssetLinks.Card m_Assets;
     CardTable.Row m_Data;
     public Dictionary<int, CardUpgradeTable.Row.LevelData> m_LevelData;

@@ -12,7 +12,7 @@ public class CardInfoPopupDataItem : MonoBehaviour
     public Image m_IconImage;
 
     //---------------------------------------------------------------------------
-    public void Setup(bool show, string valueText, string upgradeValueText, Sprite icon)
+    public void Setup(bool show, string valueText, string upgradeValueText = null, Sprite icon = null)
     {
         // Hidden rows are still filled so their content is ready when shown.
         gameObject.SetActive(show);

@@ -593,9 +593,9 @@ public class CardSelectScreenManager : MonoBehaviour
     }
     public void UI_SelectDeckIndex(int index)
     {
-        // The deck1 location value plus index relies on the deck locations being consecutive in
+        // The deck_slot_1 location value plus index relies on the deck locations being consecutive in
         // the enum.
-        BrickWars.Analytics.Events.ui_interact_deck_screen.Submit(BrickWars.Analytics.Events.ui_interact_deck_screen.location.deck1 + index);
+        BrickWars.Analytics.Events.ui_interact_deck_screen.Submit(BrickWars.Analytics.Events.ui_interact_deck_screen.location.deck_slot_1 + index);
         var user = BrickWarsUser.GetLocalUser();
         user.SetCurrentDeckSlot(index);
 

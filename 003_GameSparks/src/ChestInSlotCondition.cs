@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// True when the given slot holds the chest with id ChestId.
 /// </summary>
-public class ChestInSlotcondition : TutorialCondition
+public class ChestInSlotCondition : TutorialCondition
 {
     public int ChestSlot;
     public int ChestId;

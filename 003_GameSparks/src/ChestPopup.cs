@@ -1,5 +1,6 @@
 using System;
 using BrickWars.Analytics;
+using Events = BrickWars.Analytics.Events;
 using UnityEngine;
 using TMPro;
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using BrickWars.Analytics;
+using Events = BrickWars.Analytics.Events;
 
 /// <summary>
 /// Queues deep links and processes them on the next Update, then deactivates itself until another

@@ -299,7 +299,7 @@ public class MainFrameController : MonoBehaviour
 					SceneManager.MoveGameObjectToScene( content.gameObject, SceneManager.GetActiveScene() );
 
                     // add the page to swipie
-                    m_Swipie.AddPage(content.gameObject, loadedScene.name, useDefaultHalfSwipe: true);
+                    m_Swipie.AddPage(content.gameObject, loadedScene.name, false, true);
 
                     // unload the scene we moved from
                     SceneManager.UnloadSceneAsync(loadedScene);

@@ -43,7 +43,7 @@ public class ManaCastIndicator : MonoBehaviour
 		float			width = rt.sizeDelta.x;
 
 		// Example: cost 3 with MaxMana 10 on a 200-wide rect gives a 60-wide fill.
-		float			normalizedCost = (float) cost / GameManager.s_Instance.MaxMana;
+		float			normalizedCost = (float) cost / (float) GameManager.s_Instance.MaxMana;
 
 		ManaCostFracIndicator.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, normalizedCost * width);
     }

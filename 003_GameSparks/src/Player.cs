@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 using FixMath.NET;
 
 /// <summary>
@@ -16,6 +17,11 @@ public class Player : MonoBehaviour
     /// </summary>
     private static Player s_localPlayer;
     private static Player s_remotePlayer;
+
+    // The ids of the two sides: player 0 plays from the bottom (its units advance towards +Z),
+    // player 1 from the top and sees the board turned 180 degrees.
+    public const int PlayerBottom = 0;
+    public const int PlayerTop = 1;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private ManaBoostMultiplierChanged m_OnManaBoostMultiplierChanged;

@@ -52,7 +52,7 @@ public class RewardChestComponent : MonoBehaviour
                 items[i] = reward.m_Items[i].Code;
             }
 
-            new BrickWars.Analytics.Events.open_chest().Submit(open_chest.chest_type.reward_chest, 4001, items);
+            new BrickWars.Analytics.Events.open_chest().Submit(open_chest.chest_type.reward_chest, 4001, items, 0);
 
             // Track all the coins and gems from the reward chest as earn_gacha events
 

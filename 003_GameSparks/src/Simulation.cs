@@ -422,7 +422,7 @@ public class Simulation
     //////////////////////////////////////////////////////////////////////////////////////
     void RunUserCommand(UserCommand userCommand)
     {
-        if (userCommand.m_Type == UserCommand.Type.Invalid)
+        if (userCommand.m_Type == UserCommand.Type.Noop)
         {
             return;
         }

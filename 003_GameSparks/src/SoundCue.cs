@@ -112,7 +112,7 @@ public class SoundCue : ISound
                     case ISound.SoundProperties.ThrottleType.DoNotPlay:
                         // Bail out of playback, we're at our throttle count.
                         return;
-                    case ISound.SoundProperties.ThrottleType.StopOldestInstance:
+                    case ISound.SoundProperties.ThrottleType.KillOldest:
                         {
                             m_playingInstances.First.Value.StopPlayback();
                             m_playingInstances.RemoveFirst();

@@ -377,7 +377,7 @@ public class StartupManager : MonoBehaviour
             BrickWarsUser user = BrickWarsUser.GetLocalUser();
             int launchCount = user.GetApplicationLaunchCount();
             // A launch count of 0 before the increment marks the first launch after install.
-            m_LoadGameAnalytic.Submit((launchCount == 0) ? BrickWars.Analytics.Events.timed_event_load_game.load_type.initial_install : BrickWars.Analytics.Events.timed_event_load_game.load_type.normal);
+            m_LoadGameAnalytic.Submit((launchCount == 0) ? BrickWars.Analytics.Events.timed_event_load_game.load_type.first_time : BrickWars.Analytics.Events.timed_event_load_game.load_type.second_plus);
             user.IncrementApplicationLaunchCount();
 
             m_LoadingScreen.SetProgress(1.0f);

@@ -665,7 +665,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		}
 	}
 
-	public virtual void Damage(GameObject attacker, FixMath.NET.Fix64 baseDamage, DamageUtils.Type damageType, bool isDPS)
+	public virtual void Damage(GameObject attacker, FixMath.NET.Fix64 baseDamage, DamageUtils.Type damageType, bool isDPS = false)
 	{
 		if (!(m_Unit == null) && m_State != UnitState.Spawning && !GlobalConfig.Instance.m_DebugParams.m_GodUnits)
 		{

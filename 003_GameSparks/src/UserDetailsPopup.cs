@@ -1,4 +1,5 @@
 using BrickWars.Analytics;
+using Events = BrickWars.Analytics.Events;
 using UnityEngine;
 using TMPro;
 

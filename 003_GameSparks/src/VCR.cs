@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.IO;
 using System.Collections.Generic;
+using IBinarySerialiserExtensions;
 
 /// <summary>
 /// Records the turns of a match in memory and replays them in order; only one of idle, recording or

@@ -299,13 +299,28 @@ namespace UnityEngine
 			{
 				foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 				{
-					if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+					if (rt == typeof(RectTransform) && !(m_Transform is RectTransform)) UseRectTransform();
+					else if (rt != null && !rt.IsAbstract && !rt.IsInterface && GetComponent(rt) == null) AddComponent(rt);
 				}
 			}
 			var c = (Component)ObjectCloner.NewInstance(type);
 			AttachComponent(c);
 			if (c is Behaviour b && activeInHierarchy) b.HierarchyActiveChanged(true);
 			return c;
+		}
+
+		/// <summary>Swaps the plain Transform for a RectTransform, keeping its place, values and children.</summary>
+		void UseRectTransform()
+		{
+			var old = m_Transform;
+			var rect = new RectTransform();
+			rect.m_GameObject = this;
+			rect.CopyLocal(old);
+			rect.SetParentRaw(old.parent);
+			foreach (Transform child in old.Children().ToArray()) child.SetParentRaw(rect);
+			old.SetParentRaw(null);
+			m_Components[m_Components.IndexOf(old)] = rect;
+			m_Transform = rect;
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }

@@ -1,0 +1,134 @@
+// Game backend stand-in (a game's server is not rebuilt): it answers from data files and applies no
+// game rules. This part passes matchmaking and challenge messages between connected players.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace GameSparksServer
+{
+	/// <summary>
+	/// Matchmaking (two players asking with the same matchShortCode and matchGroup are paired) and
+	/// challenges (issued, then accepted, declined or withdrawn), as messages to connected players.
+	/// </summary>
+	public sealed partial class Backend
+	{
+		/// <summary>A challenge, until it is accepted, declined or withdrawn.</summary>
+		sealed class Challenge
+		{
+			public string Id;
+			public string ShortCode;
+			public string ChallengerId;
+			public List<string> Challenged = new List<string>();
+		}
+
+		readonly List<(Connection Client, string Key)> m_Waiting = new List<(Connection Client, string Key)>();
+		readonly Dictionary<string, Challenge> m_Challenges = new Dictionary<string, Challenge>();
+
+		/// <summary>How long a player waits in matchmaking before a MatchNotFoundMessage.</summary>
+		public TimeSpan MatchTimeout { get; set; } = TimeSpan.FromSeconds(30);
+
+		/// <summary>
+		/// Pairs the player with one waiting under the same key (.MatchFoundMessage to both, peer ids
+		/// 1 and 2) or queues it until MatchTimeout (.MatchNotFoundMessage); "cancel" leaves.
+		/// </summary>
+		async Task<JsonObject> Matchmaking(Connection client, JsonObject request)
+		{
+			string key = request["matchShortCode"] + "/" + request["matchGroup"];
+			var mine = (Client: client, Key: key);
+			Connection other;
+			var found = new JsonObject { ["@class"] = ".MatchFoundMessage", ["matchId"] = PlayerStore.NewId(), ["matchShortCode"] = request["matchShortCode"]?.DeepClone(), ["matchGroup"] = request["matchGroup"]?.DeepClone() };
+			lock (m_Lock)
+			{
+				m_Waiting.RemoveAll(w => w.Client == client);
+				if (request["action"]?.ToString() == "cancel")
+					return new JsonObject();
+				int at = m_Waiting.FindIndex(w => w.Key == key && w.Client.UserId != client.UserId);
+				if (at < 0)
+				{
+					m_Waiting.Add(mine);
+					_ = Task.Run(() => NotFoundLater(mine, m_Stop.Token));
+					return new JsonObject();
+				}
+				other = m_Waiting[at].Client;
+				m_Waiting.RemoveAt(at);
+				var participants = new JsonArray();
+				foreach (Connection c in new[] { other, client })
+					participants.Add(new JsonObject { ["id"] = c.UserId, ["displayName"] = m_Players.ById(c.UserId)?.DisplayName, ["peerId"] = participants.Count + 1 });
+				found["participants"] = participants;
+			}
+			await Push(other.UserId, found);
+			await Push(client.UserId, found);
+			return new JsonObject();
+		}
+
+		async Task NotFoundLater((Connection Client, string Key) waiting, CancellationToken stop)
+		{
+			await Task.Delay(MatchTimeout, stop).ContinueWith(t => { });    // Stop empties m_Waiting
+			lock (m_Lock)
+			{
+				if (!m_Waiting.Remove(waiting))
+					return;
+			}
+			Log("-> .MatchNotFoundMessage user=" + waiting.Client.UserId);
+			await Send(waiting.Client, new JsonObject { ["@class"] = ".MatchNotFoundMessage" });
+		}
+
+		async Task<JsonObject> CreateChallenge(Connection client, JsonObject request)
+		{
+			var challenge = new Challenge { Id = PlayerStore.NewId(), ShortCode = request["challengeShortCode"]?.ToString(), ChallengerId = client.UserId };
+			foreach (JsonNode user in request["usersToChallenge"] as JsonArray ?? new JsonArray())
+				challenge.Challenged.Add(user?.ToString());
+			lock (m_Lock)
+				m_Challenges[challenge.Id] = challenge;
+			await Notify(challenge, "Issued", challenge.Challenged);
+			return new JsonObject { ["challengeInstanceId"] = challenge.Id };
+		}
+
+		/// <summary>
+		/// Accept (by a challenged player): Accepted to the challenger, then Started to everyone in
+		/// it. Decline: Declined to the challenger. Withdraw (by the challenger): Withdrawn to the
+		/// challenged. Each ends the challenge.
+		/// </summary>
+		async Task<JsonObject> ChallengeAction(Connection client, string name, JsonObject request)
+		{
+			string id = request["challengeInstanceId"]?.ToString();
+			Challenge challenge;
+			lock (m_Lock)
+			{
+				if (id == null || !m_Challenges.TryGetValue(id, out challenge))
+					return Error("challengeInstanceId", "INVALID");
+				bool withdraw = name == "WithdrawChallengeRequest";
+				if (withdraw ? challenge.ChallengerId != client.UserId : !challenge.Challenged.Contains(client.UserId))
+					return Error("challengeInstanceId", "NOT_PERMITTED");
+				m_Challenges.Remove(id);
+			}
+			if (name == "AcceptChallengeRequest")
+			{
+				await Notify(challenge, "Accepted", new[] { challenge.ChallengerId });
+				await Notify(challenge, "Started", challenge.Challenged.Prepend(challenge.ChallengerId));
+			}
+			else if (name == "DeclineChallengeRequest")
+			{
+				await Notify(challenge, "Declined", new[] { challenge.ChallengerId });
+			}
+			else
+			{
+				await Notify(challenge, "Withdrawn", challenge.Challenged);
+			}
+			return new JsonObject { ["challengeInstanceId"] = id };
+		}
+
+		/// <summary>Sends .Challenge&lt;kind&gt;Message {challenge: {challengeId, shortCode, challenger: {id, name}}}.</summary>
+		async Task Notify(Challenge challenge, string kind, IEnumerable<string> userIds)
+		{
+			var about = new JsonObject { ["challengeId"] = challenge.Id, ["shortCode"] = challenge.ShortCode };
+			lock (m_Lock)
+				about["challenger"] = new JsonObject { ["id"] = challenge.ChallengerId, ["name"] = m_Players.ById(challenge.ChallengerId)?.DisplayName };
+			foreach (string userId in userIds)
+				await Push(userId, new JsonObject { ["@class"] = ".Challenge" + kind + "Message", ["messageId"] = PlayerStore.NewId(), ["challenge"] = about.DeepClone() });
+		}
+	}
+}

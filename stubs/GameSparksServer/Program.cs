@@ -1,0 +1,50 @@
+// Game backend stand-in (a game's server is not rebuilt): it answers from data files and applies no
+// game rules. This is the console program that runs the Backend.
+using System;
+using System.Threading;
+
+namespace GameSparksServer
+{
+	/// <summary>
+	/// Runs the backend stand-in on 127.0.0.1 until Ctrl+C or the process is ended. Port: first
+	/// argument, else env GAMESPARKS_PORT, else 5190. Players are kept under env GAMESPARKS_STATE
+	/// (default: the system temp folder's GameSparksServer/state).
+	/// </summary>
+	public static class Program
+	{
+		public const int DefaultPort = 5190;
+
+		public static int Main(string[] args)
+		{
+			string portText = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAMESPARKS_PORT");
+			int port = DefaultPort;
+			if (!string.IsNullOrEmpty(portText) && (!int.TryParse(portText, out port) || port < 0 || port > 65535))
+			{
+				Console.Error.WriteLine("bad port: " + portText);
+				return 2;
+			}
+
+			var backend = new Backend();
+			try
+			{
+				backend.Start(port);
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("cannot start on port " + port + ": " + e.Message);
+				return 1;
+			}
+
+			var quit = new ManualResetEvent(false);
+			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; quit.Set(); };
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => quit.Set();
+
+			Console.WriteLine("listening on " + backend.Address);
+			Console.WriteLine("data: " + backend.DataFolder + "  state: " + backend.StateFolder + "  config bundle: " + backend.ConfigBundleHash);
+			Console.Out.Flush();
+			quit.WaitOne();
+			backend.Stop();
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,115 @@
+// Stand-in for the engine's physics queries (Ray, Plane, RaycastHit, Physics, LayerMask), written
+// from the game's calls. No colliders exist in the stand-in, so Physics.Raycast never hits; the
+// layer table and the layer collision matrix are kept.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	/// <summary>A half-line from an origin along a unit direction.</summary>
+	public struct Ray
+	{
+		Vector3 m_Origin;
+		Vector3 m_Direction;
+
+		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
+		public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
+	}
+
+	/// <summary>An infinite plane given by a unit normal and the distance from the origin.</summary>
+	public struct Plane
+	{
+		Vector3 m_Normal;
+		float m_Distance;
+
+		public Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
+		public Plane(Vector3 inNormal, Vector3 inPoint) { m_Normal = inNormal.normalized; m_Distance = -Vector3.Dot(m_Normal, inPoint); }
+		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
+		public float distance { get { return m_Distance; } set { m_Distance = value; } }
+
+		/// <summary>Distance along the ray to the plane; false when parallel or behind the origin (enter is then 0, or negative when behind).</summary>
+		public bool Raycast(Ray ray, out float enter)
+		{
+			float vdot = Vector3.Dot(ray.direction, m_Normal);
+			float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
+			if (Mathf.Approximately(vdot, 0f))
+			{
+				enter = 0f;
+				return false;
+			}
+			enter = ndot / vdot;
+			return enter > 0f;
+		}
+	}
+
+	/// <summary>What a ray hit.</summary>
+	public struct RaycastHit
+	{
+		public Vector3 point { get; internal set; }
+		public Vector3 normal { get; internal set; }
+		public float distance { get; internal set; }
+		public Transform transform { get; internal set; }
+	}
+
+	/// <summary>Physics queries. The stand-in has no colliders: rays hit nothing.</summary>
+	public static class Physics
+	{
+		public const int DefaultRaycastLayers = ~(1 << 2);
+		static readonly HashSet<(int, int)> s_IgnoredPairs = new HashSet<(int, int)>();
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
+			hitInfo = default(RaycastHit);
+			return false;
+		}
+
+		static (int, int) Pair(int a, int b) { return a <= b ? (a, b) : (b, a); }
+		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+		{
+			if (ignore) s_IgnoredPairs.Add(Pair(layer1, layer2));
+			else s_IgnoredPairs.Remove(Pair(layer1, layer2));
+		}
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return s_IgnoredPairs.Contains(Pair(layer1, layer2)); }
+	}
+
+	/// <summary>A bit set of layers; the layer names come from a fixed table (the engine's built-in layers and the game's).</summary>
+	[Serializable]
+	public struct LayerMask
+	{
+		static readonly string[] s_Names =
+		{
+			"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
+			"InputPlane", "Cell", "Player0_Blocks", "Player1_Blocks", "Player0_Units", "Player1_Units", "Player0_Projectiles", "Player1_Projectiles",
+			"BlockPreviewScene", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+		};
+
+		[SerializeField] int m_Mask;
+
+		public int value { get { return m_Mask; } set { m_Mask = value; } }
+		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
+
+		public static int NameToLayer(string layerName)
+		{
+			if (string.IsNullOrEmpty(layerName)) return -1;
+			return Array.IndexOf(s_Names, layerName);
+		}
+		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : ""; }
+		public static int GetMask(params string[] layerNames)
+		{
+			int mask = 0;
+			foreach (var n in layerNames)
+			{
+				int l = NameToLayer(n);
+				if (l >= 0) mask |= 1 << l;
+			}
+			return mask;
+		}
+	}
+}
