@@ -25,6 +25,15 @@ namespace Host
 			Add("pause", "- sends the app to the background", a => EngineLoop.SetPaused(true));
 			Add("resume", "- brings the app back to the foreground", a => EngineLoop.SetPaused(false));
 			Add("quit", "- closes the app", a => Program.Quit());
+			Add("wait-scene", "NAME [SECONDS] - lets the game run until that scene has loaded (at most 60 s, or SECONDS)", a =>
+			{
+				string name = a[0];
+				float timeout = a.Length > 1 ? float.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture) : 60f;
+				if (!Program.RunUntil(() => View.IsLoaded(name), timeout)) Console.WriteLine("! " + name + " did not load");
+			});
+			Add("player", "- shows the player's details (name, level, bank, deck, chests, inventory)", a => View.PrintPlayer());
+			Add("popup", "BUTTON - presses that button of the popup on screen", a => { if (!MNPopup.Press(a[0])) Console.WriteLine("! no such button on screen"); });
+			Add("back", "- dismisses the popup on screen (the device's back button)", a => { if (!MNPopup.Dismiss()) Console.WriteLine("! no popup on screen"); });
 			Add("revenue-ad", "NETWORK TYPE PLACEMENT - an ad was watched (analytics RevenueAd)", a => Ixrero.Analytics.StandardEvents.RevenueAd(a[0], a[1], a[2]));
 			Add("revenue-iap", "VALUE CURRENCY RECEIPT STORE - a purchase was made (analytics RevenueIAP)",
 				a => Ixrero.Analytics.StandardEvents.RevenueIAP(float.Parse(a[0], System.Globalization.CultureInfo.InvariantCulture), a[1], a[2], a[3]));
@@ -60,16 +69,6 @@ namespace Host
 			}
 			if (current.Length > 0) result.Add(current.ToString());
 			return result.ToArray();
-		}
-	}
-
-	/// <summary>Registers, per scene name the game loads, the builder of that scene's objects.</summary>
-	internal static class Scenes
-	{
-		/// <summary>Registers the builders and returns the first scene's name (none yet).</summary>
-		internal static string Register()
-		{
-			return null;
 		}
 	}
 }

@@ -45,6 +45,7 @@ namespace Host
 
 			Application.OnQuit += () => s_Quit = true;
 			Commands.Register();
+			View.WatchScenes();
 			EngineLoop.Boot(Scenes.Register());
 			while (!s_Quit)
 			{
@@ -54,12 +55,14 @@ namespace Host
 					Console.WriteLine("> " + line);
 					try { Commands.Run(line); }
 					catch (Exception e) { Console.WriteLine("! " + e.Message); }
+					View.PrintChangedTexts();
 				}
 				else
 				{
 					RunFor(FrameTime);
 				}
 			}
+			View.PrintChangedTexts();
 			EngineLoop.Quit();
 			return 0;
 		}

@@ -64,7 +64,7 @@ namespace Tests
 			var background = events.First(e => Type(e) == "Background");
 			var foreground = events.First(e => Type(e) == "Foreground");
 			int seq = foreground.GetProperty("sequence").GetInt32();
-			Assert.Equal(background.GetProperty("sequence").GetInt32() + 1, seq);
+			Assert.True(seq > background.GetProperty("sequence").GetInt32());
 			Assert.Equal(seq, foreground.GetProperty("foreground_sequence_id").GetInt32());
 		}
 

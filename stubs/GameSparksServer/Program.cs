@@ -41,10 +41,35 @@ namespace GameSparksServer
 
 			Console.WriteLine("listening on " + backend.Address);
 			Console.WriteLine("data: " + backend.DataFolder + "  state: " + backend.StateFolder + "  config bundle: " + backend.ConfigBundleHash);
+			Console.WriteLine("type: message USERID|* EXTCODE [JSON]  (push a script message),  update-details on|off");
 			Console.Out.Flush();
+			new Thread(() => ReadConsole(backend)) { IsBackground = true }.Start();
 			quit.WaitOne();
 			backend.Stop();
 			return 0;
+		}
+
+		/// <summary>The operator's console: pushes script messages and switches the update answer.</summary>
+		static void ReadConsole(Backend backend)
+		{
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				string[] parts = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+				if (parts.Length >= 3 && parts[0] == "message")
+				{
+					var data = parts.Length > 3 ? System.Text.Json.Nodes.JsonNode.Parse(parts[3]).AsObject() : null;
+					Console.WriteLine("sent to " + backend.SendScriptMessage(parts[1] == "*" ? null : parts[1], parts[2], data) + " player(s)");
+				}
+				else if (parts.Length == 2 && parts[0] == "update-details")
+				{
+					backend.UpdateDetails = parts[1] == "on";
+				}
+				else if (parts.Length > 0)
+				{
+					Console.WriteLine("unknown: " + line);
+				}
+			}
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace UnityEngine.SceneManagement
 		readonly SceneData m_Data;
 		internal Scene(SceneData data) { m_Data = data; }
 		internal SceneData Data { get { return m_Data; } }
-		public string name { get { return m_Data?.Name; } }
+		public string name { get { return m_Data?.Name.Substring(m_Data.Name.LastIndexOf('/') + 1); } }
 		public bool isLoaded { get { return m_Data != null && m_Data.Loaded; } }
 		public int buildIndex { get { return -1; } }
 		public int handle { get { return m_Data?.Handle ?? 0; } }
@@ -50,6 +50,7 @@ namespace UnityEngine.SceneManagement
 		static readonly List<SceneData> s_Scenes = new List<SceneData>();
 		static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
 		static readonly List<PendingLoad> s_Pending = new List<PendingLoad>();
+		static readonly List<Action> s_PendingUnloads = new List<Action>();
 		static SceneData s_Active;
 		internal static readonly SceneData DontDestroyScene = new SceneData { Name = "DontDestroyOnLoad" };
 
@@ -146,6 +147,9 @@ namespace UnityEngine.SceneManagement
 		/// <summary>Called at the start of each frame: loads the scenes whose loads were asked for and may activate.</summary>
 		internal static void ProcessPending()
 		{
+			var unloads = s_PendingUnloads.ToArray();
+			s_PendingUnloads.Clear();
+			foreach (var unload in unloads) unload();
 			foreach (var p in s_Pending.ToArray())
 			{
 				p.FramesWaited++;
@@ -193,8 +197,11 @@ namespace UnityEngine.SceneManagement
 		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
 		{
-			if (scene.Data != null && scene.Data.Loaded) Unload(scene.Data);
-			return new AsyncOperation();
+			var data = scene.Data;
+			bool done = false;
+			var op = new AsyncOperation { m_IsDone = () => done };
+			if (data != null) s_PendingUnloads.Add(() => { if (data.Loaded) Unload(data); done = true; });
+			return op;
 		}
 		public static bool UnloadScene(string sceneName) { UnloadSceneAsync(sceneName); return true; }
 	}

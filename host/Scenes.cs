@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+	/// <summary>
+	/// The scenes the game loads, built as their scene files would hold them: just the objects and
+	/// components the jobs need, with the field values set in the editor.
+	/// </summary>
+	internal static class Scenes
+	{
+		internal const string First = "Bootstrap";
+		internal const string Loader = "FrontEnd/scn_FrontendLoader";
+		internal const string FrontEnd = "FrontEnd/scn_FrontEnd";
+		internal static readonly string[] Pages = { "scn_Forge", "scn_Cards", "scn_Battle", "scn_Social", "scn_News" };
+
+		/// <summary>Registers the builders and the named assets; returns the first scene's name.</summary>
+		internal static string Register()
+		{
+			GameAssets.Register();
+			SceneManager.RegisterBuilder(First, BuildFirst);
+			SceneManager.RegisterBuilder(Loader, BuildLoader);
+			SceneManager.RegisterBuilder(FrontEnd, BuildFrontEnd);
+			foreach (var page in Pages)
+			{
+				string name = page;
+				SceneManager.RegisterBuilder("FrontEnd/" + name, () => BuildPage(name));
+			}
+			return First;
+		}
+
+		static GameObject Object(string name, Transform parent = null, params Type[] components)
+		{
+			var go = new GameObject(name, components);
+			if (parent != null) go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		static GameObject UI(string name, Transform parent = null, params Type[] components)
+		{
+			return Object(name, parent, new[] { typeof(RectTransform) }.Concat(components).ToArray());
+		}
+
+		static void BuildFirst()
+		{
+			Object("Bootstrapper", null, typeof(Bootstrapper)).GetComponent<Bootstrapper>().m_LoadScene = Loader;
+		}
+
+		/// <summary>The loader: the persistent managers, the loading screen and the startup chain.</summary>
+		static void BuildLoader()
+		{
+			Object("MagicBrickWars", null, typeof(MagicBrickWars), typeof(SmartConsole));
+			var gameSparks = Object("GameSparks", null, typeof(GameSparksUnity), typeof(GameSparksManager));
+			Object("FileDownloader", null, typeof(FileDownloader));
+			Object("Attribution", null, typeof(GameSparksManager).Assembly.GetType("Ixrero.Attribution.AttributionSystem"));
+
+			var canvas = UI("LoadingScreen", null, typeof(Canvas), typeof(LoadingScreen));
+			var loading = canvas.GetComponent<LoadingScreen>();
+			loading.m_Canvas = canvas.GetComponent<Canvas>();
+			loading.m_LoadingPercentText = UI("LoadingPercent", canvas.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			loading.m_LoadingBarRectTransform = UI("LoadingBar", canvas.transform).GetComponent<RectTransform>();
+			loading.m_TransitionAnimationObject = UI("Transition", canvas.transform, typeof(CanvasGroup));
+
+			var startup = Object("StartupManager", null, typeof(StartupManager)).GetComponent<StartupManager>();
+			startup.m_LoadingScreen = loading;
+			startup.m_InitialScene = FrontEnd;
+		}
+
+		/// <summary>The front end's frame: the swiping pages, the top panel and the shelf; the pages come from their own scenes.</summary>
+		static void BuildFrontEnd()
+		{
+			var root = UI("MainFrame", null, typeof(Canvas), typeof(CanvasGroup), typeof(MainFrameController));
+			var frame = root.GetComponent<MainFrameController>();
+			frame.m_RootCanvasGroup = root.GetComponent<CanvasGroup>();
+			frame.m_MenuPageScenes = Pages;
+			frame.m_PrimaryScreenIndex = 2;
+
+			var swipie = UI("Swipie", root.transform, typeof(SwipieController), typeof(Swipie)).GetComponent<Swipie>();
+			var content = UI("Content", swipie.transform);
+			swipie.m_ContentRoot = content;
+			frame.m_Swipie = swipie;
+			frame.m_ContentRoot = content;
+
+			frame.m_TopPanel = UI("TopPanel", root.transform, typeof(CanvasGroup));
+			var shelf = UI("Shelf", root.transform, typeof(CanvasGroup), typeof(ShelfController)).GetComponent<ShelfController>();
+			shelf.m_Buttons = new System.Collections.Generic.List<ShelfButton>();
+			foreach (var page in Pages)
+			{
+				var button = UI(page.Substring(4) + "Button", shelf.transform, typeof(ShelfButton), typeof(BasicButton));
+				var label = UI("Label", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+				label.text = page.Substring(4);
+				button.GetComponent<ShelfButton>().m_LabelComponent = label;
+				if (page == "scn_News")
+				{
+					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+					button.AddComponent<UnreadNewsNotificationSetter>();
+				}
+				shelf.m_Buttons.Add(button.GetComponent<ShelfButton>());
+			}
+			shelf.m_ControllingSwipie = swipie;
+			shelf.m_SelectedIndicatorSlider = UI("SelectedIndicator", shelf.transform).GetComponent<RectTransform>();
+			frame.m_ShelfController = shelf;
+			frame.m_BackgroundScene = Object("Background");
+
+			var version = UI("VersionLabel", root.transform, typeof(TextMeshProUGUI), typeof(VersionStringComponent));
+			version.GetComponent<VersionStringComponent>().m_Text = version.GetComponent<TextMeshProUGUI>();
+		}
+
+		/// <summary>A front-end page: its content root, which the frame moves into its swiping list.</summary>
+		static void BuildPage(string name)
+		{
+			UI(name, null, typeof(CanvasGroup), typeof(FrameContent));
+		}
+	}
+}

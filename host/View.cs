@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+
+namespace Host
+{
+	/// <summary>Prints what the player would see: the on-screen texts that changed, and the player's details.</summary>
+	internal static class View
+	{
+		static readonly Dictionary<TMP_Text, string> s_Shown = new Dictionary<TMP_Text, string>();
+		static readonly HashSet<string> s_Loaded = new HashSet<string>();
+
+		/// <summary>Prints each scene as it loads.</summary>
+		internal static void WatchScenes()
+		{
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				s_Loaded.Add(scene.path);
+				Console.WriteLine("[scene] " + scene.path.Substring("Assets/".Length, scene.path.Length - "Assets/.unity".Length) + " loaded");
+			};
+		}
+
+		internal static bool IsLoaded(string name)
+		{
+			return s_Loaded.Contains("Assets/" + name + ".unity");
+		}
+
+		/// <summary>Prints each visible text whose content changed since the last call.</summary>
+		internal static void PrintChangedTexts()
+		{
+			foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+			{
+				string now = text.text;
+				string was;
+				if (!text.isActiveAndEnabled || string.IsNullOrEmpty(now) || (s_Shown.TryGetValue(text, out was) && was == now)) continue;
+				s_Shown[text] = now;
+				Console.WriteLine("[screen] " + Path(text.transform) + ": " + now);
+			}
+			foreach (var gone in s_Shown.Keys.Where(t => t == null).ToList()) s_Shown.Remove(gone);
+		}
+
+		static string Path(Transform t)
+		{
+			return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+		}
+
+		/// <summary>The player's details as the game holds them.</summary>
+		internal static void PrintPlayer()
+		{
+			var user = BrickWarsUser.GetLocalUser();
+			Console.WriteLine("player " + user.DisplayName + " (" + user.PlayerId + ") level " + user.CurrentLevel + " xp " + user.CurrentXP + "/" + user.NextLevelXP + " rating " + user.SkillRating);
+			Console.WriteLine("coins " + user.CoinBalance + " gems " + user.GemBalance);
+			int slot = user.GetCurrentDeckSlot();
+			var deck = user.GetDeckCards(slot) ?? new int[0];
+			Console.WriteLine("deck " + slot + ": " + string.Join(", ", deck.Select(CardName)));
+			foreach (var chest in user.m_SlotChests.OrderBy(c => c.Key))
+			{
+				Console.WriteLine("chest slot " + chest.Key + ": " + ChestName(chest.Value.ChestId) + " " + user.GetChestSlotState(chest.Key));
+			}
+			var free = user.NextFreeChestUnlockTime();
+			Console.WriteLine("free chests: " + user.m_FreeChests.Count + (free.HasValue ? ", next at " + free.Value.ToString("u") : ""));
+			Console.WriteLine("inventory: " + string.Join(", ", user.m_Inventory.Values.OrderBy(i => i.m_ItemId).Select(i => i.m_ItemId + " x" + i.m_ItemCount)));
+		}
+
+		static string CardName(int id)
+		{
+			var details = GlobalConfig.Instance.GetCardDetails(id);
+			return details != null ? details.DisplayName + " [" + id + "]" : id.ToString();
+		}
+
+		static string ChestName(int id)
+		{
+			var details = GlobalConfig.Instance.GetChestDetails(id);
+			return details != null ? details.Name + " [" + id + "]" : id.ToString();
+		}
+	}
+}
