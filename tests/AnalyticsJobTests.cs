@@ -21,7 +21,11 @@ namespace Tests
 
 		Dictionary<string, string> Env(string url = null)
 		{
-			return new Dictionary<string, string> { { "ANALYTICS_SERVER_URL", url ?? m_Collector.BaseUrl.TrimEnd('/') } };
+			return new Dictionary<string, string>
+			{
+				{ "ANALYTICS_SERVER_URL", url ?? m_Collector.BaseUrl.TrimEnd('/') },
+				{ "GAMESPARKS_PORT", FreePort().ToString() },
+			};
 		}
 
 		List<JsonElement> Received() { return m_Collector.Received.Select(l => JsonDocument.Parse(l).RootElement).ToList(); }
@@ -91,14 +95,13 @@ namespace Tests
 			Assert.Single(Received(), e => Type(e) == "RevenueAd");
 		}
 
-		[Fact]
-		public void ClientErrorDropsTheFile()
+		/// <summary>A collector on this machine that gives every upload the same answer; returns its URL.</summary>
+		static string Answering(int status, string body, Action onRequest)
 		{
 			var listener = new HttpListener();
 			int port = FreePort();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
-			int requests = 0;
 			new Thread(() =>
 			{
 				try
@@ -106,16 +109,35 @@ namespace Tests
 					while (true)
 					{
 						var ctx = listener.GetContext();
-						Interlocked.Increment(ref requests);
-						ctx.Response.StatusCode = 400;
+						onRequest();
+						ctx.Response.StatusCode = status;
+						var bytes = System.Text.Encoding.UTF8.GetBytes(body);
+						ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
 						ctx.Response.Close();
 					}
 				}
 				catch (Exception) { }
 			}) { IsBackground = true }.Start();
+			return "http://127.0.0.1:" + port;
+		}
 
-			HostProcess.Run(m_Data, Env("http://127.0.0.1:" + port), "wait 1; revenue-ad net banner menu; pause; resume; wait 2; skip 30");
-			listener.Stop();
+		[Fact]
+		public void RejectedLinesAreLogged()
+		{
+			string url = Answering(200, "{\"valid\":1,\"invalid\":[{\"error\":\"bad field\",\"line\":2}]}", () => { });
+			string output = HostProcess.Run(m_Data, Env(url), "wait 1; pause; resume; wait 2");
+
+			Assert.Contains("Analytics Ingress server returned errors:", output);
+			Assert.Contains("bad field (line 2)", output);
+		}
+
+		[Fact]
+		public void ClientErrorDropsTheFile()
+		{
+			int requests = 0;
+			string url = Answering(400, "", () => Interlocked.Increment(ref requests));
+
+			HostProcess.Run(m_Data, Env(url), "wait 1; revenue-ad net banner menu; pause; resume; wait 2; skip 30");
 
 			Assert.Equal(1, requests);
 			Assert.DoesNotContain(Directory.GetFiles(PendingDir), f => File.ReadAllText(f).Contains("RevenueAd"));
