@@ -62,7 +62,6 @@ namespace UnityEngine
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { English = 10, Unknown = 42 }
 
 	/// <summary>The running application: platform, paths, version.</summary>
 	public static class Application
@@ -84,19 +83,12 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
 		public static string persistentDataPath { get { return DirOf("persistent"); } }
 		public static string temporaryCachePath { get { return DirOf("cache"); } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		static string DirOf(string name) { string p = Path.Combine(DataRoot, name); Directory.CreateDirectory(p); return p; }
 		public static string version { get; internal set; } = "1.0";
 		public static string identifier { get; internal set; } = "com.example.game";
-		public static string productName { get; internal set; } = "Game";
-		public static string unityVersion { get { return "2018.4.0f1"; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		internal static event Action<string> OnOpenURL;
 		internal static event Action OnQuit;
@@ -117,7 +109,6 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceModel { get { return "Host stand-in device"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
 		public static string deviceUniqueIdentifier
 		{
 			get
@@ -135,18 +126,13 @@ namespace UnityEngine
 		public static string processorType { get { return System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString(); } }
 	}
 
-	public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-
 	/// <summary>The display: a fixed portrait phone screen.</summary>
 	public static class Screen
 	{
 		public static int width { get; internal set; } = 1080;
 		public static int height { get; internal set; } = 1920;
-		public static float dpi { get { return 420f; } }
 		public static int sleepTimeout { get; set; }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
 	}
 
 	public static class SleepTimeout
@@ -195,7 +181,6 @@ namespace UnityEngine
 			return s_Assets.Where(kv => kv.Key.StartsWith(path)).Select(kv => kv.Value).OfType<T>().ToArray();
 		}
 		public static void UnloadAsset(Object asset) { }
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 	}
 
 	/// <summary>Player preferences, written through to a file so they survive a restart.</summary>
@@ -230,8 +215,6 @@ namespace UnityEngine
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { var v = Get(key); return v == null ? defaultValue : Convert.ToString(v); }
 		public static bool HasKey(string key) { return Get(key) != null; }
-		public static void DeleteKey(string key) { lock (typeof(PlayerPrefs)) { Values.Remove(key); Save(); } }
-		public static void DeleteAll() { lock (typeof(PlayerPrefs)) { Values.Clear(); Save(); } }
 		public static void Save()
 		{
 			lock (typeof(PlayerPrefs)) File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
@@ -281,7 +264,6 @@ namespace UnityEngine
 			if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
 			return JsonConvert.DeserializeObject(json, type, s_Settings);
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, s_Settings); }
 		public static string ToJson(object obj) { return ToJson(obj, false); }
 		public static string ToJson(object obj, bool prettyPrint)
 		{
@@ -321,7 +303,6 @@ namespace UnityEngine.Events
 		protected void Add(Delegate d) { if (d != null) m_Listeners.Add(d); }
 		protected void Remove(Delegate d) { m_Listeners.Remove(d); }
 		public void RemoveAllListeners() { m_Listeners.Clear(); }
-		public int GetPersistentEventCount() { return 0; }
 		protected void Fire(params object[] args)
 		{
 			foreach (var d in m_Listeners.ToArray())

@@ -321,15 +321,10 @@ namespace UnityEngine
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
-		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float maximumDeltaTime { get; set; } = 0.3333333f;
-		static float s_LevelLoadTime;
 
 		internal static void Advance(float dt)
 		{
@@ -339,7 +334,6 @@ namespace UnityEngine
 			time += deltaTime;
 			frameCount++;
 		}
-		internal static void MarkLevelLoad() { s_LevelLoadTime = time; }
 	}
 
 	public enum RuntimeInitializeLoadType { AfterSceneLoad = 0, BeforeSceneLoad = 1 }

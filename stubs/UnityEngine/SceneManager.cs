@@ -32,10 +32,8 @@ namespace UnityEngine.SceneManagement
 		internal SceneData Data { get { return m_Data; } }
 		public string name { get { return m_Data?.Name.Substring(m_Data.Name.LastIndexOf('/') + 1); } }
 		public bool isLoaded { get { return m_Data != null && m_Data.Loaded; } }
-		public int buildIndex { get { return -1; } }
 		public int handle { get { return m_Data?.Handle ?? 0; } }
 		public string path { get { return m_Data == null ? null : "Assets/" + m_Data.Name + ".unity"; } }
-		public int rootCount { get { return m_Data?.Roots.Count ?? 0; } }
 		public bool IsValid() { return m_Data != null; }
 		public GameObject[] GetRootGameObjects() { return m_Data == null ? new GameObject[0] : m_Data.Roots.ToArray(); }
 		public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
@@ -56,7 +54,6 @@ namespace UnityEngine.SceneManagement
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static event UnityAction<Scene> sceneUnloaded;
-		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
 		class PendingLoad { public string Name; public LoadSceneMode Mode; public AsyncOperation Op; public bool Done; public int FramesWaited; }
 
@@ -95,16 +92,7 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static int sceneCount { get { return s_Scenes.Count(s => s.Loaded); } }
-		public static int sceneCountInBuildSettings { get { return s_Builders.Count; } }
 		public static Scene GetActiveScene() { return GetActiveSceneData().Scene; }
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded) return false;
-			var old = GetActiveScene();
-			s_Active = scene.Data;
-			activeSceneChanged?.Invoke(old, scene);
-			return true;
-		}
 		public static Scene GetSceneAt(int index) { return s_Scenes.Where(s => s.Loaded).ElementAt(index).Scene; }
 		public static Scene GetSceneByName(string name)
 		{
@@ -182,7 +170,6 @@ namespace UnityEngine.SceneManagement
 			data.Building = false;
 			if (mode == LoadSceneMode.Additive && previous != null && previous.Loaded) s_Active = previous;
 			foreach (var root in data.Roots.ToArray()) root.ActivationChanged();
-			Time.MarkLevelLoad();
 			sceneLoaded?.Invoke(data.Scene, mode);
 		}
 
@@ -203,6 +190,5 @@ namespace UnityEngine.SceneManagement
 			if (data != null) s_PendingUnloads.Add(() => { if (data.Loaded) Unload(data); done = true; });
 			return op;
 		}
-		public static bool UnloadScene(string sceneName) { UnloadSceneAsync(sceneName); return true; }
 	}
 }

@@ -75,15 +75,8 @@ namespace UnityEngine.Networking
 		public string error { get; private set; }
 		public bool isDone { get { return m_Task != null && m_Task.IsCompleted; } }
 		public bool isNetworkError { get; private set; }
-		public bool isHttpError { get { return responseCode >= 400; } }
-		public float downloadProgress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
-		public ulong downloadedBytes { get { return (ulong)(downloadHandler?.m_Data?.Length ?? 0); } }
 
 		public void SetRequestHeader(string name, string value) { m_Headers[name] = value; }
-		public string GetResponseHeader(string name) { string v; return ResponseHeaders.TryGetValue(name, out v) ? v : null; }
-		public Dictionary<string, string> GetResponseHeaders() { return ResponseHeaders; }
-		Dictionary<string, string> ResponseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
 		public UnityWebRequestAsyncOperation SendWebRequest()
@@ -120,7 +113,6 @@ namespace UnityEngine.Networking
 				using (var response = await s_Client.SendAsync(message, cts.Token))
 				{
 					byte[] body = await response.Content.ReadAsByteArrayAsync();
-					foreach (var h in response.Headers.Concat(response.Content.Headers)) ResponseHeaders[h.Key] = string.Join(",", h.Value);
 					if (downloadHandler != null) downloadHandler.m_Data = body;
 					responseCode = (long)response.StatusCode;
 					if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
@@ -138,7 +130,6 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		public void Abort() { }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
 		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s ?? ""); }
@@ -169,10 +160,8 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !isDone; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public byte[] bytes { get { return isDone ? m_Request.downloadHandler.data ?? new byte[0] : new byte[0]; } }
-		public int bytesDownloaded { get { return bytes.Length; } }
 		public string text { get { return isDone ? m_Request.downloadHandler.text ?? "" : ""; } }
 		public string error { get { return !isDone ? null : m_Request.error; } }
-		public Dictionary<string, string> responseHeaders { get { return m_Request.GetResponseHeaders(); } }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
 		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s ?? ""); }
@@ -196,7 +185,6 @@ namespace UnityEngine.Networking.PlayerConnection
 		public void RegisterConnection(UnityAction<int> callback) { }
 		public void RegisterDisconnection(UnityAction<int> callback) { }
 		public void Register(Guid messageId, UnityAction<MessageEventArgs> callback) { }
-		public void Unregister(Guid messageId, UnityAction<MessageEventArgs> callback) { }
 		public void Send(Guid messageId, byte[] data) { }
 	}
 }

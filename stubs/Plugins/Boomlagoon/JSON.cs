@@ -11,11 +11,9 @@ using Newtonsoft.Json.Linq;
 
 namespace Boomlagoon.JSON
 {
-	public enum JSONValueType { String, Number, Object, Array, Boolean, Null }
-
 	/// <summary>
 	/// A JSON object: its key/value pairs in document order (a repeated key keeps the last value).
-	/// The getters answer 0, null or false when the key is missing or holds another type.
+	/// The getters answer 0 or null when the key is missing or holds another type.
 	/// </summary>
 	public class JSONObject : IEnumerable<KeyValuePair<string, JSONValue>>
 	{
@@ -74,11 +72,6 @@ namespace Boomlagoon.JSON
 			return result;
 		}
 
-		public JSONValue this[string key]
-		{
-			get { return GetValue(key); }
-		}
-
 		public bool ContainsKey(string key)
 		{
 			return key != null && m_Values.ContainsKey(key);
@@ -108,12 +101,6 @@ namespace Boomlagoon.JSON
 			return value != null ? value.Str : null;
 		}
 
-		public bool GetBoolean(string key)
-		{
-			JSONValue value = GetValue(key);
-			return value != null && value.Boolean;
-		}
-
 		JSONValue GetValue(string key)
 		{
 			JSONValue value;
@@ -135,41 +122,25 @@ namespace Boomlagoon.JSON
 	}
 
 	/// <summary>
-	/// One JSON value. Only the member of its Type holds it; the others answer null, 0 or false.
+	/// One JSON value: an object, an array, a number or a string; the other members answer null or 0.
 	/// </summary>
 	public class JSONValue
 	{
-		public JSONValueType Type { get; private set; }
-		public string Str { get; private set; }
+		internal string Str { get; private set; }
 		public double Number { get; private set; }
 		public JSONObject Obj { get; private set; }
-		public JSONArray Array { get; private set; }
-		public bool Boolean { get; private set; }
+		internal JSONArray Array { get; private set; }
 
 		internal static JSONValue FromToken(JToken token)
 		{
 			switch (token.Type)
 			{
-				case JTokenType.Object: return new JSONValue { Type = JSONValueType.Object, Obj = JSONObject.FromToken((JObject)token) };
-				case JTokenType.Array: return new JSONValue { Type = JSONValueType.Array, Array = JSONArray.FromToken((JArray)token) };
+				case JTokenType.Object: return new JSONValue { Obj = JSONObject.FromToken((JObject)token) };
+				case JTokenType.Array: return new JSONValue { Array = JSONArray.FromToken((JArray)token) };
 				case JTokenType.Integer:
-				case JTokenType.Float: return new JSONValue { Type = JSONValueType.Number, Number = Convert.ToDouble(((JValue)token).Value, CultureInfo.InvariantCulture) };
-				case JTokenType.Boolean: return new JSONValue { Type = JSONValueType.Boolean, Boolean = (bool)token };
-				case JTokenType.Null:
-				case JTokenType.Undefined: return new JSONValue { Type = JSONValueType.Null };
-				default: return new JSONValue { Type = JSONValueType.String, Str = (string)token };
-			}
-		}
-
-		public override string ToString()
-		{
-			switch (Type)
-			{
-				case JSONValueType.String: return Str;
-				case JSONValueType.Number: return Number.ToString(CultureInfo.InvariantCulture);
-				case JSONValueType.Boolean: return Boolean ? "true" : "false";
-				case JSONValueType.Null: return "null";
-				default: return Type.ToString();
+				case JTokenType.Float: return new JSONValue { Number = Convert.ToDouble(((JValue)token).Value, CultureInfo.InvariantCulture) };
+				case JTokenType.String: return new JSONValue { Str = (string)token };
+				default: return new JSONValue();
 			}
 		}
 	}
@@ -177,7 +148,7 @@ namespace Boomlagoon.JSON
 	/// <summary>
 	/// A JSON array of values, in document order.
 	/// </summary>
-	public class JSONArray : IEnumerable<JSONValue>
+	public class JSONArray
 	{
 		readonly List<JSONValue> m_Values = new List<JSONValue>();
 
@@ -199,16 +170,6 @@ namespace Boomlagoon.JSON
 		public JSONValue this[int index]
 		{
 			get { return m_Values[index]; }
-		}
-
-		public IEnumerator<JSONValue> GetEnumerator()
-		{
-			return m_Values.GetEnumerator();
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return GetEnumerator();
 		}
 	}
 }
