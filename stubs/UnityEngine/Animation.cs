@@ -72,10 +72,6 @@ namespace UnityEngine
 		}
 
 		/// <summary>An ease in and out between two keys (flat tangents).</summary>
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		}
 	}
 
 	/// <summary>Plays a state machine's animations (nothing moves): keeps the state asked for, the parameters and the triggers.</summary>
@@ -96,13 +92,8 @@ namespace UnityEngine
 		public void Play(string stateName, int layer, float normalizedTime) { CurrentState = stateName; }
 
 		public void SetTrigger(string name) { m_Triggers.Add(name); }
-		public void ResetTrigger(string name) { m_Triggers.Remove(name); }
-		public void SetBool(string name, bool value) { m_Parameters[name] = value; }
-		public bool GetBool(string name) { object v; return m_Parameters.TryGetValue(name, out v) && (bool)v; }
 		public void SetFloat(string name, float value) { m_Parameters[name] = value; }
 		public float GetFloat(string name) { object v; return m_Parameters.TryGetValue(name, out v) ? (float)v : 0f; }
-		public void SetInteger(string name, int value) { m_Parameters[name] = value; }
-		public int GetInteger(string name) { object v; return m_Parameters.TryGetValue(name, out v) ? (int)v : 0; }
 	}
 
 	public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
@@ -113,7 +104,6 @@ namespace UnityEngine
 		bool m_Playing;
 
 		public bool isPlaying { get { return m_Playing; } }
-		public bool isStopped { get { return !m_Playing; } }
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { foreach (var ps in Systems(withChildren)) ps.m_Playing = true; }

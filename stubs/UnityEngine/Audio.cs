@@ -32,7 +32,6 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 		public float spatialBlend { get; set; }
@@ -97,13 +96,6 @@ namespace UnityEngine
 			if (!isPlaying) return;
 			m_PausedAt = time;
 			m_Paused = true;
-		}
-		public void UnPause()
-		{
-			if (!m_Paused) return;
-			m_Paused = false;
-			m_StartOffset = m_PausedAt;
-			m_StartTime = Time.time;
 		}
 
 		// The engine plays a playOnAwake source when it is enabled and stops it when disabled.

@@ -12,7 +12,6 @@ namespace DG.Tweening
 {
 	public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack, InOutBack }
 	public enum LoopType { Restart, Yoyo }
-	public delegate void TweenCallback();
 
 	/// <summary>The easing curves: t in [0,1] to eased progress.</summary>
 	internal static class EaseCurves

@@ -17,7 +17,6 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnValidate() { }
 		protected virtual void OnRectTransformDimensionsChange() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }
-		public bool IsDestroyed() { return this == null; }
 	}
 
 	/// <summary>The scene's UI input hub: the current selection and whether the pointer is over UI (set by the host).</summary>
@@ -38,7 +37,6 @@ namespace UnityEngine.EventSystems
 
 		public bool IsPointerOverGameObject() { return m_PointerOverGameObject; }
 		public bool IsPointerOverGameObject(int pointerId) { return m_PointerOverGameObject; }
-		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
 
 		protected override void OnEnable() { current = this; }
 		protected override void OnDisable() { s_Systems.Remove(this); }
@@ -51,11 +49,6 @@ namespace UnityEngine.EventSystems
 		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
 		public bool used { get; private set; }
 		public void Use() { used = true; }
-		public GameObject selectedObject
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-			set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value); }
-		}
 	}
 
 	/// <summary>Data of a pointer (mouse or touch) event.</summary>
@@ -67,7 +60,6 @@ namespace UnityEngine.EventSystems
 		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 		public InputButton button { get; set; }
 	}
 

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public string name { get; set; } = "";
 		public int fontSize { get; set; }
 		public float fixedHeight { get; set; }
-		public float fixedWidth { get; set; }
 		public static implicit operator GUIStyle(string str) { return new GUIStyle { name = str }; }
 	}
 

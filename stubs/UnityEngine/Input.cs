@@ -12,11 +12,8 @@ namespace UnityEngine
 	/// <summary>One finger on the screen.</summary>
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	/// <summary>Mouse, touch and keyboard state as the host set it.</summary>
@@ -32,12 +29,9 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; internal set; }
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
-		public static int touchCount { get { return s_Touches.Length; } }
-		public static Touch GetTouch(int index) { return s_Touches[index]; }
 
 		public static bool GetMouseButton(int button) { return s_Buttons[button]; }
 		public static bool GetMouseButtonDown(int button) { return s_DownFrame[button] == Time.frameCount; }
-		public static bool GetMouseButtonUp(int button) { return s_UpFrame[button] == Time.frameCount; }
 		public static bool GetKeyDown(KeyCode key) { int f; return s_KeyDownFrame.TryGetValue(key, out f) && f == Time.frameCount; }
 
 		/// <summary>Presses or releases a mouse button; the change shows as Down/Up in the next frame.</summary>

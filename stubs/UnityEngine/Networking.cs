@@ -71,7 +71,6 @@ namespace UnityEngine.Networking
 		public short msgType;
 		public NetworkConnection conn;
 		public NetworkReader reader;
-		public int channelId;
 	}
 
 	/// <summary>A player object a client asked the server for.</summary>

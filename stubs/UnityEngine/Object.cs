@@ -618,7 +618,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static bool Has(object target, string name) { return Find(target.GetType(), name, false) != null; }
 
 		/// <summary>Calls the method if the target has it; exceptions are logged as the engine does. IEnumerator results start as coroutines.</summary>
 		internal static bool Invoke(object target, string name, object arg, bool withArg)

@@ -28,7 +28,6 @@ namespace UnityEngine.Playables
 		internal Playable(PlayableNode node) { m_Node = node; }
 		public static Playable Null { get { return default(Playable); } }
 		public bool IsValid() { return m_Node != null; }
-		public int GetInputCount() { return m_Node != null ? m_Node.m_InputCount : 0; }
 	}
 
 	/// <summary>The graph of playables a director builds for one run of its timeline.</summary>
@@ -72,7 +71,6 @@ namespace UnityEngine.Playables
 			return new ScriptPlayable<T>(node);
 		}
 
-		public T GetBehaviour() { return m_Node != null ? (T)m_Node.m_Behaviour : null; }
 		public static implicit operator Playable(ScriptPlayable<T> playable) { return new Playable(playable.m_Node); }
 	}
 

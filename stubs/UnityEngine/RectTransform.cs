@@ -48,6 +48,5 @@ namespace UnityEngine
 			s[i] = size - parentSize[i] * (anchorMax[i] - anchorMin[i]);
 			sizeDelta = s;
 		}
-
 	}
 }

@@ -40,7 +40,6 @@ namespace UnityEngine
 			}
 			set { m_Projection = value; m_CustomProjection = true; }
 		}
-		public void ResetProjectionMatrix() { m_CustomProjection = false; }
 
 		/// <summary>World to view space; the view looks down its -z axis.</summary>
 		public Matrix4x4 worldToCameraMatrix
@@ -82,35 +81,13 @@ namespace UnityEngine
 		public Ray ViewportPointToRay(Vector3 position) { return ScreenPointToRay(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z)); }
 
 		/// <summary>The world point at the screen point, position.z world units in front of the camera.</summary>
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			Vector3 o, d;
-			ViewRay(position, out o, out d);
-			Vector3 view = Math.Abs(d.z) > 1e-6f ? o + d * ((-position.z - o.z) / d.z) : o;
-			return cameraToWorldMatrix.MultiplyPoint3x4(view);
-		}
 	}
 
-	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
 	/// <summary>The root of a UI: how it is placed and sorted.</summary>
 	public sealed class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
-		public int sortingOrder { get; set; }
-		public bool overrideSorting { get; set; }
-		public float scaleFactor { get; set; } = 1f;
-		public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
-		public Canvas rootCanvas
-		{
-			get
-			{
-				Canvas root = this;
-				foreach (var c in GetComponentsInParent<Canvas>(true)) root = c;
-				return root;
-			}
-		}
 	}
 
 	/// <summary>Alpha and input settings shared by a UI subtree.</summary>
@@ -118,7 +95,6 @@ namespace UnityEngine
 	{
 		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 		public bool ignoreParentGroups { get; set; }
 	}
 
@@ -312,7 +288,6 @@ namespace UnityEngine
 		public static Color ambientSkyColor { get; set; } = new Color(0.212f, 0.227f, 0.259f, 1f);
 		public static Color ambientEquatorColor { get; set; } = new Color(0.114f, 0.125f, 0.133f, 1f);
 		public static Color ambientGroundColor { get; set; } = new Color(0.047f, 0.043f, 0.035f, 1f);
-		public static Color ambientLight { get { return ambientSkyColor; } set { ambientSkyColor = value; } }
 	}
 
 	/// <summary>Rendering quality settings.</summary>

@@ -72,8 +72,6 @@ namespace TMPro
 		[SerializeField] string m_Text = "";
 
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-		public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
 		public int characterLimit { get; set; }
 
 		/// <summary>The entered text; setting it raises onValueChanged when it changed.</summary>

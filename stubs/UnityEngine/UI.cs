@@ -57,7 +57,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public Color32 color;
 		public Vector2 uv0;
-		public Vector2 uv1;
 	}
 }
 
@@ -70,7 +69,6 @@ namespace UnityEngine.UI
 		readonly List<int> m_Indices = new List<int>();
 
 		public int currentVertCount { get { return m_Vertices.Count; } }
-		public int currentIndexCount { get { return m_Indices.Count; } }
 		/// <summary>The triangle indices, three per triangle.</summary>
 		internal IReadOnlyList<int> Indices { get { return m_Indices; } }
 		internal IReadOnlyList<UIVertex> Vertices { get { return m_Vertices; } }
@@ -82,13 +80,6 @@ namespace UnityEngine.UI
 		}
 		public void AddVert(UIVertex v) { m_Vertices.Add(v); }
 		public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
-		public void AddUIVertexQuad(UIVertex[] verts)
-		{
-			int start = currentVertCount;
-			for (int i = 0; i < 4; i++) AddVert(verts[i]);
-			AddTriangle(start, start + 1, start + 2);
-			AddTriangle(start + 2, start + 3, start);
-		}
 		public void Dispose() { Clear(); }
 	}
 
@@ -147,14 +138,12 @@ namespace UnityEngine.UI
 	/// <summary>A Graphic that masks can clip.</summary>
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable { get; set; } = true;
 	}
 
 	/// <summary>Shows a sprite.</summary>
 	public class Image : MaskableGraphic
 	{
 		public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-		public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
 
 		[SerializeField] Sprite m_Sprite;
 		Sprite m_OverrideSprite;
@@ -164,8 +153,6 @@ namespace UnityEngine.UI
 		public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; SetAllDirty(); } }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
 		public Type type { get; set; }
-		public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-		public bool preserveAspect { get; set; }
 		public override Texture mainTexture { get { var s = overrideSprite; return s != null ? s.texture : null; } }
 	}
 
@@ -222,7 +209,6 @@ namespace UnityEngine.UI
 	{
 		public bool interactable { get; set; } = true;
 		public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-		public Graphic targetGraphic { get; set; }
 
 		/// <summary>Interactable, and no parent CanvasGroup forbids it.</summary>
 		public virtual bool IsInteractable()
@@ -266,11 +252,6 @@ namespace UnityEngine.UI
 		[SerializeField] bool m_IsOn;
 
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-		public bool isOn
-		{
-			get { return m_IsOn; }
-			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
-		}
 	}
 
 	/// <summary>A scrolling view over its content; the position is a held value (nothing moves).</summary>
@@ -292,24 +273,19 @@ namespace UnityEngine.UI
 			get { return m_NormalizedPosition; }
 			set { if (m_NormalizedPosition == value) return; m_NormalizedPosition = value; onValueChanged.Invoke(value); }
 		}
-		public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); } }
 		public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); } }
-		public void StopMovement() { velocity = Vector2.zero; }
 	}
 
 	/// <summary>Base of the layout groups: padding and alignment (no layout is computed).</summary>
 	public abstract class LayoutGroup : UIBehaviour
 	{
 		public RectOffset padding { get; set; } = new RectOffset();
-		public TextAnchor childAlignment { get; set; }
 	}
 
 	/// <summary>Lays children out in a row or column.</summary>
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		public float spacing { get; set; }
-		public bool childForceExpandWidth { get; set; } = true;
-		public bool childForceExpandHeight { get; set; } = true;
 	}
 
 	/// <summary>Lays children out in a column.</summary>
@@ -321,42 +297,29 @@ namespace UnityEngine.UI
 	/// <summary>Lays children out in a grid of cells.</summary>
 	public class GridLayoutGroup : LayoutGroup
 	{
-		public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
-
 		public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
 		public Vector2 spacing { get; set; }
-		public Constraint constraint { get; set; }
-		public int constraintCount { get; set; } = 2;
 	}
 
 	/// <summary>Size preferences of a layout child.</summary>
 	public class LayoutElement : UIBehaviour
 	{
-		public bool ignoreLayout { get; set; }
-		public float preferredWidth { get; set; } = -1f;
-		public float preferredHeight { get; set; } = -1f;
 	}
 
 	/// <summary>Sizes its RectTransform to its content.</summary>
 	public class ContentSizeFitter : UIBehaviour
 	{
-		public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
-		public FitMode horizontalFit { get; set; }
-		public FitMode verticalFit { get; set; }
 	}
 
 	/// <summary>Layout rebuild requests; no layout is computed, so these do nothing.</summary>
 	public static class LayoutRebuilder
 	{
 		public static void MarkLayoutForRebuild(RectTransform rect) { }
-		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
 	}
 }
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
-
 	/// <summary>Padding of a layout: left, right, top, bottom.</summary>
 	[Serializable]
 	public class RectOffset
