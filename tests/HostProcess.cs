@@ -4,6 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 
+// The job tests run whole programs against servers on this machine and wait on real time; run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
 	/// <summary>Runs the host program as a user starts it, with its own data folder, and collects what it prints.</summary>
