@@ -24,7 +24,7 @@ namespace Tests
 			return new Dictionary<string, string>
 			{
 				{ "ANALYTICS_SERVER_URL", url ?? m_Collector.BaseUrl.TrimEnd('/') },
-				{ "GAMESPARKS_PORT", FreePort().ToString() },
+				{ "GAMESPARKS_PORT", HostProcess.FreePort().ToString() },
 			};
 		}
 
@@ -85,7 +85,7 @@ namespace Tests
 				host.Send("resume");
 				host.Send("wait 2");
 				host.Send("wait 0");
-				WaitFor(() => host.Output.Contains("> wait 0"));
+				HostProcess.WaitFor(() => host.Output.Contains("> wait 0"), 30);
 				Assert.NotEmpty(Directory.GetFiles(PendingDir));
 				m_Collector.Start(port);
 				host.Send("skip 30");
@@ -99,7 +99,7 @@ namespace Tests
 		static string Answering(int status, string body, Action onRequest)
 		{
 			var listener = new HttpListener();
-			int port = FreePort();
+			int port = HostProcess.FreePort();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
 			new Thread(() =>
@@ -151,20 +151,6 @@ namespace Tests
 			Assert.True(File.Exists(Path.Combine(m_Data, "android", "no_backup", "IxreroAnalytics", "install.id")));
 			Assert.Contains("[Android] startService com.ixrero.analyticsuploader.BackgroundUploader", output);
 			Assert.Contains("url=" + m_Collector.BaseUrl.TrimEnd('/') + "/api/analytic/v2/event?apikey=", output);
-		}
-
-		static int FreePort()
-		{
-			var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			return port;
-		}
-
-		static void WaitFor(Func<bool> condition)
-		{
-			for (int i = 0; i < 300 && !condition(); i++) Thread.Sleep(100);
 		}
 	}
 }

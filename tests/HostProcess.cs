@@ -62,6 +62,22 @@ namespace Tests
 			m_Process.Dispose();
 		}
 
+		/// <summary>A port nothing listens on at the moment.</summary>
+		public static int FreePort()
+		{
+			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		/// <summary>Polls the condition every 0.1 s for at most the given seconds.</summary>
+		public static void WaitFor(Func<bool> condition, int seconds)
+		{
+			for (int i = 0; i < seconds * 10 && !condition(); i++) System.Threading.Thread.Sleep(100);
+		}
+
 		public static string NewDataDir()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));

@@ -83,7 +83,7 @@ namespace Tests
 		[Fact]
 		public void BackendDownTimesOutAndRestartsFromTheLoader()
 		{
-			string output = HostProcess.Run(m_Data, Env(FreePort()), "skip 14; skip 2; popup \"Try again\"; wait 1");
+			string output = HostProcess.Run(m_Data, Env(HostProcess.FreePort()), "skip 14; skip 2; popup \"Try again\"; wait 1");
 
 			int popup = output.IndexOf("[Popup] Connection Lost: Connection to server has been lost.");
 			Assert.True(popup > output.IndexOf("> skip 2"), output);
@@ -123,7 +123,7 @@ namespace Tests
 			{
 				host.Send(FrontEnd);
 				host.Send("wait 0");
-				WaitFor(() => host.Output.Contains("> wait 0"));
+				HostProcess.WaitFor(() => host.Output.Contains("> wait 0"), 60);
 				m_Backend.SendScriptMessage(null, "ForceRelogin", null);
 				m_Backend.SendScriptMessage(null, "ConsoleCommand", new JsonObject { ["command"] = "ai_units" });
 				host.Send("wait 2");
@@ -139,20 +139,6 @@ namespace Tests
 		{
 			return m_Collector.Received.Select(l => JsonNode.Parse(l)).Where(e => e["event_type"].GetValue<string>() == "timed_event_load_game")
 				.Select(e => e["data"]["type"].GetValue<string>()).ToList();
-		}
-
-		static int FreePort()
-		{
-			var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			return port;
-		}
-
-		static void WaitFor(Func<bool> condition)
-		{
-			for (int i = 0; i < 600 && !condition(); i++) Thread.Sleep(100);
 		}
 	}
 }

@@ -201,7 +201,6 @@ namespace UnityEngine
 		readonly MonoBehaviour m_Owner;
 		readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal readonly IEnumerator m_Root;
-		internal string m_MethodName;
 		internal WaitKind m_Kind;
 		internal bool m_Done;
 		object m_Wait;

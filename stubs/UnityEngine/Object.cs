@@ -545,20 +545,10 @@ namespace UnityEngine
 			co.Step();
 			return co;
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			var m = Messages.Find(GetType(), methodName, value != null);
-			return StartCoroutine((IEnumerator)m.Invoke(this, value != null ? new[] { value } : null));
-		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopCoroutine(IEnumerator routine)
 		{
 			foreach (var co in m_Coroutines.ToArray()) if (co.m_Root == routine) co.Stop();
-		}
-		public void StopCoroutine(string methodName)
-		{
-			foreach (var co in m_Coroutines.ToArray()) if (co.m_MethodName == methodName) co.Stop();
 		}
 		public void StopAllCoroutines() { foreach (var co in m_Coroutines.ToArray()) co.Stop(); }
 		internal void StopAllCoroutinesOnDeactivate() { if (!gameObject.activeInHierarchy || m_Destroyed) StopAllCoroutines(); }
