@@ -37,6 +37,7 @@ namespace Host
 			Add("revenue-ad", "NETWORK TYPE PLACEMENT - an ad was watched (analytics RevenueAd)", a => Ixrero.Analytics.StandardEvents.RevenueAd(a[0], a[1], a[2]));
 			Add("revenue-iap", "VALUE CURRENCY RECEIPT STORE - a purchase was made (analytics RevenueIAP)",
 				a => Ixrero.Analytics.StandardEvents.RevenueIAP(float.Parse(a[0], System.Globalization.CultureInfo.InvariantCulture), a[1], a[2], a[3]));
+			Touch.Register();
 		}
 
 		internal static void Run(string line)

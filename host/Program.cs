@@ -15,7 +15,7 @@ namespace Host
 	/// </summary>
 	public static class Program
 	{
-		const float FrameTime = 1f / 30f;
+		internal const float FrameTime = 1f / 30f;
 		static readonly BlockingCollection<string> s_Input = new BlockingCollection<string>();
 		static bool s_Quit;
 

@@ -10,7 +10,7 @@ namespace Host
 	/// The scenes the game loads, built as their scene files would hold them: just the objects and
 	/// components the jobs need, with the field values set in the editor.
 	/// </summary>
-	internal static class Scenes
+	internal static partial class Scenes
 	{
 		internal const string First = "Bootstrap";
 		internal const string Loader = "FrontEnd/scn_FrontendLoader";
@@ -29,6 +29,7 @@ namespace Host
 				string name = page;
 				SceneManager.RegisterBuilder("FrontEnd/" + name, () => BuildPage(name));
 			}
+			SceneManager.RegisterBuilder("Gameplay", () => BuildGameplay());
 			return First;
 		}
 
@@ -85,6 +86,7 @@ namespace Host
 			frame.m_ContentRoot = content;
 
 			frame.m_TopPanel = UI("TopPanel", root.transform, typeof(CanvasGroup));
+			BuildTopPanel(frame.m_TopPanel);
 			var shelf = UI("Shelf", root.transform, typeof(CanvasGroup), typeof(ShelfController)).GetComponent<ShelfController>();
 			shelf.m_Buttons = new System.Collections.Generic.List<ShelfButton>();
 			foreach (var page in Pages)
@@ -109,10 +111,27 @@ namespace Host
 			version.GetComponent<VersionStringComponent>().m_Text = version.GetComponent<TextMeshProUGUI>();
 		}
 
-		/// <summary>A front-end page: its content root, which the frame moves into its swiping list.</summary>
+		/// <summary>A front-end page: its content root, which the frame moves into its swiping list, and what the page holds.</summary>
 		static void BuildPage(string name)
 		{
-			UI(name, null, typeof(CanvasGroup), typeof(FrameContent));
+			var root = UI(name, null, typeof(CanvasGroup), typeof(FrameContent));
+			switch (name)
+			{
+				case "scn_Battle": BuildBattlePage(root); break;
+				case "scn_Cards": BuildCardsPage(root); break;
+				case "scn_Forge": BuildForgePage(root); break;
+				case "scn_Social": BuildSocialPage(root); break;
+				case "scn_News": BuildNewsPage(root); break;
+			}
 		}
+
+		// What each page and scene holds, built in its own file.
+		static partial void BuildBattlePage(GameObject root);
+		static partial void BuildCardsPage(GameObject root);
+		static partial void BuildForgePage(GameObject root);
+		static partial void BuildSocialPage(GameObject root);
+		static partial void BuildNewsPage(GameObject root);
+		static partial void BuildTopPanel(GameObject topPanel);
+		static partial void BuildGameplay();
 	}
 }

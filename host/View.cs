@@ -41,7 +41,7 @@ namespace Host
 			foreach (var gone in s_Shown.Keys.Where(t => t == null).ToList()) s_Shown.Remove(gone);
 		}
 
-		static string Path(Transform t)
+		internal static string Path(Transform t)
 		{
 			return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 		}

@@ -295,16 +295,44 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
-	/// <summary>Base of the serialisable events: a list of listeners.</summary>
+	/// <summary>
+	/// Base of the serialisable events: the persistent calls a scene file holds (a target object and
+	/// a method name, remapped like any reference when the object is cloned), then the listeners
+	/// added at run time.
+	/// </summary>
 	[Serializable]
 	public abstract class UnityEventBase
 	{
+		[Serializable]
+		class PersistentCall
+		{
+			public Object m_Target;
+			public string m_MethodName;
+		}
+
+		[SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 		internal readonly List<Delegate> m_Listeners = new List<Delegate>();
 		protected void Add(Delegate d) { if (d != null) m_Listeners.Add(d); }
 		protected void Remove(Delegate d) { m_Listeners.Remove(d); }
 		public void RemoveAllListeners() { m_Listeners.Clear(); }
+
+		/// <summary>A call set in the editor: the target's method by name (private ones too), with the event's argument if it takes one.</summary>
+		internal void AddPersistentListener(Object target, string methodName)
+		{
+			m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
+		}
+
 		protected void Fire(params object[] args)
 		{
+			foreach (var call in m_PersistentCalls.ToArray())
+			{
+				if (Object.IsNull(call.m_Target)) continue;
+				var method = call.m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+					.Where(m => m.Name == call.m_MethodName && m.GetParameters().Length <= args.Length).OrderByDescending(m => m.GetParameters().Length).FirstOrDefault();
+				if (method == null) throw new MissingMethodException(call.m_Target.GetType().Name, call.m_MethodName);
+				try { method.Invoke(call.m_Target, args.Take(method.GetParameters().Length).ToArray()); }
+				catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+			}
 			foreach (var d in m_Listeners.ToArray())
 			{
 				try { d.DynamicInvoke(args); }

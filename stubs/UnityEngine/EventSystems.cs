@@ -1,6 +1,7 @@
 // Stand-in for the engine's UI event system (UnityEngine.EventSystems: UIBehaviour, EventSystem,
-// the event data and the pointer/drag handler interfaces), written from the game's calls. No
-// pointer raycasting happens: the host drives UI through the handlers the buttons reach.
+// the event data, the pointer/drag handler interfaces and the EventTrigger component the scenes use
+// to call the game's methods), written from the game's calls. No pointer raycasting happens: the
+// host drives UI through the handlers the buttons reach.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -72,4 +73,36 @@ namespace UnityEngine.EventSystems
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+	public enum EventTriggerType { PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, BeginDrag = 13, EndDrag = 14 }
+
+	/// <summary>Calls the methods set in the scene for each pointer event its object receives.</summary>
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+	{
+		[System.Serializable] public class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData> { }
+
+		[System.Serializable]
+		public class Entry
+		{
+			public EventTriggerType eventID;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+
+		public List<Entry> triggers = new List<Entry>();
+
+		void Execute(EventTriggerType id, BaseEventData eventData)
+		{
+			foreach (var entry in triggers.ToArray())
+			{
+				if (entry.eventID == id) entry.callback.Invoke(eventData);
+			}
+		}
+
+		public void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
+		public void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
+		public void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
+		public void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
+		public void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
+		public void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
+	}
 }

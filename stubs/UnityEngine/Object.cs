@@ -24,7 +24,7 @@ namespace UnityEngine
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && IsNull(this)); }
 		public override int GetHashCode() { return m_InstanceID; }
 
-		static bool IsNull(Object o) { return (object)o == null || o.m_Destroyed; }
+		internal static bool IsNull(Object o) { return (object)o == null || o.m_Destroyed; }
 		public static bool operator ==(Object a, Object b)
 		{
 			bool an = IsNull(a), bn = IsNull(b);

@@ -1,6 +1,7 @@
-// Stand-in for the engine's physics queries (Ray, Plane, RaycastHit, Physics, LayerMask), written
-// from the game's calls. No colliders exist in the stand-in, so Physics.Raycast never hits; the
-// layer table and the layer collision matrix are kept.
+// Stand-in for the engine's physics queries (Ray, Plane, RaycastHit, Physics, LayerMask, and the box
+// collider the scenes place), written from the game's calls. Physics.Raycast tests the ray against
+// every enabled box collider on an active object whose layer is in the mask, and reports the
+// nearest; the layer table and the layer collision matrix are kept. No bodies are simulated.
 using System;
 using System.Collections.Generic;
 
@@ -52,9 +53,62 @@ namespace UnityEngine
 		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
 		public Transform transform { get; internal set; }
+		public Collider collider { get; internal set; }
 	}
 
-	/// <summary>Physics queries. The stand-in has no colliders: rays hit nothing.</summary>
+	/// <summary>A shape rays can hit.</summary>
+	public abstract class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+
+		/// <summary>Distance along the ray to the shape's surface, or false when the ray misses it.</summary>
+		internal abstract bool Intersect(Ray ray, out float distance, out Vector3 normal);
+	}
+
+	/// <summary>A box in the object's space, scaled, turned and moved with its transform.</summary>
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+
+		/// <summary>The slab test in the box's own space; the hit is taken back to world space for the distance.</summary>
+		internal override bool Intersect(Ray ray, out float distance, out Vector3 normal)
+		{
+			distance = 0f;
+			normal = Vector3.zero;
+			Vector3 o = transform.InverseTransformPoint(ray.origin);
+			Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+			Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
+			float near = float.NegativeInfinity, far = float.PositiveInfinity;
+			int axis = -1;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(d[i]) < 1e-9f)
+				{
+					if (o[i] < min[i] || o[i] > max[i]) return false;
+					continue;
+				}
+				float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+				if (t1 > near) { near = t1; axis = i; }
+				far = Math.Min(far, t2);
+				if (near > far) return false;
+			}
+			if (far < 0f) return false;
+			float along = Math.Max(near, 0f);
+			Vector3 local = o + d * along;
+			distance = Vector3.Distance(ray.origin, transform.TransformPoint(local));
+			if (axis >= 0)
+			{
+				Vector3 n = Vector3.zero;
+				n[axis] = d[axis] > 0 ? -1f : 1f;
+				normal = transform.TransformDirection(n).normalized;
+			}
+			return true;
+		}
+	}
+
+	/// <summary>Physics queries against the scene's colliders.</summary>
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
@@ -65,7 +119,17 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = default(RaycastHit);
-			return false;
+			bool found = false;
+			foreach (var collider in Object.FindObjectsOfType<Collider>())
+			{
+				float distance;
+				Vector3 normal;
+				if (!collider.enabled || !collider.gameObject.activeInHierarchy || (layerMask & (1 << collider.gameObject.layer)) == 0) continue;
+				if (!collider.Intersect(ray, out distance, out normal) || distance > maxDistance || (found && distance >= hitInfo.distance)) continue;
+				hitInfo = new RaycastHit { point = ray.GetPoint(distance), normal = normal, distance = distance, transform = collider.transform, collider = collider };
+				found = true;
+			}
+			return found;
 		}
 
 		static (int, int) Pair(int a, int b) { return a <= b ? (a, b) : (b, a); }
