@@ -56,6 +56,7 @@ namespace Host
 			Object("App", null, typeof(MagicBrickWars), typeof(SmartConsole));
 			var gameSparks = Object("GameSparks", null, typeof(GameSparksUnity), typeof(GameSparksManager));
 			Object("FileDownloader", null, typeof(FileDownloader));
+			Object("ConnectionManager", null, typeof(ConnectionManager));
 			Object("Attribution", null, typeof(GameSparksManager).Assembly.GetType("Ixrero.Attribution.AttributionSystem"));
 
 			var canvas = UI("LoadingScreen", null, typeof(Canvas), typeof(LoadingScreen));
@@ -106,6 +107,7 @@ namespace Host
 			shelf.m_SelectedIndicatorSlider = UI("SelectedIndicator", shelf.transform).GetComponent<RectTransform>();
 			frame.m_ShelfController = shelf;
 			frame.m_BackgroundScene = Object("Background");
+			frame.m_NotEnoughCoinsPopup = MatchScene.NotEnoughCoinsPopup(root.transform);
 
 			var version = UI("VersionLabel", root.transform, typeof(TextMeshProUGUI), typeof(VersionStringComponent));
 			version.GetComponent<VersionStringComponent>().m_Text = version.GetComponent<TextMeshProUGUI>();

@@ -306,8 +306,19 @@ public class GameManager : MonoBehaviour
     }
 
 
+    /// <summary>
+    /// Writes the match just recorded, with both players' details, to a file of its own under the
+    /// persistent data folder (one per match, named by its end time in UTC), which VCR.LoadRecording
+    /// reads back from its full path.
+    /// </summary>
     void SaveReplay()
     {
+        if (!m_VCR.Recording)
+            return;
+
+        m_VCR.SetPlayerDetails(0, m_PlayerDetails[0]);
+        m_VCR.SetPlayerDetails(1, m_PlayerDetails[1]);
+        m_VCR.SaveRecording("Replay_" + DateTime.UtcNow.ToString("yyyyMMdd_HHmmss") + ".replay");
     }
 
 

@@ -10,8 +10,9 @@ using System.Threading.Tasks;
 namespace GameSparksServer
 {
 	/// <summary>
-	/// Matchmaking (two players asking with the same matchShortCode and matchGroup are paired) and
-	/// challenges (issued, then accepted, declined or withdrawn), as messages to connected players.
+	/// Matchmaking (two players asking with the same matchShortCode and matchGroup are paired; one
+	/// left alone is matched on its own, which the client plays against the AI) and challenges
+	/// (issued, then accepted, declined or withdrawn), as messages to connected players.
 	/// </summary>
 	public sealed partial class Backend
 	{
@@ -27,12 +28,13 @@ namespace GameSparksServer
 		readonly List<(Connection Client, string Key)> m_Waiting = new List<(Connection Client, string Key)>();
 		readonly Dictionary<string, Challenge> m_Challenges = new Dictionary<string, Challenge>();
 
-		/// <summary>How long a player waits in matchmaking before a MatchNotFoundMessage.</summary>
-		public TimeSpan MatchTimeout { get; set; } = TimeSpan.FromSeconds(30);
+		/// <summary>How long a player waits in matchmaking for another before it is matched alone.</summary>
+		public TimeSpan MatchTimeout { get; set; } = TimeSpan.FromSeconds(10);
 
 		/// <summary>
 		/// Pairs the player with one waiting under the same key (.MatchFoundMessage to both, peer ids
-		/// 1 and 2) or queues it until MatchTimeout (.MatchNotFoundMessage); "cancel" leaves.
+		/// 1 and 2) or queues it until MatchTimeout (then a .MatchFoundMessage with it as the only
+		/// participant, peer id 1); "cancel" leaves.
 		/// </summary>
 		async Task<JsonObject> Matchmaking(Connection client, JsonObject request)
 		{
@@ -49,7 +51,8 @@ namespace GameSparksServer
 				if (at < 0)
 				{
 					m_Waiting.Add(mine);
-					_ = Task.Run(() => NotFoundLater(mine, m_Stop.Token));
+					found["participants"] = new JsonArray(new JsonObject { ["id"] = client.UserId, ["displayName"] = m_Players.ById(client.UserId)?.DisplayName, ["peerId"] = 1 });
+					_ = Task.Run(() => AloneLater(mine, found, m_Stop.Token));
 					return new JsonObject();
 				}
 				other = m_Waiting[at].Client;
@@ -64,7 +67,7 @@ namespace GameSparksServer
 			return new JsonObject();
 		}
 
-		async Task NotFoundLater((Connection Client, string Key) waiting, CancellationToken stop)
+		async Task AloneLater((Connection Client, string Key) waiting, JsonObject alone, CancellationToken stop)
 		{
 			await Task.Delay(MatchTimeout, stop).ContinueWith(t => { });    // Stop empties m_Waiting
 			lock (m_Lock)
@@ -72,8 +75,8 @@ namespace GameSparksServer
 				if (!m_Waiting.Remove(waiting))
 					return;
 			}
-			Log("-> .MatchNotFoundMessage user=" + waiting.Client.UserId);
-			await Send(waiting.Client, new JsonObject { ["@class"] = ".MatchNotFoundMessage" });
+			Log("-> .MatchFoundMessage (alone) user=" + waiting.Client.UserId);
+			await Send(waiting.Client, alone);
 		}
 
 		async Task<JsonObject> CreateChallenge(Connection client, JsonObject request)

@@ -308,6 +308,7 @@ namespace UnityEngine.Events
 		{
 			public Object m_Target;
 			public string m_MethodName;
+			public object m_Argument;
 		}
 
 		[SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
@@ -322,15 +323,22 @@ namespace UnityEngine.Events
 			m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
 		}
 
+		/// <summary>A call set in the editor with its own fixed argument (an int, a string, ...) in place of the event's.</summary>
+		internal void AddPersistentListener(Object target, string methodName, object argument)
+		{
+			m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_Argument = argument });
+		}
+
 		protected void Fire(params object[] args)
 		{
 			foreach (var call in m_PersistentCalls.ToArray())
 			{
 				if (Object.IsNull(call.m_Target)) continue;
+				object[] given = call.m_Argument != null ? new[] { call.m_Argument } : args;
 				var method = call.m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-					.Where(m => m.Name == call.m_MethodName && m.GetParameters().Length <= args.Length).OrderByDescending(m => m.GetParameters().Length).FirstOrDefault();
+					.Where(m => m.Name == call.m_MethodName && m.GetParameters().Length <= given.Length).OrderByDescending(m => m.GetParameters().Length).FirstOrDefault();
 				if (method == null) throw new MissingMethodException(call.m_Target.GetType().Name, call.m_MethodName);
-				try { method.Invoke(call.m_Target, args.Take(method.GetParameters().Length).ToArray()); }
+				try { method.Invoke(call.m_Target, given.Take(method.GetParameters().Length).ToArray()); }
 				catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
 			}
 			foreach (var d in m_Listeners.ToArray())

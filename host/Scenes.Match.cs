@@ -1,0 +1,408 @@
+using System;
+using System.Linq;
+using FixMath.NET;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+	internal static partial class Scenes
+	{
+		static partial void BuildBattlePage(GameObject root) { MatchScene.BuildBattlePage(root); }
+		static partial void BuildGameplay() { MatchScene.BuildGameplay(); }
+
+		/// <summary>
+		/// What the match's dock shows as pictures: the card on each unit button with its cost, and
+		/// the block formation on the block button ('#' a brick, a letter a special block).
+		/// </summary>
+		internal static void PrintHand()
+		{
+			var player = Player.GetLocalPlayer();
+			if (player == null) throw new InvalidOperationException("no match is being played");
+			foreach (var button in GameManager.s_Instance.m_UnitButtons.Append(GameManager.s_Instance.m_NextUnit))
+			{
+				var card = button.m_DeckCard.Details;
+				Console.WriteLine("[hand] " + button.name + ": " + card.DisplayName + " [" + card.Id + "] cost " + card.ManaCost + (player.ManaInt >= card.ManaCost ? "" : " (not enough mana)"));
+			}
+			var layout = player.CurrentBlockLayout;
+			if (layout == null) return;
+			var rows = Enumerable.Range(0, 5).Reverse().Select(z => string.Concat(Enumerable.Range(0, 5).Select(x =>
+				layout.m_Blocks[x, z] < 0 ? '.' : layout.m_Blocks[x, z] == 0 ? '#' : BlockControl.s_Instance.GetBlockData(layout.m_Blocks[x, z]).m_BlockName[0])))
+				.Where(r => r != ".....");
+			Console.WriteLine("[hand] BlockButton: " + string.Join("/", rows) + (player.FormationTimer > Fix64.Zero ? " (ready in " + player.FormationTimerInt + " s)" : ""));
+		}
+
+		/// <summary>
+		/// The board as the player sees it, the opponent's wall on top: 'o' your unit, 'x' an enemy
+		/// unit, '#' your block, '=' an enemy block; then each unit with its health and what it does.
+		/// </summary>
+		internal static void PrintBoard()
+		{
+			var board = GameBoard.s_Instance;
+			if (board == null || Player.GetLocalPlayer() == null) throw new InvalidOperationException("no match is being played");
+			int me = GameManager.s_LocalPlayerID;
+			for (int z = board.TotalRows - 1; z >= 0; z--)
+			{
+				var cells = Enumerable.Range(0, board.NumLanes).Select(x =>
+				{
+					var occupancy = board.GetCellOccupancy(x, z);
+					if (occupancy.m_Units.Count > 0) return occupancy.m_Units.Any(u => u.m_Owner == me) ? 'o' : 'x';
+					if (occupancy.m_Block != null) return occupancy.m_Block.m_Owner == me ? '#' : '=';
+					return '.';
+				});
+				Console.WriteLine("[board] " + z.ToString().PadLeft(2) + " " + string.Join(" ", cells));
+			}
+			foreach (var unit in UnityEngine.Object.FindObjectsOfType<UnitBehaviour>().Select(b => b.GetUnit()).Where(u => u != null).OrderBy(u => u.name))
+			{
+				var card = GlobalConfig.Instance.GetCardDetails(unit.m_CardId);
+				Console.WriteLine("[board] " + (unit.m_Owner == me ? "your " : "enemy ") + card.DisplayName + " lane " + unit.m_CurrentLane + " row " + unit.m_CurrentRow
+					+ " health " + Math.Max(0, (int)unit.m_Health) + "/" + (int)unit.m_MaxHealth + " " + unit.GetUnitBehaviour().State);
+			}
+		}
+
+		/// <summary>
+		/// The match: the arena page of the front end (arena select, finding an opponent) and the
+		/// "Gameplay" scene (board, simulation managers, input, HUD, intro and results screens).
+		/// </summary>
+		static class MatchScene
+		{
+			/// <summary>Screen heights (pixels) of the HUD rows; the match camera puts the board between them.</summary>
+			const float HandRowY = 200f, TransitionLineY = 420f, TopRowY = 1750f;
+
+			/// <summary>The arena page: its battle button, the arena select and the finding-opponent popups.</summary>
+			internal static void BuildBattlePage(GameObject root)
+			{
+				var screen = root.AddComponent<BattleScreen>();
+				var body = UI("Body", root.transform, typeof(CanvasGroup));
+				root.GetComponent<FrameContent>().m_BodyGameObject = body;
+				Wire(UI("BattleButton", body.transform, typeof(Button)), screen, "UI_ArenaSelect");
+
+				var select = MatchPopup("ArenaSelect", root.transform);
+				var arenas = select.gameObject.AddComponent<ArenaSelectController>();
+				var swipie = UI("Arenas", select.m_Body.transform, typeof(SwipieController), typeof(Swipie)).GetComponent<Swipie>();
+				swipie.m_ContentRoot = UI("Content", swipie.transform);
+				arenas.m_Swipie = swipie;
+				arenas.m_AreaInfoSwipieRoot = swipie.gameObject;
+				arenas.m_ArenaInfoPrefab = MatchPrefabs.ArenaInfo;
+				arenas.m_BasePopup = select;
+				arenas.m_EnterArenaButton = Wire(UI("EnterArenaButton", select.m_Body.transform, typeof(Button)), arenas, "UI_EnterSelectedArena");
+				arenas.m_EntryCostString = Label("Cost", arenas.m_EnterArenaButton.transform, "");
+				arenas.m_DisabledEnterArenaButton = UI("DisabledEnterArenaButton", select.m_Body.transform, typeof(Button));
+				arenas.m_DisabledEntryCostString = Label("Cost", arenas.m_DisabledEnterArenaButton.transform, "");
+				Wire(UI("CancelButton", select.m_Body.transform, typeof(Button)), arenas, "UI_Cancel");
+				screen.m_ArenaSelectPopup = select;
+
+				var finding = MatchPopup("FindingOpponent", root.transform);
+				var search = finding.gameObject.AddComponent<FindingOpponentScreen>();
+				search.m_SelfPopup = finding;
+				search.m_StatusText = Label("Status", finding.m_Body.transform, "");
+				Wire(UI("PlayAIButton", finding.m_Body.transform, typeof(Button)), search, "UI_ForceAIMatch");
+				Wire(UI("CancelButton", finding.m_Body.transform, typeof(Button)), search, "UI_Cancel");
+				screen.m_FindingOpponentPopup = finding;
+				arenas.m_FindingOpponentPopup = finding;
+			}
+
+			/// <summary>The frame's popup for an arena entry the player cannot pay.</summary>
+			internal static PopupBase NotEnoughCoinsPopup(Transform frame)
+			{
+				var popup = MatchPopup("NotEnoughCoins", frame);
+				Label("Message", popup.m_Body.transform, "Not enough coins!");
+				Wire(UI("OkButton", popup.m_Body.transform, typeof(Button)), popup, "OnDismiss");
+				popup.gameObject.SetActive(false);
+				return popup;
+			}
+
+			/// <summary>
+			/// A popup as the game's popups are made: the body scales in and out with the "AnimateIn"
+			/// and "AnimateOut" tweens, whose ends call back into the popup.
+			/// </summary>
+			static PopupBase MatchPopup(string name, Transform parent)
+			{
+				var popup = UI(name, parent, typeof(CanvasGroup), typeof(PopupBase)).GetComponent<PopupBase>();
+				popup.m_InitialAlpha = 1f;
+				popup.m_Body = UI("Body", popup.transform);
+				Tween(popup.m_Body, "AnimateIn", Vector3.one, popup, "OnAnimateInComplete");
+				Tween(popup.m_Body, "AnimateOut", Vector3.zero, popup, "OnAnimateOutComplete");
+				return popup;
+			}
+
+			static void Tween(GameObject target, string id, Vector3 scale, UnityEngine.Object callbackTarget, string callback)
+			{
+				var tween = target.AddComponent<DG.Tweening.DOTweenAnimation>();
+				tween.id = id;
+				tween.animationType = DG.Tweening.Core.DOTweenAnimationType.Scale;
+				tween.endValueV3 = scale;
+				tween.duration = 0.2f;
+				tween.autoPlay = false;
+				tween.autoKill = false;
+				tween.onComplete.AddPersistentListener(callbackTarget, callback);
+			}
+
+			/// <summary>The scene the match is played in.</summary>
+			internal static void BuildGameplay()
+			{
+				Object("AudioManager", null, typeof(AudioManager));
+				Object("MusicPlayer", null, typeof(MusicPlayer));
+				Object("EventSystem", null, typeof(EventSystem));
+
+				var camera = Object("Main Camera", null, typeof(Camera), typeof(Shake), typeof(GameCamera));
+				camera.tag = "MainCamera";
+				camera.transform.position = new Vector3(0f, 18f, -17f);
+				camera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+				var shake = camera.GetComponent<Shake>();
+				shake.m_Target = camera;
+				shake.m_AxisScale = Vector3.one;
+				shake.m_Intensity = 0.1f;
+				shake.m_Duration = 0.3f;
+
+				// The board side: the board and its controls, then the input that reads touches on it.
+				var board = Object("Board", null, typeof(GameBoard), typeof(BoardTheme)).GetComponent<GameBoard>();
+				board.m_Offset = new FixVector3(Fix64.One / (Fix64)2, Fix64.Zero, Fix64.One / (Fix64)2);
+				board.m_CellPrefab = MatchPrefabs.Cell;
+				board.m_Theme = board.GetComponent<BoardTheme>();
+				var blocks = Object("BlockControl", null, typeof(BlockControl)).GetComponent<BlockControl>();
+				blocks.m_BlockPrefab = MatchPrefabs.Block;
+				blocks.m_BlockDictionary = MatchPrefabs.BlockTypes();
+				blocks.m_FormationConfig = Resources.Load<TextAsset>("BlockFormations");
+				blocks.m_CannotPlaceBlockIndicatorObject = MatchPrefabs.Marker("CannotPlaceBlock");
+				var units = Object("UnitControl", null, typeof(UnitControl)).GetComponent<UnitControl>();
+				units.m_HealthBarPrefab = MatchPrefabs.HealthBar;
+				units.m_UnitSpawnParticleEffect = MatchPrefabs.Marker("SpawnEffect");
+				units.m_FriendlyUnitScoreEffect = MatchPrefabs.Marker("FriendlyScoreEffect");
+				units.m_EnemyUnitScoreEffect = MatchPrefabs.Marker("EnemyScoreEffect");
+				units.m_TiltUnitsAmount = 20f;
+				units.m_UnitFallHeightCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+				units.m_UnitFallXZCurve = AnimationCurve.Linear(0f, 0.5f, 1f, 1f);
+				units.m_UnitFallYCurve = AnimationCurve.Linear(0f, 1.5f, 1f, 1f);
+				units.m_LocalPlayerHurtFlashColour = Color.red;
+				units.m_RemotePlayerHurtFlashColour = Color.red;
+				var score = Object("BoardScore", null, typeof(BoardScoreController));
+				var flash = Object("scoreFlash", score.transform);
+				foreach (string side in new[] { "player", "opponent" })
+				{
+					var lanes = Object(side, flash.transform);
+					for (int lane = 0; lane < 10; lane++) Object("laneSquareSingle_" + lane, lanes.transform).SetActive(false);
+				}
+
+				// Built before the GameManager, whose Start hides the indicators: their own Start has
+				// then already registered them as the instances the buttons use.
+				var input = Object("GameInput", null, typeof(GameInputManager)).GetComponent<GameInputManager>();
+				input.m_UnitDeployMarker = MatchPrefabs.DeployMarker;
+				input.m_BlockMarkerPreview = MatchPrefabs.Marker("BlockMarkerPreview");
+				input.m_CannotCastAreaPlayer = Object("CannotCastPlayerSide", input.transform);
+				input.m_CannotCastAreaOpponent = Object("CannotCastOpponentSide", input.transform);
+				var plane = Object("InputPlane", input.transform, typeof(GameInputPlane), typeof(BoxCollider));
+				plane.layer = LayerMask.NameToLayer("InputPlane");
+				plane.GetComponent<BoxCollider>().size = new Vector3(200f, 0.01f, 200f);
+				var unitIndicator = Object("UnitPlacementIndicator", input.transform, typeof(UnitPlaceIndictor)).GetComponent<UnitPlaceIndictor>();
+				unitIndicator.m_OffsetTransform = Object("Offset", unitIndicator.transform).transform;
+				var blockIndicator = Object("BlockPlacementIndicator", input.transform, typeof(BlockPlaceIndictor)).GetComponent<BlockPlaceIndictor>();
+				blockIndicator.m_Formation = Object("Formation", blockIndicator.transform, typeof(BlockFormation)).GetComponent<BlockFormation>();
+				var preview = Object("BlockCardScene", null, typeof(BlockCardScene)).GetComponent<BlockCardScene>();
+				preview.m_Scene = preview.gameObject;
+				preview.m_Camera = Object("PreviewCamera", preview.transform, typeof(Camera)).GetComponent<Camera>();
+				preview.m_BlockFormation = Object("Formation", preview.transform, typeof(BlockFormation)).GetComponent<BlockFormation>();
+
+				var game = Object("Game", null, typeof(GameManager)).GetComponent<GameManager>();
+				game.m_DynamicObjectsRoot = Object("DynamicObjects", game.transform).transform;
+				game.m_PlayerPrefab = MatchPrefabs.Player;
+				game.m_BlockPlacementIndicator = blockIndicator;
+				game.m_UnitPlacementIndicator = unitIndicator;
+				game.m_GameCamera = camera.GetComponent<GameCamera>();
+				game.m_RegisterPrefabs = new GameObject[0];
+				game.m_MakeUnitsQueue = true;
+				game.m_UnitPlacedOnOccupiedCellBehaviour = GameManager.UnitPlacedOnOccupiedCellBehaviour.JoinEndOfQueue;
+				game.m_NotEnoughMana = MatchPrefabs.Indicator<GenericIndicatorBehaviour>("NotEnoughMana", "Not enough mana!");
+				game.m_TooSoonToPlace = MatchPrefabs.Indicator<GenericIndicatorBehaviour>("TooSoonToPlace", "Not ready yet!");
+				game.m_CannotPlaceHere = MatchPrefabs.Indicator<GenericIndicatorBehaviour>("CannotPlaceHere", "Can't place here!");
+				game.m_SpendMana = MatchPrefabs.SpendMana;
+				game.m_WallDamage = MatchPrefabs.Indicator<WallDamageIndicatorBehaviour>("WallDamage", "");
+
+				BuildHud(game);
+				BuildMatchScreens(game);
+			}
+
+			/// <summary>The match HUD: the clock, scores and opponent on top, mana, hand and blocks at the bottom, the taunts.</summary>
+			static void BuildHud(GameManager game)
+			{
+				var hud = UI("HUD", null, typeof(Canvas));
+				game.m_IndicatorCanvas = hud.GetComponent<Canvas>();
+				var top = At(UI("Top", hud.transform), 540f, TopRowY);
+				game.m_TopCanvasRoot = top;
+				var time = At(UI("Time", top.transform, typeof(TimeIndicator)), 540f, 1850f).GetComponent<TimeIndicator>();
+				time.m_TimeText = Label("Text", time.transform, "");
+				time.m_FlashStartTime = 30;
+				game.m_OpponentNameText = Label("OpponentName", top.transform, "");
+				game.m_OpponentNameText.gameObject.AddComponent<OpponentNameText>();
+				game.m_OpponentLevelText = Label("OpponentLevel", top.transform, "");
+				game.m_OpponentAvatar = Avatar("OpponentAvatar", top.transform);
+				foreach (bool local in new[] { true, false })
+				{
+					var indicator = UI(local ? "PlayerScore" : "OpponentScore", top.transform, typeof(ScoreIndicator)).GetComponent<ScoreIndicator>();
+					indicator.m_LocalPlayer = local;
+					indicator.m_ScoreTextTMPro = Label("Text", indicator.transform, "");
+				}
+				game.m_ActivateRushUIElement = Label("Rush", top.transform, "Rush! Mana charges faster").gameObject;
+				game.m_ActivateRushUIElement.SetActive(false);
+				game.m_ActivateTimeWarningUIElement = Label("TimeWarning", top.transform, "30 seconds left!").gameObject;
+				game.m_ActivateTimeWarningUIElement.SetActive(false);
+				BuildTaunts(game, top.transform);
+
+				var bottom = At(UI("Bottom", hud.transform), 540f, HandRowY);
+				game.m_BottomCanvasRoot = bottom;
+				var mana = At(UI("Mana", bottom.transform, typeof(ManaBarController)), 540f, 60f).GetComponent<ManaBarController>();
+				mana.m_ManaValueText = Label("Value", mana.transform, "");
+				mana.m_ProgressBar = UI("Bar", mana.transform, typeof(Image)).GetComponent<Image>();
+				mana.m_MaxManaDisplay = UI("Full", mana.transform);
+				var cost = UI("CastCost", mana.transform, typeof(ManaCastIndicator)).GetComponent<ManaCastIndicator>();
+				cost.ManaCostFracIndicator = UI("Fill", cost.transform, typeof(Image)).GetComponent<Image>();
+				var line = At(UI("TransitionLine", bottom.transform), 540f, TransitionLineY).transform;
+
+				var next = DeployButton<UnitButton>("NextUnit", bottom.transform, 90f, line);
+				next.m_DisableInput = true;
+				next.m_CostDisplay = Label("Cost", next.transform, "");
+				game.m_NextUnit = next;
+				game.m_UnitButtons = new UnitButton[3];
+				for (int slot = 0; slot < 3; slot++)
+				{
+					var button = DeployButton<UnitButton>("UnitButton" + slot, bottom.transform, 270f + 200f * slot, line);
+					button.m_CardSlot = slot;
+					button.m_CostDisplay = Label("Cost", button.transform, "");
+					var flight = button.GetComponent<NextCardAnimator>();
+					flight.m_OriginalNextCard = (RectTransform)next.transform;
+					flight.m_TargetCardSlot = (RectTransform)button.transform;
+					flight.m_AnimTime = 0.3f;
+					game.m_UnitButtons[slot] = button;
+				}
+				DeployButton<BlockButton>("BlockButton", bottom.transform, 950f, line);
+			}
+
+			/// <summary>A card in the dock: its touch handlers wired as the prefab's EventTrigger holds them.</summary>
+			static T DeployButton<T>(string name, Transform parent, float x, Transform transitionLine) where T : BaseDeployButton
+			{
+				var go = At(UI(name, At(UI(name + "Slot", parent), x, HandRowY).transform, typeof(T), typeof(EventTrigger)), x, HandRowY);
+				var button = go.GetComponent<T>();
+				button.m_CardToUnitTransitionLine = transitionLine;
+				button.m_OnReadyAnimation = "OnReady";
+				button.m_CallToActionAnimatiom = "CallToAction";
+				button.m_UnitImage = UI("Image", go.transform, typeof(Image)).GetComponent<Image>();
+				button.m_TimerOverlay = UI("Timer", go.transform, typeof(Image)).GetComponent<Image>();
+				button.m_SelectedIndicator = UI("Selected", go.transform);
+				var trigger = go.GetComponent<EventTrigger>();
+				foreach (var pair in new[] { (EventTriggerType.PointerDown, "OnTouchDown"), (EventTriggerType.PointerUp, "OnTouchReleased"), (EventTriggerType.BeginDrag, "OnBeginDrag"), (EventTriggerType.EndDrag, "OnDragFinished") })
+				{
+					var entry = new EventTrigger.Entry { eventID = pair.Item1 };
+					entry.callback.AddPersistentListener(button, pair.Item2);
+					trigger.triggers.Add(entry);
+				}
+				return button;
+			}
+
+			/// <summary>The taunt button, the taunts to pick from and where each side's taunt shows.</summary>
+			static void BuildTaunts(GameManager game, Transform top)
+			{
+				var taunts = UI("Taunts", top, typeof(TauntController)).GetComponent<TauntController>();
+				game.m_TauntController = taunts;
+				taunts.m_Taunts = Enumerable.Range(0, 4).Select(i => new TauntController.Taunt { m_Text = "Taunt " + (i + 1), m_FillColour = Color.white }).ToArray();
+				Wire(At(UI("TauntButton", taunts.transform, typeof(Button)), 1000f, 1850f), taunts, "UI_ShowButtons");
+				taunts.m_CloseButton = Wire(UI("CloseButton", taunts.transform, typeof(Button)), taunts, "UI_HideButtons");
+				taunts.m_CloseButton.SetActive(false);
+				taunts.m_ButtonsContainer = UI("Buttons", taunts.transform);
+				for (int i = 0; i < taunts.m_Taunts.Length; i++)
+				{
+					var button = UI("Taunt" + (i + 1), taunts.m_ButtonsContainer.transform, typeof(Button), typeof(TauntButtonContent));
+					button.GetComponent<Button>().onClick.AddPersistentListener(taunts, "UI_SendTaunt", i);
+					button.GetComponent<TauntButtonContent>().m_TauntIndex = i;
+				}
+				foreach (bool local in new[] { true, false })
+				{
+					var display = UI(local ? "PlayerTaunt" : "OpponentTaunt", taunts.transform, typeof(TauntDisplay)).GetComponent<TauntDisplay>();
+					display.m_TargetGameObject = UI("Bubble", display.transform);
+					display.m_Text = Label("Text", display.m_TargetGameObject.transform, "");
+					if (local) taunts.m_LocalDisplay = display; else taunts.m_OpponentDisplay = display;
+				}
+			}
+
+			/// <summary>The full screens around the match: waiting for the opponent, the VS intro, the results, the time-out and network errors.</summary>
+			static void BuildMatchScreens(GameManager game)
+			{
+				var screens = UI("Screens", null, typeof(Canvas));
+				game.m_VsWaitingOpponentScreen = Label("WaitingForOpponent", screens.transform, "Waiting for opponent...").gameObject;
+				Wire(UI("CancelButton", game.m_VsWaitingOpponentScreen.transform, typeof(Button)), game, "UI_CancelWaitForOpponent");
+
+				var intro = UI("VsIntro", screens.transform, typeof(VsIntroManager)).GetComponent<VsIntroManager>();
+				intro.m_LocalPlayerNameText = Label("PlayerName", intro.transform, "");
+				intro.m_OpponentNameText = Label("OpponentName", intro.transform, "");
+				intro.m_OpponentNameText.gameObject.AddComponent<OpponentNameText>();
+				intro.m_PlayerAvatar = Avatar("PlayerAvatar", intro.transform);
+				intro.m_OpponentAvatar = Avatar("OpponentAvatar", intro.transform);
+				game.m_VsIntroScreen = intro.gameObject;
+
+				game.m_OpponentTimedOutPopup = Label("OpponentTimedOut", screens.transform, "Your opponent did not respond").gameObject;
+				Wire(UI("OkButton", game.m_OpponentTimedOutPopup.transform, typeof(Button)), game, "ExitGame");
+				game.m_OpponentTimedOutPopup.SetActive(false);
+				game.m_NetworkErrorScreen = Label("NetworkError", screens.transform, "Connection problem").gameObject;
+				game.m_NetworkErrorScreen.SetActive(false);
+
+				var results = UI("VsResults", screens.transform, typeof(VsResultsManager)).GetComponent<VsResultsManager>();
+				game.m_VsResultsScreen = results.gameObject;
+				results.m_ScreenAnimationDirector = results.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
+				results.m_ResultText = Label("Result", results.transform, "");
+				foreach (bool local in new[] { true, false })
+				{
+					var side = UI(local ? "Player" : "Opponent", results.transform);
+					var win = UI("Winner", side.transform);
+					var name = Label("Name", side.transform, "");
+					var avatar = Avatar("Avatar", side.transform);
+					var points = Label("Score", side.transform, "");
+					if (local) { results.m_LocalPlayerWinObject = win; results.m_LocalPlayerName = name; results.m_LocalPlayerAvatar = avatar; results.m_LocalPlayerScore = points; }
+					else { results.m_RemotePlayerWinObject = win; results.m_RemotePlayerName = name; results.m_RemotePlayerAvatar = avatar; results.m_RemotePlayerScore = points; }
+				}
+				var reward = UI("Reward", results.transform);
+				results.m_MainRewardContainerObject = reward;
+				results.m_MainRewardNameText = Label("Name", reward.transform, "");
+				results.m_MainRewardIcon = UI("Icon", reward.transform, typeof(Image)).GetComponent<Image>();
+				results.m_MainRewardIconLose = UI("LoseIcon", reward.transform, typeof(Image)).GetComponent<Image>();
+				results.m_RewardGlowObject = UI("Glow", reward.transform);
+				results.m_MainRewardLoseObject = Label("NoChest", results.transform, "No chest this time").gameObject;
+				results.m_ChestSlotsFullObject = Label("ChestSlotsFull", results.transform, "Chest slots full").gameObject;
+				results.m_CoinAwardText = Label("Coins", results.transform, "");
+				results.m_ArenaXPAwardedText = Label("ArenaXP", results.transform, "");
+				results.m_NormalBlocksAwardedText = Label("Bricks", results.transform, "");
+				results.m_SpecialBlocksAwardedText = Label("ManaBricks", results.transform, "");
+				Wire(UI("ContinueButton", results.transform, typeof(Button)), results, "OnDone");
+			}
+
+			static AvatarImage Avatar(string name, Transform parent)
+			{
+				var avatar = UI(name, parent, typeof(Image), typeof(AvatarImage)).GetComponent<AvatarImage>();
+				avatar.m_Image = avatar.GetComponent<Image>();
+				return avatar;
+			}
+
+			/// <summary>A UI text with its first content.</summary>
+			static TextMeshProUGUI Label(string name, Transform parent, string text)
+			{
+				var label = UI(name, parent, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+				label.text = text;
+				return label;
+			}
+
+			/// <summary>The button's onClick calls the method, as the scene's persistent call does.</summary>
+			static GameObject Wire(GameObject button, UnityEngine.Object target, string method)
+			{
+				button.GetComponent<Button>().onClick.AddPersistentListener(target, method);
+				return button;
+			}
+
+			/// <summary>Puts a UI object at a screen point (the canvases overlay the screen).</summary>
+			static GameObject At(GameObject ui, float x, float y)
+			{
+				ui.transform.position = new Vector3(x, y, 0f);
+				return ui;
+			}
+		}
+	}
+}
