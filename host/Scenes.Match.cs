@@ -82,7 +82,12 @@ namespace Host
 				var select = MatchPopup("ArenaSelect", root.transform);
 				var arenas = select.gameObject.AddComponent<ArenaSelectController>();
 				var swipie = UI("Arenas", select.m_Body.transform, typeof(SwipieController), typeof(Swipie)).GetComponent<Swipie>();
-				swipie.m_ContentRoot = UI("Content", swipie.transform);
+				// The pages lie side by side from the screen's left edge, each a screen wide.
+				var pages = (RectTransform)UI("Content", swipie.transform).transform;
+				pages.pivot = new Vector2(0f, 0.5f);
+				pages.sizeDelta = new Vector2(Screen.width, 1200f);
+				pages.position = new Vector3(0f, 1000f, 0f);
+				swipie.m_ContentRoot = pages.gameObject;
 				arenas.m_Swipie = swipie;
 				arenas.m_AreaInfoSwipieRoot = swipie.gameObject;
 				arenas.m_ArenaInfoPrefab = MatchPrefabs.ArenaInfo;

@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using AnalyticsServer;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>A match against the AI, from the arena screen to the results, run as a user plays it against the backend and collector stand-ins.</summary>
+	public class MatchJobTests : IDisposable
+	{
+		const string FrontEnd = "wait-scene FrontEnd/scn_FrontEnd";
+		static readonly string[] s_IntoAIMatch = { FrontEnd, "wait 1", "tap BattleButton", "wait 1", "tap EnterArenaButton", "wait 1", "tap PlayAIButton", "wait-scene Gameplay" };
+		readonly GameSparksServer.Backend m_Backend = new GameSparksServer.Backend();
+		readonly Collector m_Collector = new Collector { Output = null };
+		readonly StringWriter m_BackendLog = new StringWriter();
+		readonly string m_Data = HostProcess.NewDataDir();
+
+		public MatchJobTests()
+		{
+			m_Backend.StateFolder = HostProcess.NewDataDir();
+			m_Backend.Output = TextWriter.Synchronized(m_BackendLog);
+			m_Backend.Start(0);
+			m_Collector.Start(0);
+		}
+
+		public void Dispose()
+		{
+			m_Backend.Dispose();
+			m_Collector.Dispose();
+		}
+
+		Dictionary<string, string> Env()
+		{
+			return new Dictionary<string, string> { { "GAMESPARKS_PORT", m_Backend.Port.ToString() }, { "ANALYTICS_SERVER_URL", m_Collector.BaseUrl.TrimEnd('/') } };
+		}
+
+		string Run(params string[] commands) { return HostProcess.Run(m_Data, Env(), string.Join(";", commands)); }
+		string BackendLog { get { lock (m_BackendLog) return m_BackendLog.ToString(); } }
+		static int Count(string text, string part) { return text.Split(part).Length - 1; }
+
+		/// <summary>Types a command into the running host and returns what it printed for it.</summary>
+		static string Do(HostProcess host, string command)
+		{
+			string mark = "> wait 0" + Environment.NewLine;
+			int marks = Count(host.Output, mark);
+			host.Send(command);
+			host.Send("wait 0");
+			HostProcess.WaitFor(() => Count(host.Output, mark) > marks, 120);
+			string output = host.Output;
+			int start = output.LastIndexOf("> " + command + Environment.NewLine);
+			return output.Substring(start, output.LastIndexOf(mark) - start);
+		}
+
+		/// <summary>The dock's unit buttons as the hand command shows them: button, card id, cost, affordable.</summary>
+		static List<(string Button, int Card, int Cost, bool Affordable)> Hand(HostProcess host)
+		{
+			return Regex.Matches(Do(host, "hand"), @"\[hand\] (UnitButton\d): Card \d+ \[(\d+)\] cost (\d+)( \(not enough mana\))?")
+				.Select(m => (m.Groups[1].Value, int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), !m.Groups[4].Success)).ToList();
+		}
+
+		/// <summary>The analytics events of a type the collector received, as JSON.</summary>
+		List<JsonNode> Events(string type)
+		{
+			return m_Collector.Received.Select(l => JsonNode.Parse(l)).Where(e => e["event_type"].GetValue<string>() == type).ToList();
+		}
+
+		[Fact]
+		public void EnteringAnArenaAloneStartsAMatchAgainstTheAI()
+		{
+			m_Backend.MatchTimeout = TimeSpan.FromSeconds(1);
+			string output = Run(FrontEnd, "wait 1", "tap BattleButton", "wait 1", "tap EnterArenaButton", "wait-scene Gameplay 20", "wait 4", "hand", "pause", "resume", "wait 2");
+
+			Assert.Contains("[Arena 1]/Title: Arena 1", output);
+			Assert.Contains("FindingOpponent/Body/Status: Finding an Opponent that matches your skill level...", output);
+			Assert.Contains(".MatchFoundMessage (alone)", BackendLog);
+			Assert.Contains("[scene] Gameplay loaded", output);
+			Assert.Contains("AI now using persona: Steady", output);
+			Assert.Contains("Readying AI player", output);
+			Assert.Equal(4, Regex.Matches(output, @"\[hand\] \w+: Card (1001|1002|1005|1007|1008|1011) ").Count);
+			Assert.Contains(".LogEventRequest GameBegin", BackendLog);
+			HostProcess.WaitFor(() => Events("matchmaking").Count >= 3, 10);
+			Assert.Equal(new[] { "start", "found_opponent", "game_start" }, Events("matchmaking").Select(e => e["data"]["type"].GetValue<string>()));
+			Assert.Single(Events("spend_arena_entry"));
+		}
+
+		[Fact]
+		public void AnArenaTheCoinsDoNotCoverShowsTheNotEnoughCoinsPopup()
+		{
+			var details = JsonNode.Parse(File.ReadAllText(Path.Combine(m_Backend.DataFolder, "newPlayer.json")))["playerDetails"].AsObject();
+			details["completed_arenas"] = new JsonArray(5000);
+			m_Backend.EventAnswers["PlayerLogin"] = new JsonObject { ["playerDetails"] = details.DeepClone(), ["playerBank"] = new JsonObject { ["coins"] = 5, ["gems"] = 0 } };
+			string output = Run(FrontEnd, "wait 1", "tap BattleButton", "wait 1", "press 900 1000", "drag 600 1000", "drag 300 1000", "release", "wait 1", "tap EnterArenaButton", "wait 1");
+
+			Assert.Contains("ArenaSelect/Body/EnterArenaButton/Cost: 20", output);
+			Assert.Contains("[screen] MainFrame/NotEnoughCoins/Body/Message: Not enough coins!", output);
+			Assert.DoesNotContain("FindingOpponent", output);
+			Assert.DoesNotContain("MatchmakingRequest", BackendLog);
+		}
+
+		[Fact]
+		public void UnitsBlocksAndMagicArePlayedOnTheBoardAndRefusedWhereTheRulesSaySo()
+		{
+			using (var host = new HostProcess(m_Data, Env(), "--"))
+			{
+				foreach (string command in s_IntoAIMatch) Do(host, command);
+				Assert.Contains("AI Units Disabled", Do(host, "console ai_units"));
+				Do(host, "wait 3");
+
+				// A unit: tap its card, tap a cell; its cost leaves the mana bar and it marches up its lane.
+				var unit = Hand(host).Where(c => c.Affordable && c.Card != 1008 && c.Card != 1011).OrderBy(c => -c.Cost).First();
+				int mana = int.Parse(Regex.Matches(host.Output, @"Mana/Value: (\d+)").Last().Groups[1].Value);
+				Do(host, "tap " + unit.Button);
+				string placed = Do(host, "touch cell 4 1");
+				Assert.Contains("SpendMana(Clone)/Name: Card " + unit.Card, placed);
+				Assert.InRange(int.Parse(Regex.Match(placed, @"Mana/Value: (\d+)").Groups[1].Value), 0, mana - unit.Cost + 1);
+				for (int i = 0; i < 3 && Hand(host).All(c => c.Affordable); i++)
+				{
+					Do(host, "tap " + Hand(host).First().Button);
+					Do(host, "touch cell 5 1");
+				}
+				Do(host, "tap " + Hand(host).First(c => !c.Affordable).Button);
+				Assert.Contains("NotEnoughMana(Clone): Not enough mana!", Do(host, "touch cell 5 1"));
+				Do(host, "skip 3");
+				Assert.Matches(@"\[board\] your Card " + unit.Card + @" lane 4 row \d+ health \d+/\d+ (March|AttackBlock)", Do(host, "board"));
+
+				// A block formation: it lands in the player's rows, the formation timer runs and a new one is drawn.
+				Do(host, "tap BlockButton");
+				Do(host, "touch cell 6 2");
+				Assert.Matches(@"\[hand\] BlockButton: [.#A-Z/]+ \(ready in \d s\)", Do(host, "hand"));
+				Do(host, "tap BlockButton");
+				Assert.Contains("TooSoonToPlace(Clone): Not ready yet!", Do(host, "touch cell 6 2"));
+				Do(host, "skip 7");
+				Assert.Matches(@"\[board\] +[0-4] [^\n]*#", Do(host, "board"));
+				Do(host, "tap BlockButton");
+				Assert.Contains("CannotPlaceHere(Clone): Can't place here!", Do(host, "touch cell 6 2"));
+
+				// A magic card cast on the opponent's blocks burns them.
+				Do(host, "skip 10");
+				Assert.Contains("AI Blocks Disabled", Do(host, "console ai_blocks"));
+				for (int i = 0; i < 3 && !Hand(host).Any(c => c.Card == 1008 || c.Card == 1011); i++)
+				{
+					Do(host, "tap " + Hand(host).First(c => c.Card != 1008 && c.Card != 1011).Button);
+					Do(host, "touch cell 0 1");
+					Do(host, "skip 6");
+				}
+				var magic = Hand(host).First(c => c.Card == 1008 || c.Card == 1011);
+				var target = Regex.Match(Do(host, "board"), @"\[board\] +(\d+) ((?:[.=xo#] )*)=").Groups;
+				int row = int.Parse(target[1].Value), lane = target[2].Value.Length / 2;
+				Do(host, "skip 3");
+				Do(host, "tap " + magic.Button);
+				Assert.Contains("SpendMana(Clone)/Name: Card " + magic.Card, Do(host, "touch cell " + lane + " " + row));
+				Do(host, "skip 4");
+				string after = Regex.Match(Do(host, "board"), @"\[board\] +" + row + " (.*)").Groups[1].Value;
+				Assert.NotEqual('=', after.Split(' ')[lane][0]);
+				host.Finish();
+			}
+		}
+
+		[Fact]
+		public void TheMatchEndsOnTheClockShowsTheRewardAndTheSameCommandsGiveTheSameResult()
+		{
+			string[] match = s_IntoAIMatch.Concat(new[] { "console ai_units", "console ai_blocks", "console force_player_card 1001", "console toggle_end_game", "wait 3",
+				"tap UnitButton0", "touch cell 4 1", "skip 1", "tap UnitButton1", "touch cell 6 1", "skip 15", "console set_time 40", "skip 15", "skip 30", "wait 1",
+				"tap ContinueButton", FrontEnd, "wait 3", "player", "pause", "resume", "wait 2" }).ToArray();
+			string first = Run(match);
+			string second = Run(match);
+
+			Assert.Contains("AI Units Disabled", first);
+			Assert.Contains("Disabled end-game", first);
+			Assert.Contains("End game is enabled", first);
+			Assert.Contains("OpponentScore/Text: 8", first);
+			Assert.Contains("[screen] HUD/Top/Rush: Rush! Mana charges faster", first);
+			Assert.Contains("[screen] HUD/Top/TimeWarning: 30 seconds left!", first);
+			Assert.Contains("[screen] Screens/VsResults/Result: Victory!", first);
+			Assert.Contains("[screen] Screens/VsResults/Reward/Name: Chest 4002", first);
+			Assert.Contains("[screen] Screens/VsResults/Coins: +10", first);
+			Assert.Equal(2, Directory.GetFiles(Path.Combine(m_Data, "persistent"), "Replay_*.replay").Length);
+			Assert.Contains("coins 110 gems 20", first);
+			Assert.Contains("chest slot 1: Chest 4002 [4002] Locked", first);
+			Func<string, string[]> result = o => o.Split('\n').Where(l => l.Contains("Score/Text") || l.Contains("VsResults/") && !l.Contains("/Name:")).ToArray();
+			Assert.Equal(result(first), result(second));
+			HostProcess.WaitFor(() => Events("match").Count >= 2, 10);
+			Assert.All(Events("match"), e => Assert.Equal("win", e["data"]["result"].GetValue<string>()));
+		}
+
+		[Fact]
+		public void TheAIDeploysPlacesBlocksAndTauntsAndThePlayerTaunts()
+		{
+			var persona = JsonNode.Parse(File.ReadAllText(Path.Combine(m_Backend.DataFolder, "events", "GetAIPersona.json"))).AsObject();
+			persona["aiPersona"]["hurt_taunt_chance"] = 100;
+			persona["aiPersona"]["score_taunt_chance"] = 100;
+			m_Backend.EventAnswers["GetAIPersona"] = persona;
+			string output = Run(s_IntoAIMatch.Concat(new[] { "wait 3", "tap TauntButton", "tap Taunt2", "skip 15", "board", "skip 30", "board" }).ToArray());
+
+			Assert.Contains("[screen] HUD/Top/Taunts/PlayerTaunt/Bubble/Text: Taunt 2", output);
+			Assert.Matches(@"\[board\] enemy Card 10\d\d lane \d row \d+", output);
+			Assert.Matches(@"\[board\] +\d+ [^\n]*=", output);
+			Assert.Matches(@"\[screen\] HUD/Top/Taunts/OpponentTaunt/Bubble/Text: Taunt [34]", output);
+			Assert.Matches(@"\[screen\] HUD/Top/PlayerScore/Text: [0-9]\r?\n", output);
+		}
+	}
+}
