@@ -39,7 +39,7 @@ namespace Host
 				a => Ixrero.Analytics.StandardEvents.RevenueIAP(float.Parse(a[0], System.Globalization.CultureInfo.InvariantCulture), a[1], a[2], a[3]));
 			Add("hand", "- shows the match's dock: the card on each button, its cost, and the next block formation", a => Scenes.PrintHand());
 			Add("board", "- shows the match board (units and blocks per cell) and each unit's health", a => Scenes.PrintBoard());
-			Add("console", "LINE - types a line into the developer console (SmartConsole)", a => SmartConsole.ExecuteLine(string.Join(" ", a)));
+			Add("console", "LINE - types a line into the developer console (SmartConsole)", a => { SmartConsole.ExecuteLine(string.Join(" ", a)); Program.Skip(2 * Program.FrameTime); });
 			Touch.Register();
 		}
 

@@ -296,7 +296,7 @@ namespace Host
 				button.m_TimerOverlay = UI("Timer", go.transform, typeof(Image)).GetComponent<Image>();
 				button.m_SelectedIndicator = UI("Selected", go.transform);
 				var trigger = go.GetComponent<EventTrigger>();
-				foreach (var pair in new[] { (EventTriggerType.PointerDown, "OnTouchDown"), (EventTriggerType.PointerUp, "OnTouchReleased"), (EventTriggerType.BeginDrag, "OnBeginDrag"), (EventTriggerType.EndDrag, "OnDragFinished") })
+				foreach (var pair in new[] { (EventTriggerType.PointerDown, "OnTouchDown"), (EventTriggerType.Drag, "Reposition"), (EventTriggerType.PointerUp, "OnTouchReleased"), (EventTriggerType.EndDrag, "OnDragFinished"), (EventTriggerType.PointerClick, "OnClicked") })
 				{
 					var entry = new EventTrigger.Entry { eventID = pair.Item1 };
 					entry.callback.AddPersistentListener(button, pair.Item2);
@@ -372,7 +372,9 @@ namespace Host
 				results.m_MainRewardIconLose = UI("LoseIcon", reward.transform, typeof(Image)).GetComponent<Image>();
 				results.m_RewardGlowObject = UI("Glow", reward.transform);
 				results.m_MainRewardLoseObject = Label("NoChest", results.transform, "No chest this time").gameObject;
+				results.m_MainRewardLoseObject.SetActive(false);
 				results.m_ChestSlotsFullObject = Label("ChestSlotsFull", results.transform, "Chest slots full").gameObject;
+				results.m_ChestSlotsFullObject.SetActive(false);
 				results.m_CoinAwardText = Label("Coins", results.transform, "");
 				results.m_ArenaXPAwardedText = Label("ArenaXP", results.transform, "");
 				results.m_NormalBlocksAwardedText = Label("Bricks", results.transform, "");

@@ -135,10 +135,12 @@ namespace Tests
 				Assert.Contains("TooSoonToPlace(Clone): Not ready yet!", Do(host, "touch cell 6 2"));
 				Do(host, "skip 7");
 				Assert.Matches(@"\[board\] +[0-4] [^\n]*#", Do(host, "board"));
-				Do(host, "tap BlockButton");
-				Assert.Contains("CannotPlaceHere(Clone): Can't place here!", Do(host, "touch cell 6 2"));
+				Do(host, "press BlockButton");
+				Do(host, "drag 540 600");
+				Do(host, "drag cell 6 2");
+				Assert.Contains("CannotPlaceHere(Clone): Can't place here!", Do(host, "release"));
 
-				// A magic card cast on the opponent's blocks burns them.
+				// A magic card dragged onto the opponent's blocks burns them.
 				Do(host, "skip 10");
 				Assert.Contains("AI Blocks Disabled", Do(host, "console ai_blocks"));
 				for (int i = 0; i < 3 && !Hand(host).Any(c => c.Card == 1008 || c.Card == 1011); i++)
@@ -151,8 +153,10 @@ namespace Tests
 				var target = Regex.Match(Do(host, "board"), @"\[board\] +(\d+) ((?:[.=xo#] )*)=").Groups;
 				int row = int.Parse(target[1].Value), lane = target[2].Value.Length / 2;
 				Do(host, "skip 3");
-				Do(host, "tap " + magic.Button);
-				Assert.Contains("SpendMana(Clone)/Name: Card " + magic.Card, Do(host, "touch cell " + lane + " " + row));
+				Do(host, "press " + magic.Button);
+				Do(host, "drag 540 600");
+				Do(host, "drag cell " + lane + " " + row);
+				Assert.Contains("SpendMana(Clone)/Name: Card " + magic.Card, Do(host, "release"));
 				Do(host, "skip 4");
 				string after = Regex.Match(Do(host, "board"), @"\[board\] +" + row + " (.*)").Groups[1].Value;
 				Assert.NotEqual('=', after.Split(' ')[lane][0]);
@@ -188,19 +192,31 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheAIDeploysPlacesBlocksAndTauntsAndThePlayerTaunts()
+		public void TheAIDeploysPlacesBlocksAndTauntsAndTheConsoleEndsItInADraw()
 		{
 			var persona = JsonNode.Parse(File.ReadAllText(Path.Combine(m_Backend.DataFolder, "events", "GetAIPersona.json"))).AsObject();
 			persona["aiPersona"]["hurt_taunt_chance"] = 100;
 			persona["aiPersona"]["score_taunt_chance"] = 100;
 			m_Backend.EventAnswers["GetAIPersona"] = persona;
-			string output = Run(s_IntoAIMatch.Concat(new[] { "wait 3", "tap TauntButton", "tap Taunt2", "skip 15", "board", "skip 30", "board" }).ToArray());
+			using (var host = new HostProcess(m_Data, Env(), "--"))
+			{
+				foreach (string command in s_IntoAIMatch.Append("wait 3")) Do(host, command);
+				Do(host, "tap TauntButton");
+				Assert.Contains("[screen] HUD/Top/Taunts/PlayerTaunt/Bubble/Text: Taunt 2", Do(host, "tap Taunt2"));
 
-			Assert.Contains("[screen] HUD/Top/Taunts/PlayerTaunt/Bubble/Text: Taunt 2", output);
-			Assert.Matches(@"\[board\] enemy Card 10\d\d lane \d row \d+", output);
-			Assert.Matches(@"\[board\] +\d+ [^\n]*=", output);
-			Assert.Matches(@"\[screen\] HUD/Top/Taunts/OpponentTaunt/Bubble/Text: Taunt [34]", output);
-			Assert.Matches(@"\[screen\] HUD/Top/PlayerScore/Text: [0-9]\r?\n", output);
+				// The AI deploys and builds; when one of its units reaches the player's wall, it taunts.
+				for (int i = 0; i < 15 && !host.Output.Contains("OpponentTaunt/Bubble"); i++) Do(host, "skip 4");
+				Assert.Matches(@"\[screen\] HUD/Top/Taunts/OpponentTaunt/Bubble/Text: Taunt [34]", host.Output);
+				Assert.Matches(@"\[screen\] HUD/Top/PlayerScore/Text: [0-9]\r?\n", host.Output);
+				string board = Do(host, "board");
+				Assert.Matches(@"\[board\] +\d+ [^\n]*[x=]", board);
+				Assert.Matches(@"\[board\] enemy Card 10\d\d lane \d row \d+", host.Output + Do(host, "skip 3") + Do(host, "board"));
+
+				string end = Do(host, "console draw");
+				Assert.Contains("[screen] Screens/VsResults/Result: Draw!", end);
+				Assert.Contains("[screen] Screens/VsResults/Opponent/Score: 0", end);
+				host.Finish();
+			}
 		}
 	}
 }
