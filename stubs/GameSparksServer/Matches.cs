@@ -25,7 +25,8 @@ namespace GameSparksServer
 			public List<string> Challenged = new List<string>();
 		}
 
-		readonly List<(Connection Client, string Key)> m_Waiting = new List<(Connection Client, string Key)>();
+		// Each wait is told apart by its own alone-match message, so a finished wait's timer never takes a later one.
+		readonly List<(Connection Client, string Key, JsonObject Alone)> m_Waiting = new List<(Connection Client, string Key, JsonObject Alone)>();
 		readonly Dictionary<string, Challenge> m_Challenges = new Dictionary<string, Challenge>();
 
 		/// <summary>How long a player waits in matchmaking for another before it is matched alone.</summary>
@@ -39,9 +40,9 @@ namespace GameSparksServer
 		async Task<JsonObject> Matchmaking(Connection client, JsonObject request)
 		{
 			string key = request["matchShortCode"] + "/" + request["matchGroup"];
-			var mine = (Client: client, Key: key);
 			Connection other;
 			var found = new JsonObject { ["@class"] = ".MatchFoundMessage", ["matchId"] = PlayerStore.NewId(), ["matchShortCode"] = request["matchShortCode"]?.DeepClone(), ["matchGroup"] = request["matchGroup"]?.DeepClone() };
+			var mine = (Client: client, Key: key, Alone: found);
 			lock (m_Lock)
 			{
 				m_Waiting.RemoveAll(w => w.Client == client);
@@ -52,7 +53,7 @@ namespace GameSparksServer
 				{
 					m_Waiting.Add(mine);
 					found["participants"] = new JsonArray(new JsonObject { ["id"] = client.UserId, ["displayName"] = m_Players.ById(client.UserId)?.DisplayName, ["peerId"] = 1 });
-					_ = Task.Run(() => AloneLater(mine, found, m_Stop.Token));
+					_ = Task.Run(() => AloneLater(mine, m_Stop.Token));
 					return new JsonObject();
 				}
 				other = m_Waiting[at].Client;
@@ -67,7 +68,7 @@ namespace GameSparksServer
 			return new JsonObject();
 		}
 
-		async Task AloneLater((Connection Client, string Key) waiting, JsonObject alone, CancellationToken stop)
+		async Task AloneLater((Connection Client, string Key, JsonObject Alone) waiting, CancellationToken stop)
 		{
 			await Task.Delay(MatchTimeout, stop).ContinueWith(t => { });    // Stop empties m_Waiting
 			lock (m_Lock)
@@ -76,7 +77,7 @@ namespace GameSparksServer
 					return;
 			}
 			Log("-> .MatchFoundMessage (alone) user=" + waiting.Client.UserId);
-			await Send(waiting.Client, alone);
+			await Send(waiting.Client, waiting.Alone);
 		}
 
 		async Task<JsonObject> CreateChallenge(Connection client, JsonObject request)
