@@ -150,7 +150,6 @@ namespace Host
 			{
 				Object("AudioManager", null, typeof(AudioManager));
 				Object("MusicPlayer", null, typeof(MusicPlayer));
-				Object("EventSystem", null, typeof(EventSystem));
 
 				var camera = Object("Main Camera", null, typeof(Camera), typeof(Shake), typeof(GameCamera));
 				camera.tag = "MainCamera";
