@@ -349,6 +349,15 @@ namespace Host
 				game.m_OpponentTimedOutPopup.SetActive(false);
 				game.m_NetworkErrorScreen = Label("NetworkError", screens.transform, "Connection problem").gameObject;
 				game.m_NetworkErrorScreen.SetActive(false);
+				// An online match's warnings: no turn from the opponent for a while (then a quit button), and states out of step.
+				var issues = UI("ConnectionIssues", screens.transform, typeof(ConnectionIssues)).GetComponent<ConnectionIssues>();
+				issues.m_ConnectionIssuesObject = Label("Warning", issues.transform, "Waiting for your opponent's connection...").gameObject;
+				issues.m_QuitButton = Wire(UI("QuitButton", issues.m_ConnectionIssuesObject.transform, typeof(Button), typeof(BasicButton)), issues, "UI_QuitGame").GetComponent<BasicButton>();
+				issues.m_QuitButton.m_SubElements.m_Button = issues.m_QuitButton.GetComponent<Button>();
+				issues.m_ConnectionIssuesObject.SetActive(false);
+				var desync = UI("Desync", screens.transform, typeof(DesyncIndicator)).GetComponent<DesyncIndicator>();
+				desync.m_DesyncIssuesObject = Label("Warning", desync.transform, "Out of sync").gameObject;
+				desync.m_DesyncIssuesObject.SetActive(false);
 
 				var results = UI("VsResults", screens.transform, typeof(VsResultsManager)).GetComponent<VsResultsManager>();
 				game.m_VsResultsScreen = results.gameObject;

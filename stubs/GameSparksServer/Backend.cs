@@ -263,7 +263,9 @@ namespace GameSparksServer
 			}
 			string type = request["@class"]?.ToString() ?? "";
 			string eventKey = request["eventKey"]?.ToString();
-			Log("<- " + type + (eventKey != null ? " " + eventKey : "") + " user=" + (client.UserId ?? "-"));
+			// An event's own attributes (capitalised names, e.g. GameComplete's Result) follow its key.
+			string attributes = eventKey == null ? "" : string.Concat(request.Where(a => a.Key.Length > 0 && char.IsUpper(a.Key[0])).Select(a => " " + a.Key + "=" + a.Value?.ToJsonString()));
+			Log("<- " + type + (eventKey != null ? " " + eventKey + attributes : "") + " user=" + (client.UserId ?? "-"));
 			if (type == ".AuthenticatedConnectRequest")
 			{
 				Player known;

@@ -29,13 +29,16 @@ namespace GameSparksServer
 		readonly List<(Connection Client, string Key, JsonObject Alone)> m_Waiting = new List<(Connection Client, string Key, JsonObject Alone)>();
 		readonly Dictionary<string, Challenge> m_Challenges = new Dictionary<string, Challenge>();
 
-		/// <summary>How long a player waits in matchmaking for another before it is matched alone.</summary>
+		/// <summary>How long a player waits in matchmaking for another before it is matched alone (or not found).</summary>
 		public TimeSpan MatchTimeout { get; set; } = TimeSpan.FromSeconds(10);
+
+		/// <summary>Whether a player left alone is matched on its own (true) or gets a .MatchNotFoundMessage.</summary>
+		public bool MatchAlone { get; set; } = true;
 
 		/// <summary>
 		/// Pairs the player with one waiting under the same key (.MatchFoundMessage to both, peer ids
 		/// 1 and 2) or queues it until MatchTimeout (then a .MatchFoundMessage with it as the only
-		/// participant, peer id 1); "cancel" leaves.
+		/// participant, peer id 1, or with MatchAlone off a .MatchNotFoundMessage); "cancel" leaves.
 		/// </summary>
 		async Task<JsonObject> Matchmaking(Connection client, JsonObject request)
 		{
@@ -75,6 +78,12 @@ namespace GameSparksServer
 			{
 				if (!m_Waiting.Remove(waiting))
 					return;
+			}
+			if (!MatchAlone)
+			{
+				Log("-> .MatchNotFoundMessage user=" + waiting.Client.UserId);
+				await Send(waiting.Client, new JsonObject { ["@class"] = ".MatchNotFoundMessage" });
+				return;
 			}
 			Log("-> .MatchFoundMessage (alone) user=" + waiting.Client.UserId);
 			await Send(waiting.Client, waiting.Alone);

@@ -41,7 +41,7 @@ namespace GameSparksServer
 
 			Console.WriteLine("listening on " + backend.Address);
 			Console.WriteLine("data: " + backend.DataFolder + "  state: " + backend.StateFolder + "  config bundle: " + backend.ConfigBundleHash);
-			Console.WriteLine("type: message USERID|* EXTCODE [JSON]  (push a script message),  update-details on|off");
+			Console.WriteLine("type: message USERID|* EXTCODE [JSON]  (push a script message),  update-details on|off,  match-alone on|off");
 			Console.Out.Flush();
 			new Thread(() => ReadConsole(backend)) { IsBackground = true }.Start();
 			quit.WaitOne();
@@ -49,7 +49,7 @@ namespace GameSparksServer
 			return 0;
 		}
 
-		/// <summary>The operator's console: pushes script messages and switches the update answer.</summary>
+		/// <summary>The operator's console: pushes script messages, switches the update answer and matching alone.</summary>
 		static void ReadConsole(Backend backend)
 		{
 			string line;
@@ -64,6 +64,10 @@ namespace GameSparksServer
 				else if (parts.Length == 2 && parts[0] == "update-details")
 				{
 					backend.UpdateDetails = parts[1] == "on";
+				}
+				else if (parts.Length == 2 && parts[0] == "match-alone")
+				{
+					backend.MatchAlone = parts[1] == "on";
 				}
 				else if (parts.Length > 0)
 				{

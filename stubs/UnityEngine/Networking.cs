@@ -1,11 +1,15 @@
 // Stand-in for the engine's multiplayer layer (UNET: UnityEngine.Networking with .Match, .Types, .NetworkSystem):
-// written from the game's calls. Clients and a server in the same process exchange messages, delivered to the
-// registered handlers on the next frame; the engine's matchmaking service is not rebuilt, so NetworkMatch answers
-// every request with success=false.
+// written from the game's calls. A host's server listens on 127.0.0.1 and clients in other processes connect to
+// it over TCP; the host's own client is linked in-process. Messages are delivered to the registered handlers on
+// the main thread's next frame. The matchmaking and relay service (NetworkMatch) is a plain stand-in: a folder of
+// match listings that every game on this machine reads (env UNET_MATCH_REGISTRY, default <temp>/UnetMatches).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine.Networking.Match;
 
 namespace UnityEngine.Networking
@@ -81,7 +85,7 @@ namespace UnityEngine.Networking
 		public bool IsValid { get { return playerControllerId != -1; } }
 	}
 
-	/// <summary>One end of a link between a client and the server (both in this process).</summary>
+	/// <summary>One end of a link between a client and the server: in this process (the host's own client) or over TCP.</summary>
 	public class NetworkConnection
 	{
 		public int connectionId;
@@ -92,34 +96,99 @@ namespace UnityEngine.Networking
 		public readonly List<PlayerController> playerControllers = new List<PlayerController>();
 		internal NetworkConnection m_Peer;
 		internal NetworkClient m_Client;
+		internal TcpClient m_Socket;
 
-		/// <summary>Serialises the message now and hands it to the other end's handlers on the next frame.</summary>
+		/// <summary>Serialises the message now; the other end's handlers get it on their next frame.</summary>
 		internal static bool Transmit(NetworkConnection from, short msgType, MessageBase msg)
 		{
-			if (from == null || !from.isConnected || from.m_Peer == null) return false;
+			if (from == null || !from.isConnected || (from.m_Peer == null && from.m_Socket == null)) return false;
 			var writer = new NetworkWriter();
 			msg.Serialize(writer);
 			byte[] bytes = writer.ToArray();
+			if (from.m_Socket != null) return from.Write(msgType, bytes);
 			NetworkConnection to = from.m_Peer;
-			EngineLoop.Post(() =>
-			{
-				if (!to.isConnected) return;
-				var handlers = to.m_Client != null ? to.m_Client.m_Handlers : NetworkServer.s_Handlers;
-				NetworkMessageDelegate handler;
-				if (!handlers.TryGetValue(msgType, out handler))
-				{
-					Debug.LogError("Unknown message ID " + msgType + " connId:" + to.connectionId);
-					return;
-				}
-				handler(new NetworkMessage { msgType = msgType, conn = to, reader = new NetworkReader(bytes) });
-			});
+			EngineLoop.Post(() => to.Deliver(msgType, bytes));
 			return true;
+		}
+
+		/// <summary>Hands a received message to this end's handlers: its client's, or the server's.</summary>
+		void Deliver(short msgType, byte[] bytes)
+		{
+			if (!isConnected) return;
+			var handlers = m_Client != null ? m_Client.m_Handlers : NetworkServer.s_Handlers;
+			NetworkMessageDelegate handler;
+			if (!handlers.TryGetValue(msgType, out handler))
+			{
+				Debug.LogError("Unknown message ID " + msgType + " connId:" + connectionId);
+				return;
+			}
+			handler(new NetworkMessage { msgType = msgType, conn = this, reader = new NetworkReader(bytes) });
+		}
+
+		/// <summary>Sends one frame over the link: the length (int32), the message type (int16), the bytes.</summary>
+		bool Write(short msgType, byte[] bytes)
+		{
+			var frame = new MemoryStream();
+			var writer = new BinaryWriter(frame);
+			writer.Write(bytes.Length);
+			writer.Write(msgType);
+			writer.Write(bytes);
+			try
+			{
+				m_Socket.GetStream().Write(frame.GetBuffer(), 0, (int)frame.Length);
+				return true;
+			}
+			catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
+			{
+				lastError = NetworkError.Timeout;
+				return false;
+			}
+		}
+
+		/// <summary>Reads the link's frames on a thread of its own, each delivered on the main thread; when the
+		/// other end goes away (not when this end closes), lost runs there.</summary>
+		internal void StartReading(Action lost)
+		{
+			TcpClient socket = m_Socket;
+			new Thread(() =>
+			{
+				NetworkError error = NetworkError.Ok;
+				try
+				{
+					var reader = new BinaryReader(socket.GetStream());
+					while (true)
+					{
+						int length = reader.ReadInt32();
+						short msgType = reader.ReadInt16();
+						byte[] bytes = reader.ReadBytes(length);
+						if (bytes.Length < length) break;
+						EngineLoop.Post(() => Deliver(msgType, bytes));
+					}
+				}
+				catch (EndOfStreamException) { }
+				catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException) { error = NetworkError.Timeout; }
+				EngineLoop.Post(() =>
+				{
+					if (!isConnected || m_Socket != socket) return;
+					Close();
+					lastError = error;
+					lost();
+				});
+			}) { IsBackground = true, Name = "UNET link " + address }.Start();
+		}
+
+		internal void Close()
+		{
+			isConnected = false;
+			if (m_Socket != null) m_Socket.Close();
 		}
 	}
 
-	/// <summary>A client: connects to the server running in this process and sends it messages.</summary>
+	/// <summary>A client: connects to the server (the host's own client in-process, any other over TCP) and sends it messages.</summary>
 	public class NetworkClient
 	{
+		/// <summary>How long a client keeps trying to reach a host that is not listening yet.</summary>
+		static readonly TimeSpan s_ConnectTimeout = TimeSpan.FromSeconds(5);
 		static readonly List<NetworkClient> s_AllClients = new List<NetworkClient>();
 		internal readonly Dictionary<short, NetworkMessageDelegate> m_Handlers = new Dictionary<short, NetworkMessageDelegate>();
 		internal NetworkManager m_Manager;
@@ -143,23 +212,56 @@ namespace UnityEngine.Networking
 			return NetworkConnection.Transmit(connection, msgType, msg);
 		}
 
-		/// <summary>Connects to the in-process server; the manager hears OnClientConnect (or, with no server, OnClientDisconnect) next frame.</summary>
+		/// <summary>Connects to the server of this process; the manager hears OnClientConnect next frame.</summary>
 		internal void ConnectInProcess()
 		{
 			connection = new NetworkConnection { m_Client = this };
 			var conn = connection;
 			var manager = m_Manager;
-			if (NetworkServer.active)
+			NetworkServer.Accept(conn);
+			EngineLoop.Post(() => { if (manager != null && conn.isConnected) manager.OnClientConnect(conn); });
+		}
+
+		/// <summary>
+		/// Connects over TCP to the host at info's address and port, trying again while nothing listens
+		/// there yet; the manager hears OnClientConnect, or OnClientDisconnect (lastError Timeout) when
+		/// it cannot connect, on the main thread.
+		/// </summary>
+		internal void ConnectRemote(MatchInfo info)
+		{
+			connection = new NetworkConnection { m_Client = this, address = info == null ? "" : info.address + ":" + info.port };
+			var conn = connection;
+			var manager = m_Manager;
+			new Thread(() =>
 			{
-				NetworkServer.Accept(conn);
-				EngineLoop.Post(() => { if (manager != null && conn.isConnected) manager.OnClientConnect(conn); });
-			}
-			else
-			{
-				conn.lastError = NetworkError.Timeout;
-				Debug.Log("[Networking] no server to connect to");
-				EngineLoop.Post(() => { if (manager != null && connection == conn) manager.OnClientDisconnect(conn); });
-			}
+				TcpClient socket = null;
+				var clock = System.Diagnostics.Stopwatch.StartNew();
+				while (socket == null && info != null && clock.Elapsed < s_ConnectTimeout)
+				{
+					var attempt = new TcpClient { NoDelay = true };
+					try { attempt.Connect(info.address, info.port); socket = attempt; }
+					catch (SocketException) { attempt.Close(); Thread.Sleep(100); }
+				}
+				EngineLoop.Post(() =>
+				{
+					if (!s_AllClients.Contains(this))
+					{
+						if (socket != null) socket.Close();
+						return;
+					}
+					if (socket == null)
+					{
+						conn.lastError = NetworkError.Timeout;
+						Debug.Log("[Networking] no server at " + conn.address);
+						if (manager != null) manager.OnClientDisconnect(conn);
+						return;
+					}
+					conn.m_Socket = socket;
+					conn.isConnected = true;
+					conn.StartReading(() => { if (manager != null) manager.OnClientDisconnect(conn); });
+					if (manager != null) manager.OnClientConnect(conn);
+				});
+			}) { IsBackground = true, Name = "UNET connect" }.Start();
 		}
 
 		/// <summary>Closes the link; the server's manager (if another one) hears OnServerDisconnect next frame.</summary>
@@ -168,17 +270,18 @@ namespace UnityEngine.Networking
 			s_AllClients.Remove(this);
 			var conn = connection;
 			if (conn == null || !conn.isConnected) return;
-			conn.isConnected = false;
-			NetworkServer.Dropped(conn.m_Peer, m_Manager);
+			conn.Close();
+			if (conn.m_Socket == null) NetworkServer.Dropped(conn.m_Peer, m_Manager);
 		}
 	}
 
-	/// <summary>The server of this process: its connections and message handlers.</summary>
+	/// <summary>The server of this process: it listens on the host's match port; its connections and message handlers.</summary>
 	public static class NetworkServer
 	{
 		internal static readonly Dictionary<short, NetworkMessageDelegate> s_Handlers = new Dictionary<short, NetworkMessageDelegate>();
 		static readonly List<NetworkConnection> s_Connections = new List<NetworkConnection>();
 		static NetworkManager s_Manager;
+		static TcpListener s_Listener;
 		static int s_NextConnectionId;
 
 		public static bool active { get; private set; }
@@ -212,10 +315,45 @@ namespace UnityEngine.Networking
 
 		internal static NetworkManager Manager { get { return s_Manager; } }
 
-		internal static void Listen(NetworkManager manager)
+		/// <summary>Starts the server; with a match, it listens for other games' clients at the match's address and port.</summary>
+		internal static void Listen(NetworkManager manager, MatchInfo info)
 		{
+			if (info != null && info.port > 0)
+			{
+				var listener = new TcpListener(IPAddress.Parse(info.address), info.port);
+				listener.Start();
+				s_Listener = listener;
+				new Thread(() => AcceptAll(listener)) { IsBackground = true, Name = "UNET listen " + info.port }.Start();
+			}
 			active = true;
 			s_Manager = manager;
+		}
+
+		static void AcceptAll(TcpListener listener)
+		{
+			try
+			{
+				while (true)
+				{
+					TcpClient socket = listener.AcceptTcpClient();
+					socket.NoDelay = true;
+					EngineLoop.Post(() => AcceptRemote(listener, socket));
+				}
+			}
+			catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is InvalidOperationException) { }
+		}
+
+		/// <summary>A client of another game connected: its link joins the server's connections.</summary>
+		static void AcceptRemote(TcpListener listener, TcpClient socket)
+		{
+			if (s_Listener != listener)
+			{
+				socket.Close();
+				return;
+			}
+			var serverEnd = new NetworkConnection { connectionId = s_NextConnectionId++, isConnected = true, m_Socket = socket, address = socket.Client.RemoteEndPoint.ToString() };
+			s_Connections.Add(serverEnd);
+			serverEnd.StartReading(() => Dropped(serverEnd, null));
 		}
 
 		internal static void Accept(NetworkConnection clientEnd)
@@ -234,13 +372,17 @@ namespace UnityEngine.Networking
 			if (manager != null && manager != by) EngineLoop.Post(() => { if (manager != null) manager.OnServerDisconnect(serverEnd); });
 		}
 
-		/// <summary>Stops listening: every client's manager (other than the stopping one) hears OnClientDisconnect next frame.</summary>
+		/// <summary>Stops listening and closes every link: an in-process client's manager (other than the stopping
+		/// one) hears OnClientDisconnect next frame, a client in another game when its link closes.</summary>
 		internal static void Shutdown(NetworkManager by)
 		{
+			if (s_Listener != null) s_Listener.Stop();
+			s_Listener = null;
 			foreach (var serverEnd in s_Connections.ToArray())
 			{
-				serverEnd.isConnected = false;
+				serverEnd.Close();
 				var clientEnd = serverEnd.m_Peer;
+				if (clientEnd == null) continue;
 				clientEnd.isConnected = false;
 				var manager = clientEnd.m_Client.m_Manager;
 				if (manager != null && manager != by) EngineLoop.Post(() => { if (manager != null) manager.OnClientDisconnect(clientEnd); });
@@ -312,17 +454,26 @@ namespace UnityEngine.Networking
 				Debug.LogError("StartHost: a server is already running");
 				return null;
 			}
-			NetworkServer.Listen(this);
+			try
+			{
+				NetworkServer.Listen(this, info);
+			}
+			catch (SocketException e)
+			{
+				Debug.LogError("StartHost: cannot listen on " + info.address + ":" + info.port + ": " + e.Message);
+				return null;
+			}
 			OnStartHost();
 			return StartClient(info);
 		}
 
-		/// <summary>Starts a client; it connects to the server running in this process, the only one it can reach.</summary>
+		/// <summary>Starts a client: the host's own connects in-process, any other to the match's address and port.</summary>
 		public NetworkClient StartClient(MatchInfo info)
 		{
 			m_Client = new NetworkClient { m_Manager = this };
 			OnStartClient(m_Client);
-			m_Client.ConnectInProcess();
+			if (NetworkServer.active) m_Client.ConnectInProcess();
+			else m_Client.ConnectRemote(info);
 			return m_Client;
 		}
 
@@ -385,38 +536,108 @@ namespace UnityEngine.Networking.Match
 		public int currentSize;
 	}
 
-	/// <summary>The engine's matchmaking service client. The service is not rebuilt: every request answers
-	/// success=false ("no match service") on the next frame.</summary>
+	/// <summary>
+	/// The engine's matchmaking and relay service client, as a plain stand-in: every game on this machine
+	/// lists its matches in one folder (env UNET_MATCH_REGISTRY, default &lt;temp&gt;/UnetMatches), a file per
+	/// match naming the host's address (127.0.0.1) and the free port its server is to listen on. A request
+	/// is done at once and answered on the next frame.
+	/// </summary>
 	public class NetworkMatch : MonoBehaviour
 	{
 		public delegate void BasicResponseDelegate(bool success, string extendedInfo);
 		public delegate void DataResponseDelegate<T>(bool success, string extendedInfo, T responseData);
 
-		const string k_NoService = "no match service";
+		const NodeID k_HostNode = (NodeID)1;
+
+		/// <summary>A listed match, as its file holds it.</summary>
+		class Listing
+		{
+			public string name;
+			public string address;
+			public int port;
+			public uint size;
+			public int currentSize;
+		}
+
+		static string Folder
+		{
+			get
+			{
+				string folder = Environment.GetEnvironmentVariable("UNET_MATCH_REGISTRY");
+				return string.IsNullOrEmpty(folder) ? Path.Combine(Path.GetTempPath(), "UnetMatches") : folder;
+			}
+		}
+
+		static string FileOf(NetworkID netId) { return Path.Combine(Folder, (ulong)netId + ".match"); }
+
+		static Listing Read(NetworkID netId)
+		{
+			try { return Newtonsoft.Json.JsonConvert.DeserializeObject<Listing>(File.ReadAllText(FileOf(netId))); }
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is Newtonsoft.Json.JsonException) { return null; }
+		}
+
+		/// <summary>Replaces the match's file whole, so a reader in another game never sees half of it.</summary>
+		static void Write(NetworkID netId, Listing listing)
+		{
+			Directory.CreateDirectory(Folder);
+			string temp = FileOf(netId) + "." + Guid.NewGuid().ToString("N");
+			File.WriteAllText(temp, Newtonsoft.Json.JsonConvert.SerializeObject(listing));
+			File.Move(temp, FileOf(netId), true);
+		}
 
 		public Coroutine CreateMatch(string matchName, uint matchSize, bool matchAdvertise, string matchPassword, string publicClientAddress, string privateClientAddress, int eloScoreForMatch, int requestDomain, DataResponseDelegate<MatchInfo> callback)
 		{
-			return Answer("CreateMatch " + matchName, () => callback?.Invoke(false, k_NoService, null));
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			var info = new MatchInfo { address = "127.0.0.1", port = ((IPEndPoint)probe.LocalEndpoint).Port, networkId = (NetworkID)(ulong)System.Random.Shared.NextInt64(long.MaxValue), nodeId = k_HostNode };
+			probe.Stop();
+			Write(info.networkId, new Listing { name = matchName, address = info.address, port = info.port, size = matchSize, currentSize = 1 });
+			return Answer("CreateMatch " + matchName + ": " + info.networkId, () => callback?.Invoke(true, "", info));
 		}
 
+		/// <summary>The matches whose name holds the filter, oldest first.</summary>
 		public Coroutine ListMatches(int startPageNumber, int resultPageSize, string matchNameFilter, bool filterOutPrivateMatchesFromResults, int eloScoreTarget, int requestDomain, DataResponseDelegate<List<MatchInfoSnapshot>> callback)
 		{
-			return Answer("ListMatches " + matchNameFilter, () => callback?.Invoke(false, k_NoService, null));
+			var matches = new List<MatchInfoSnapshot>();
+			var files = Directory.Exists(Folder) ? new DirectoryInfo(Folder).GetFiles("*.match") : new FileInfo[0];
+			Array.Sort(files, (x, y) => x.CreationTimeUtc.CompareTo(y.CreationTimeUtc));
+			foreach (var file in files)
+			{
+				ulong id;
+				if (!ulong.TryParse(Path.GetFileNameWithoutExtension(file.Name), out id)) continue;
+				var listing = Read((NetworkID)id);
+				if (listing == null || (!string.IsNullOrEmpty(matchNameFilter) && (listing.name == null || !listing.name.Contains(matchNameFilter)))) continue;
+				matches.Add(new MatchInfoSnapshot { networkId = (NetworkID)id, name = listing.name, currentSize = listing.currentSize });
+			}
+			int from = Math.Min(matches.Count, startPageNumber * resultPageSize);
+			var page = matches.GetRange(from, Math.Min(resultPageSize, matches.Count - from));
+			return Answer("ListMatches " + matchNameFilter + ": " + page.Count, () => callback?.Invoke(true, "", page));
 		}
 
 		public Coroutine JoinMatch(NetworkID netId, string matchPassword, string publicClientAddress, string privateClientAddress, int eloScoreForClient, int requestDomain, DataResponseDelegate<MatchInfo> callback)
 		{
-			return Answer("JoinMatch " + netId, () => callback?.Invoke(false, k_NoService, null));
+			var listing = Read(netId);
+			string refusal = listing == null ? "match not found" : listing.currentSize >= listing.size ? "match full" : null;
+			if (refusal != null) return Answer("JoinMatch " + netId + ": " + refusal, () => callback?.Invoke(false, refusal, null));
+			listing.currentSize++;
+			Write(netId, listing);
+			var info = new MatchInfo { address = listing.address, port = listing.port, networkId = netId, nodeId = (NodeID)listing.currentSize };
+			return Answer("JoinMatch " + netId + ": " + info.address + ":" + info.port, () => callback?.Invoke(true, "", info));
 		}
 
+		/// <summary>Leaves the match; the host leaving ends it (its listing goes).</summary>
 		public Coroutine DropConnection(NetworkID netId, NodeID dropNodeId, int requestDomain, BasicResponseDelegate callback)
 		{
-			return Answer("DropConnection " + netId, () => callback?.Invoke(false, k_NoService));
+			var listing = Read(netId);
+			if (listing != null && dropNodeId == k_HostNode) File.Delete(FileOf(netId));
+			else if (listing != null) { listing.currentSize--; Write(netId, listing); }
+			bool done = listing != null;
+			return Answer("DropConnection " + netId + ": " + (done ? "ok" : "match not found"), () => callback?.Invoke(done, done ? "" : "match not found"));
 		}
 
 		Coroutine Answer(string request, Action respond)
 		{
-			Debug.Log("[NetworkMatch] " + request + ": " + k_NoService);
+			Debug.Log("[NetworkMatch] " + request);
 			if (gameObject.activeInHierarchy) return StartCoroutine(AnswerNextFrame(respond));
 			EngineLoop.Post(respond);
 			return null;
