@@ -352,8 +352,11 @@ namespace Host
 				// An online match's warnings: no turn from the opponent for a while (then a quit button), and states out of step.
 				var issues = UI("ConnectionIssues", screens.transform, typeof(ConnectionIssues)).GetComponent<ConnectionIssues>();
 				issues.m_ConnectionIssuesObject = Label("Warning", issues.transform, "Waiting for your opponent's connection...").gameObject;
-				issues.m_QuitButton = Wire(UI("QuitButton", issues.m_ConnectionIssuesObject.transform, typeof(Button), typeof(BasicButton)), issues, "UI_QuitGame").GetComponent<BasicButton>();
+				// A BasicButton hands its Button its own click event, which holds the persistent call.
+				issues.m_QuitButton = UI("QuitButton", issues.m_ConnectionIssuesObject.transform, typeof(Button), typeof(BasicButton)).GetComponent<BasicButton>();
 				issues.m_QuitButton.m_SubElements.m_Button = issues.m_QuitButton.GetComponent<Button>();
+				issues.m_QuitButton.m_OnClicked = new Button.ButtonClickedEvent();
+				issues.m_QuitButton.m_OnClicked.AddPersistentListener(issues, "UI_QuitGame");
 				issues.m_ConnectionIssuesObject.SetActive(false);
 				var desync = UI("Desync", screens.transform, typeof(DesyncIndicator)).GetComponent<DesyncIndicator>();
 				desync.m_DesyncIssuesObject = Label("Warning", desync.transform, "Out of sync").gameObject;

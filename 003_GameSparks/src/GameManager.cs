@@ -985,8 +985,12 @@ public class GameManager : MonoBehaviour
 
     public void RemoveDeployMarker(int playerId, int markerId)
     {
-        // Only objects tagged "UnitDeployMarker" are searched. Every marker with a matching id is
-        // destroyed, whatever the playerId.
+        // Only objects tagged "UnitDeployMarker" are searched. Markers are made only for the local
+        // player's own deploys and numbered by this game alone, so the opponent's marker ids (from the
+        // other game) name none of them.
+        if (playerId != s_LocalPlayerID)
+            return;
+
         GameObject[] markers = GameObject.FindGameObjectsWithTag("UnitDeployMarker");
         foreach (GameObject go in markers)
         {
