@@ -74,6 +74,8 @@ namespace Host
 		static void BuildFrontEnd()
 		{
 			var root = UI("MainFrame", null, typeof(Canvas), typeof(CanvasGroup), typeof(MainFrameController));
+			PageParts.Stretch(root);
+			root.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
 			var frame = root.GetComponent<MainFrameController>();
 			frame.m_RootCanvasGroup = root.GetComponent<CanvasGroup>();
 			frame.m_MenuPageScenes = Pages;
@@ -81,6 +83,8 @@ namespace Host
 
 			var swipie = UI("Swipie", root.transform, typeof(SwipieController), typeof(Swipie)).GetComponent<Swipie>();
 			var content = UI("Content", swipie.transform);
+			PageParts.Stretch(swipie.gameObject);
+			PageParts.Stretch(content);
 			swipie.m_ContentRoot = content;
 			frame.m_Swipie = swipie;
 			frame.m_ContentRoot = content;
@@ -91,10 +95,16 @@ namespace Host
 			shelf.m_Buttons = new System.Collections.Generic.List<ShelfButton>();
 			foreach (var page in Pages)
 			{
-				var button = UI(page.Substring(4) + "Button", shelf.transform, typeof(ShelfButton), typeof(BasicButton));
+				var button = UI(page.Substring(4) + "Button", shelf.transform, typeof(ShelfButton), typeof(BasicButton), typeof(UnityEngine.UI.Button));
+				button.GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(shelf, "UI_OnButtonClicked", shelf.m_Buttons.Count);
 				var label = UI("Label", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 				label.text = page.Substring(4);
 				button.GetComponent<ShelfButton>().m_LabelComponent = label;
+				if (page == "scn_Forge")
+				{
+					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+					button.AddComponent<ForgeItemNotificationSetter>();
+				}
 				if (page == "scn_News")
 				{
 					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();

@@ -27,9 +27,18 @@ namespace Host
 			return s_Loaded.Contains("Assets/" + name + ".unity");
 		}
 
-		/// <summary>Prints each visible text whose content changed since the last call.</summary>
+		static string s_Page;
+
+		/// <summary>Prints the front-end page in view when it changed, then each visible text whose content changed since the last call.</summary>
 		internal static void PrintChangedTexts()
 		{
+			var frame = MainFrameController.Instance;
+			var page = frame != null ? frame.m_Swipie.GetPage(frame.m_Swipie.ActivePage) : null;
+			if (page != null && page.m_Content.name != s_Page)
+			{
+				s_Page = page.m_Content.name;
+				Console.WriteLine("[page] " + s_Page);
+			}
 			foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
 			{
 				string now = text.text;

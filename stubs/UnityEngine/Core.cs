@@ -308,6 +308,7 @@ namespace UnityEngine.Events
 		{
 			public Object m_Target;
 			public string m_MethodName;
+			public object m_Argument;
 		}
 
 		[SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
@@ -316,10 +317,11 @@ namespace UnityEngine.Events
 		protected void Remove(Delegate d) { m_Listeners.Remove(d); }
 		public void RemoveAllListeners() { m_Listeners.Clear(); }
 
-		/// <summary>A call set in the editor: the target's method by name (private ones too), with the event's argument if it takes one.</summary>
-		internal void AddPersistentListener(Object target, string methodName)
+		/// <summary>A call set in the editor: the target's method by name (private ones too), with the event's argument if it takes one,
+		/// or with the argument stored in the call (an int, a string, an object ...) when one is given.</summary>
+		internal void AddPersistentListener(Object target, string methodName, object argument = null)
 		{
-			m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
+			m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_Argument = argument });
 		}
 
 		protected void Fire(params object[] args)
@@ -327,10 +329,13 @@ namespace UnityEngine.Events
 			foreach (var call in m_PersistentCalls.ToArray())
 			{
 				if (Object.IsNull(call.m_Target)) continue;
+				object[] callArgs = call.m_Argument != null ? new[] { call.m_Argument } : args;
 				var method = call.m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-					.Where(m => m.Name == call.m_MethodName && m.GetParameters().Length <= args.Length).OrderByDescending(m => m.GetParameters().Length).FirstOrDefault();
+					.Where(m => m.Name == call.m_MethodName && m.GetParameters().Length <= callArgs.Length
+						&& (call.m_Argument == null || m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(call.m_Argument)))
+					.OrderByDescending(m => m.GetParameters().Length).FirstOrDefault();
 				if (method == null) throw new MissingMethodException(call.m_Target.GetType().Name, call.m_MethodName);
-				try { method.Invoke(call.m_Target, args.Take(method.GetParameters().Length).ToArray()); }
+				try { method.Invoke(call.m_Target, callArgs.Take(method.GetParameters().Length).ToArray()); }
 				catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
 			}
 			foreach (var d in m_Listeners.ToArray())
