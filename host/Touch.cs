@@ -37,13 +37,18 @@ namespace Host
 			});
 		}
 
-		/// <summary>The active object at the path: the whole path from a root, else the object whose path ends with it.</summary>
+		/// <summary>The active object at the path: the whole path from a root, else the object whose path ends with it;
+		/// PATH#N is the Nth of the objects at that path (objects made from one prefab share a name).</summary>
 		internal static GameObject Find(string path)
 		{
+			int hash = path.LastIndexOf('#'), index;
+			if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out index)) index = 1;
+			else path = path.Substring(0, hash);
 			var objects = UnityEngine.SceneManagement.SceneManager.AllLoadedObjects().Where(g => g.activeInHierarchy).ToList();
-			var found = objects.FirstOrDefault(g => View.Path(g.transform) == path) ?? objects.FirstOrDefault(g => View.Path(g.transform).EndsWith("/" + path));
-			if (found == null) throw new ArgumentException("nothing on screen at " + path);
-			return found;
+			var found = objects.Where(g => View.Path(g.transform) == path).ToList();
+			if (found.Count == 0) found = objects.Where(g => View.Path(g.transform).EndsWith("/" + path)).ToList();
+			if (found.Count < index) throw new ArgumentException("nothing on screen at " + path + (index > 1 ? "#" + index : ""));
+			return found[index - 1];
 		}
 
 		static void Tap(GameObject target)
@@ -114,9 +119,11 @@ namespace Host
 		static void Drag(string[] a)
 		{
 			GameObject uiObject;
-			Input.mousePosition = Point(a, out uiObject);
+			var point = Point(a, out uiObject);
+			// The drag begins where the finger is down, then the finger moves.
 			if (!s_Dragging) Send<IBeginDragHandler>(h => h.OnBeginDrag(EventData()));
 			s_Dragging = true;
+			Input.mousePosition = point;
 			Send<IDragHandler>(h => h.OnDrag(EventData()));
 			Program.Skip(FramesAfter * Program.FrameTime);
 		}

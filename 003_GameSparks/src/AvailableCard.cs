@@ -125,7 +125,7 @@ public class AvailableCard : MonoBehaviour
         {
             m_CardVisualsGO = Instantiate(m_CardVisualsPrefab, transform);
             m_CardVisualsGO.transform.localPosition = Vector3.zero;
-            m_CardVisuals = m_CardVisualsGO.GetComponentInChildren<CardVisuals>();
+            m_CardVisuals = m_CardVisualsGO.GetComponentInChildren<CardVisuals>(true);
         }
 
         BrickWarsUser user = BrickWarsUser.GetLocalUser();

@@ -219,7 +219,7 @@ public class CardInfoPopup : MonoBehaviour
         {
             GameObject cardVisuals = Instantiate(m_CardPrefab, m_CardContainer.transform);
             cardVisuals.transform.localPosition = Vector3.zero;
-            m_CardVisuals = cardVisuals.GetComponentInChildren<CardVisuals>();
+            m_CardVisuals = cardVisuals.GetComponentInChildren<CardVisuals>(true);
         }
         m_CardVisuals.Populate(card, bCanAffordUpgrade);
 

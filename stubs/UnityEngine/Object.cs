@@ -195,10 +195,14 @@ namespace UnityEngine
 			if (value is IDictionary || value is IEnumerator) return value;
 			if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return value;
 			object dst = t.IsValueType ? Activator.CreateInstance(t) : NewInstance(t);
-			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			for (Type declaring = t; declaring != null && declaring != typeof(object); declaring = declaring.BaseType)
 			{
-				if (f.IsLiteral) continue;
-				f.SetValue(dst, CopyValue(f.GetValue(value), map));
+				// Base classes' private fields too (a UnityEvent's persistent calls live in its base).
+				foreach (var f in declaring.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsLiteral) continue;
+					f.SetValue(dst, CopyValue(f.GetValue(value), map));
+				}
 			}
 			return dst;
 		}

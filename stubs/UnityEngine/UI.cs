@@ -294,11 +294,28 @@ namespace UnityEngine.UI
 	/// <summary>Lays children out in a row.</summary>
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
-	/// <summary>Lays children out in a grid of cells.</summary>
+	/// <summary>Lays children out in a grid of cells: while enabled, each frame places the active children in
+	/// sibling order, in rows as wide as its rectangle allows, from its top left corner.</summary>
 	public class GridLayoutGroup : LayoutGroup
 	{
 		public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
 		public Vector2 spacing { get; set; }
+
+		void LateUpdate()
+		{
+			Rect area = ((RectTransform)transform).rect;
+			int columns = Math.Max(1, (int)((area.width - padding.horizontal + spacing.x) / (cellSize.x + spacing.x)));
+			int i = 0;
+			foreach (Transform child in transform.Children())
+			{
+				var cell = child as RectTransform;
+				if (cell == null || !child.gameObject.activeSelf) continue;
+				cell.sizeDelta = cellSize;
+				cell.localPosition = new Vector3(area.xMin + padding.left + (i % columns) * (cellSize.x + spacing.x) + cellSize.x / 2,
+					area.yMax - padding.top - (i / columns) * (cellSize.y + spacing.y) - cellSize.y / 2, 0);
+				i++;
+			}
+		}
 	}
 
 	/// <summary>Size preferences of a layout child.</summary>
