@@ -49,6 +49,15 @@ namespace Host
 				return button;
 			}
 
+			/// <summary>A button with its handler component T, whose onClick calls that component's method.</summary>
+			internal static T Button<T>(string name, Transform parent, string method) where T : MonoBehaviour
+			{
+				var go = UI(name, parent, typeof(Image), typeof(UnityEngine.UI.Button), typeof(T));
+				var handler = go.GetComponent<T>();
+				go.GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(handler, method);
+				return handler;
+			}
+
 			/// <summary>
 			/// A popup, inactive until shown: PopupBase (and the given components) on a canvas group, a body that its
 			/// "AnimateIn" tween scales up (then OnAnimateInComplete) and its "AnimateOut" tween scales down (then

@@ -127,7 +127,7 @@ namespace Host
 			var root = UI(name, null, typeof(CanvasGroup), typeof(FrameContent));
 			switch (name)
 			{
-				case "scn_Battle": BuildBattlePage(root); break;
+				case "scn_Battle": BuildBattlePage(root); BuildChests(root); break;
 				case "scn_Cards": BuildCardsPage(root); break;
 				case "scn_Forge": BuildForgePage(root); break;
 				case "scn_Social": BuildSocialPage(root); break;
@@ -137,6 +137,7 @@ namespace Host
 
 		// What each page and scene holds, built in its own file.
 		static partial void BuildBattlePage(GameObject root);
+		static partial void BuildChests(GameObject root);
 		static partial void BuildCardsPage(GameObject root);
 		static partial void BuildForgePage(GameObject root);
 		static partial void BuildSocialPage(GameObject root);

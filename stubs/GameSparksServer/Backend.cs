@@ -404,9 +404,10 @@ namespace GameSparksServer
 		/// <summary>
 		/// LogEventRequest / LogChallengeEventRequest: the event's answer (EventAnswers, else
 		/// data/events/&lt;key&gt;.json). Its "error" fails the request; its "store" map (request
-		/// attribute to document path) keeps attributes the client sent; its sections that the
-		/// document has replace them; the rest goes into the answer. PlayerLogin adds updateDetails
-		/// when login.json's sendUpdateDetails or UpdateDetails is set. (ChangeUserDetailsRequest
+		/// attribute to document path) keeps attributes the client sent; its "set" map (document path
+		/// to value) writes values the file gives; its sections that the document has replace them; the
+		/// rest goes into the answer. PlayerLogin adds updateDetails when login.json's
+		/// sendUpdateDetails or UpdateDetails is set. (ChangeUserDetailsRequest
 		/// comes here with its own answer: a store of displayName.)
 		/// </summary>
 		JsonObject LogEvent(Connection client, string eventKey, JsonObject request, JsonObject answer = null)
@@ -423,10 +424,11 @@ namespace GameSparksServer
 				if (answer["error"] != null)
 					return new JsonObject { ["error"] = answer["error"].DeepClone() };
 				bool changed = answer["store"] is JsonObject store && Store(player.Document, store, request);
+				changed |= answer["set"] is JsonObject set && Set(player.Document, set, request);
 				var extra = new JsonObject();
 				foreach (KeyValuePair<string, JsonNode> kv in answer)
 				{
-					if (kv.Key == "store")
+					if (kv.Key == "store" || kv.Key == "set")
 						continue;
 					JsonObject into = player.Document.ContainsKey(kv.Key) ? player.Document : extra;
 					into[kv.Key] = kv.Value?.DeepClone();
@@ -471,6 +473,27 @@ namespace GameSparksServer
 				changed = true;
 			}
 			return changed;
+		}
+
+		/// <summary>Writes the answer's own values at document paths: {"a.{Attr}.b": value}; a null value removes the entry.</summary>
+		static bool Set(JsonObject document, JsonObject set, JsonObject request)
+		{
+			foreach (KeyValuePair<string, JsonNode> rule in set)
+			{
+				string[] parts = Regex.Replace(rule.Key, @"\{(\w+)\}", m => request[m.Groups[1].Value]?.ToString() ?? "").Split('.');
+				JsonObject target = document;
+				for (int i = 0; i < parts.Length - 1; i++)
+				{
+					if (!(target[parts[i]] is JsonObject next))
+						target[parts[i]] = next = new JsonObject();
+					target = next;
+				}
+				if (rule.Value == null)
+					target.Remove(parts[parts.Length - 1]);
+				else
+					target[parts[parts.Length - 1]] = rule.Value.DeepClone();
+			}
+			return set.Count > 0;
 		}
 
 		JsonObject Downloadable(string shortCode) => shortCode != m_BundleShortCode ? Error("shortCode", "INVALID")

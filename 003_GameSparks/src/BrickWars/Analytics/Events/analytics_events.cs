@@ -602,11 +602,8 @@ namespace BrickWars.Analytics.Events {
 	[AnalyticEventType("spend_speed_up", 1)]
 	public class spend_speed_up: spend {
 
-		/// <summary>
-		/// This range admits only chest id 4000.
-		/// </summary>
 		[AnalyticRequired]
-		[AnalyticRange(4000, 4000)]
+		[AnalyticRange(4000, 4999)]
 		public int chest_id;
 
 		public spend_speed_up(currency type, int quantity, int chest_id) : base(type, quantity) {
