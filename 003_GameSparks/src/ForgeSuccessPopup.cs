@@ -33,7 +33,7 @@ public class ForgeSuccessPopup : MonoBehaviour
 
 
 		//Open success popup
-		var lPopup = transform.parent.GetComponentInChildren<PopupBase>();
+		var lPopup = transform.parent.GetComponentInChildren<PopupBase>(true);
 		if (lPopup)
 		{
 			lPopup.ShowPopup();
