@@ -32,6 +32,7 @@ namespace Host
 				if (!Program.RunUntil(() => View.IsLoaded(name), timeout)) Console.WriteLine("! " + name + " did not load");
 			});
 			Add("player", "- shows the player's details (name, level, bank, deck, chests, inventory)", a => View.PrintPlayer());
+			Add("mine", "- shows the mining map's cells in view (D dirt, G gold, E gems, S stone, . dug, # not yet seen)", a => View.PrintMine());
 			Add("popup", "BUTTON - presses that button of the popup on screen", a => { if (!MNPopup.Press(a[0])) Console.WriteLine("! no such button on screen"); });
 			Add("back", "- dismisses the popup on screen (the device's back button)", a => { if (!MNPopup.Dismiss()) Console.WriteLine("! no popup on screen"); });
 			Add("revenue-ad", "NETWORK TYPE PLACEMENT - an ad was watched (analytics RevenueAd)", a => Ixrero.Analytics.StandardEvents.RevenueAd(a[0], a[1], a[2]));

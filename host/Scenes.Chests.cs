@@ -7,7 +7,8 @@ using UnityEngine.UI;
 
 namespace Host
 {
-	/// <summary>The battle page's chests (scn_Battle): the free, reward and slot chests, the chest popup and the chest reward popup.</summary>
+	/// <summary>The battle page's chests (scn_Battle): the free, reward and slot chests, the chest popup and the chest reward popup;
+	/// and the way into the mine.</summary>
 	internal static partial class Scenes
 	{
 		static partial void BuildChests(GameObject root)
@@ -16,6 +17,7 @@ namespace Host
 			var parent = body != null ? body.transform : root.transform;
 			var battle = root.GetComponentInChildren<BattleScreen>(true) ?? parent.gameObject.AddComponent<BattleScreen>();
 
+			BuildMineEntrance(battle, parent);
 			var reward = ChestRewardPopup(parent);
 			battle.m_ChestRewardPopup = reward.m_PopupBase;
 			battle.m_ChestPopup = ChestPopup(parent, reward);

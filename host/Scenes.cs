@@ -30,6 +30,7 @@ namespace Host
 				SceneManager.RegisterBuilder("FrontEnd/" + name, () => BuildPage(name));
 			}
 			SceneManager.RegisterBuilder("Gameplay", () => BuildGameplay());
+			SceneManager.RegisterBuilder(MiningScene, BuildMining);
 			return First;
 		}
 

@@ -24,7 +24,7 @@ namespace Host
 		internal static void Register()
 		{
 			Commands.Add("tap", "PATH - presses the button at that object path (the last names of the path are enough)", a => Tap(Find(a[0])));
-			Commands.Add("press", "POINT - puts a finger down at X Y (screen pixels), at cell X Z (the match board) or at an object PATH", a => Press(a));
+			Commands.Add("press", "POINT - puts a finger down at X Y (screen pixels), at cell X Z (the match board), at map X Z (the mining map) or at an object PATH", a => Press(a));
 			Commands.Add("drag", "POINT - moves the finger that is down to the point", a => Drag(a));
 			Commands.Add("release", "[POINT] - lifts the finger, where it is or at the point", a => Release(a));
 			Commands.Add("touch", "POINT - a press and a release at the point", a => { Press(a); Release(new string[0]); });
@@ -76,6 +76,13 @@ namespace Host
 			{
 				return new Vector3(x, y, 0);
 			}
+			if (a[0] == "map")
+			{
+				int mapX = int.Parse(a[1]), mapZ = int.Parse(a[2]);
+				var mapCell = UnityEngine.Object.FindObjectsOfType<MiningMapCell>().FirstOrDefault(c => c.CellX == mapX && c.CellZ == mapZ);
+				if (mapCell == null) throw new ArgumentException("no cell " + a[1] + " " + a[2] + " on the mining map in view");
+				return ScreenPoint(mapCell.transform.position, mapCell.MapView.m_CameraController.GetCamera);
+			}
 			if (a[0] == "cell")
 			{
 				var cell = GameBoard.s_Instance.GetCell(int.Parse(a[1]), int.Parse(a[2]));
@@ -91,9 +98,9 @@ namespace Host
 			return ScreenPoint(target.transform.position);
 		}
 
-		static Vector3 ScreenPoint(Vector3 world)
+		static Vector3 ScreenPoint(Vector3 world, Camera camera = null)
 		{
-			var camera = Camera.main ?? UnityEngine.Object.FindObjectOfType<Camera>();
+			camera = camera ?? Camera.main ?? UnityEngine.Object.FindObjectOfType<Camera>();
 			var p = camera.WorldToScreenPoint(world);
 			return new Vector3(p.x, p.y, 0);
 		}

@@ -73,6 +73,29 @@ namespace Host
 			Console.WriteLine("inventory: " + string.Join(", ", user.m_Inventory.Values.OrderBy(i => i.m_ItemId).Select(i => i.m_ItemId + " x" + i.m_ItemCount)));
 		}
 
+		/// <summary>The mining map's cells in view, a row per depth from the top: D dirt, G gold, E gems, S stone, . dug, # not yet seen.</summary>
+		internal static void PrintMine()
+		{
+			var cells = UnityEngine.Object.FindObjectsOfType<MiningMapCell>();
+			if (cells.Length == 0)
+			{
+				Console.WriteLine("! the mine is not open");
+				return;
+			}
+			const string kinds = "DGES.#";
+			int minX = cells.Min(c => c.CellX), maxX = cells.Max(c => c.CellX);
+			foreach (var row in cells.GroupBy(c => c.CellZ).OrderBy(r => r.Key))
+			{
+				var line = Enumerable.Range(minX, maxX - minX + 1).Select(x =>
+				{
+					var cell = row.FirstOrDefault(c => c.CellX == x);
+					int kind = cell == null ? -1 : (int)Enum.Parse(typeof(MiningMap.CellContentType), cell.name.Replace("(Clone)", ""));
+					return kind < 0 ? ' ' : kinds[kind];
+				});
+				Console.WriteLine("mine z " + row.Key.ToString().PadLeft(2) + ": " + string.Join(" ", line));
+			}
+		}
+
 		static string CardName(int id)
 		{
 			var details = GlobalConfig.Instance.GetCardDetails(id);

@@ -46,14 +46,14 @@ public class MiningMap : MonoBehaviour
     }
 
     /// <summary>
-    /// Weights are added on every map change without clearing, so they build up if the map changes
-    /// more than once.
+    /// The die's faces are rebuilt from the block types on every map change.
     /// </summary>
     private void OnMapChanged( BrickWarsUser user )
     {
         m_MapDetails = user.m_MiningMap;
 
         // Add all the weights...
+        m_BlockGacha.Clear();
         foreach( var kvp in m_MapDetails.m_BlockTypes )
         {
             m_BlockGacha.AddWeight( kvp.Value.spawn_chance );
