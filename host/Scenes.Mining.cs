@@ -19,6 +19,7 @@ namespace Host
 			PageParts.Button("MineButton", parent, battle, "UI_EnterMine");
 			var popup = PageParts.Popup("MinePopup", parent, true, typeof(SceneLoader));
 			popup.m_IsFullScreen = true;
+			popup.m_ShowShelf = false;
 			popup.GetComponent<SceneLoader>().m_SceneName = MiningScene;
 			var body = popup.m_Body.transform;
 
