@@ -27,9 +27,18 @@ namespace Host
 			return s_Loaded.Contains("Assets/" + name + ".unity");
 		}
 
-		/// <summary>Prints each visible text whose content changed since the last call.</summary>
+		static string s_Page;
+
+		/// <summary>Prints the front-end page in view when it changed, then each visible text whose content changed since the last call.</summary>
 		internal static void PrintChangedTexts()
 		{
+			var frame = MainFrameController.Instance;
+			var page = frame != null ? frame.m_Swipie.GetPage(frame.m_Swipie.ActivePage) : null;
+			if (page != null && page.m_Content.name != s_Page)
+			{
+				s_Page = page.m_Content.name;
+				Console.WriteLine("[page] " + s_Page);
+			}
 			foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
 			{
 				string now = text.text;
@@ -62,6 +71,29 @@ namespace Host
 			var free = user.NextFreeChestUnlockTime();
 			Console.WriteLine("free chests: " + user.m_FreeChests.Count + (free.HasValue ? ", next at " + free.Value.ToString("u") : ""));
 			Console.WriteLine("inventory: " + string.Join(", ", user.m_Inventory.Values.OrderBy(i => i.m_ItemId).Select(i => i.m_ItemId + " x" + i.m_ItemCount)));
+		}
+
+		/// <summary>The mining map's cells in view, a row per depth from the top: D dirt, G gold, E gems, S stone, . dug, # not yet seen.</summary>
+		internal static void PrintMine()
+		{
+			var cells = UnityEngine.Object.FindObjectsOfType<MiningMapCell>();
+			if (cells.Length == 0)
+			{
+				Console.WriteLine("! the mine is not open");
+				return;
+			}
+			const string kinds = "DGES.#";
+			int minX = cells.Min(c => c.CellX), maxX = cells.Max(c => c.CellX);
+			foreach (var row in cells.GroupBy(c => c.CellZ).OrderBy(r => r.Key))
+			{
+				var line = Enumerable.Range(minX, maxX - minX + 1).Select(x =>
+				{
+					var cell = row.FirstOrDefault(c => c.CellX == x);
+					int kind = cell == null ? -1 : (int)Enum.Parse(typeof(MiningMap.CellContentType), cell.name.Replace("(Clone)", ""));
+					return kind < 0 ? ' ' : kinds[kind];
+				});
+				Console.WriteLine("mine z " + row.Key.ToString().PadLeft(2) + ": " + string.Join(" ", line));
+			}
 		}
 
 		static string CardName(int id)
