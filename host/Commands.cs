@@ -38,6 +38,7 @@ namespace Host
 			Add("revenue-iap", "VALUE CURRENCY RECEIPT STORE - a purchase was made (analytics RevenueIAP)",
 				a => Ixrero.Analytics.StandardEvents.RevenueIAP(float.Parse(a[0], System.Globalization.CultureInfo.InvariantCulture), a[1], a[2], a[3]));
 			Touch.Register();
+			Device.Register();
 		}
 
 		internal static void Run(string line)

@@ -53,9 +53,8 @@ namespace Host
 		/// <summary>The loader: the persistent managers, the loading screen and the startup chain.</summary>
 		static void BuildLoader()
 		{
-			Object("App", null, typeof(MagicBrickWars), typeof(SmartConsole));
+			Object("App", null, typeof(MagicBrickWars), typeof(SmartConsole), typeof(FileDownloader));
 			var gameSparks = Object("GameSparks", null, typeof(GameSparksUnity), typeof(GameSparksManager));
-			Object("FileDownloader", null, typeof(FileDownloader));
 			Object("Attribution", null, typeof(GameSparksManager).Assembly.GetType("Ixrero.Attribution.AttributionSystem"));
 
 			var canvas = UI("LoadingScreen", null, typeof(Canvas), typeof(LoadingScreen));
@@ -109,6 +108,7 @@ namespace Host
 
 			var version = UI("VersionLabel", root.transform, typeof(TextMeshProUGUI), typeof(VersionStringComponent));
 			version.GetComponent<VersionStringComponent>().m_Text = version.GetComponent<TextMeshProUGUI>();
+			BuildFramePopups(root);
 		}
 
 		/// <summary>A front-end page: its content root, which the frame moves into its swiping list, and what the page holds.</summary>
@@ -132,6 +132,7 @@ namespace Host
 		static partial void BuildSocialPage(GameObject root);
 		static partial void BuildNewsPage(GameObject root);
 		static partial void BuildTopPanel(GameObject topPanel);
+		static partial void BuildFramePopups(GameObject root);
 		static partial void BuildGameplay();
 	}
 }

@@ -37,13 +37,20 @@ namespace Host
 			});
 		}
 
-		/// <summary>The active object at the path: the whole path from a root, else the object whose path ends with it.</summary>
+		/// <summary>
+		/// The active object at the path: the whole path from a root, else the object whose path ends
+		/// with it; "PATH#N" is the Nth of the objects at that path (clones of one prefab share a name).
+		/// </summary>
 		internal static GameObject Find(string path)
 		{
+			int nth = 1, hash = path.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
+			else nth = 1;
 			var objects = UnityEngine.SceneManagement.SceneManager.AllLoadedObjects().Where(g => g.activeInHierarchy).ToList();
-			var found = objects.FirstOrDefault(g => View.Path(g.transform) == path) ?? objects.FirstOrDefault(g => View.Path(g.transform).EndsWith("/" + path));
-			if (found == null) throw new ArgumentException("nothing on screen at " + path);
-			return found;
+			var matches = objects.Where(g => View.Path(g.transform) == path).ToList();
+			if (matches.Count == 0) matches = objects.Where(g => View.Path(g.transform).EndsWith("/" + path)).ToList();
+			if (matches.Count < nth || nth < 1) throw new ArgumentException("nothing on screen at " + path + (nth > 1 ? "#" + nth : ""));
+			return matches[nth - 1];
 		}
 
 		static void Tap(GameObject target)

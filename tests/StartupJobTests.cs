@@ -75,7 +75,7 @@ namespace Tests
 			Assert.Contains("Refresh config bundle completed with result: UpToDate", second);
 			Assert.Equal(new[] { "first_time", "second_plus" }, LoadTypes());
 			Assert.DoesNotContain("registering player", second);
-			Assert.Equal(1, Count(BackendLog, ".GetDownloadableRequest"));
+			Assert.Equal(1, Count(BackendLog, "GET /downloadable/ConfigBundle"));
 			Assert.Equal(1, Count(BackendLog, ".DeviceAuthenticationRequest"));
 			Assert.Contains("[scene] FrontEnd/scn_FrontEnd loaded", second);
 		}

@@ -5,7 +5,6 @@ using UnityEngine;
 public class FileDownloader : MonoBehaviour
 {
     public delegate void OnDownloadComplete(string filename, bool success);
-    private OnDownloadComplete m_OnDownloadComplete;
     private static FileDownloader s_Instance;
 
     public FileDownloader()
@@ -22,16 +21,11 @@ public class FileDownloader : MonoBehaviour
 
     public void DownloadFile(string url, string filename, OnDownloadComplete onComplete = null)
     {
-        if (onComplete != null)
-        {
-            // Callbacks pile up and are never removed, so every later download also invokes
-            // earlier callers' handlers.
-            m_OnDownloadComplete += onComplete;
-        }
-        StartCoroutine(DownloadFile(url, filename));
+        // Each download calls back only its own caller.
+        StartCoroutine(Download(url, filename, onComplete));
     }
 
-    public IEnumerator DownloadFile(string url, string filename)
+    IEnumerator Download(string url, string filename, OnDownloadComplete onComplete)
     {
         ConnectionLog.Msg("Begin download: " + url, false);
 
@@ -55,9 +49,9 @@ public class FileDownloader : MonoBehaviour
         }
 
         ConnectionLog.Msg("Download complete. error: '" + request.error + "'", false);
-        if (m_OnDownloadComplete != null)
+        if (onComplete != null)
         {
-            m_OnDownloadComplete(filename, success);
+            onComplete(filename, success);
         }
     }
 

@@ -21,7 +21,8 @@ namespace GameSparksServer
 {
 	/// <summary>
 	/// The backend stand-in on 127.0.0.1: WebSocket clients at ws://127.0.0.1:PORT/gs (one each),
-	/// the config bundle zip at http://127.0.0.1:PORT/downloadable/&lt;shortCode&gt;. It registers
+	/// the config bundle zip and the files in data/downloadables (news images) at
+	/// http://127.0.0.1:PORT/downloadable/&lt;shortCode&gt;. It registers
 	/// players, keeps each player's document (started from data/newPlayer.json, saved in
 	/// &lt;StateFolder&gt;/players.json), answers each event with that document plus the event's
 	/// answer from data/events/&lt;eventKey&gt;.json, and passes matchmaking and challenge messages
@@ -166,9 +167,10 @@ namespace GameSparksServer
 					return;
 				}
 				Log("<- " + context.Request.HttpMethod + " " + path);
-				byte[] body = path == "/downloadable/" + m_BundleShortCode ? m_Bundle : Array.Empty<byte>();
+				string file = path.StartsWith("/downloadable/", StringComparison.Ordinal) ? DownloadableFile(path.Substring("/downloadable/".Length)) : null;
+				byte[] body = path == "/downloadable/" + m_BundleShortCode ? m_Bundle : file != null ? File.ReadAllBytes(file) : Array.Empty<byte>();
 				context.Response.StatusCode = body.Length > 0 ? 200 : 404;
-				context.Response.ContentType = body.Length > 0 ? "application/zip" : "text/plain";
+				context.Response.ContentType = body.Length > 0 ? (file != null ? "image/png" : "application/zip") : "text/plain";
 				context.Response.ContentLength64 = body.Length;
 				await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
 				context.Response.Close();
@@ -422,11 +424,18 @@ namespace GameSparksServer
 				answer ??= new JsonObject();
 				if (answer["error"] != null)
 					return new JsonObject { ["error"] = answer["error"].DeepClone() };
+				foreach (JsonNode required in answer["required"] as JsonArray ?? new JsonArray())
+				{
+					if (string.IsNullOrEmpty(request[required?.ToString() ?? ""]?.ToString()))
+						return Error("message", required + ": REQUIRED");
+				}
+				if (answer["forward"] is JsonObject forward)
+					Forward(player, forward, request, answer);
 				bool changed = answer["store"] is JsonObject store && Store(player.Document, store, request);
 				var extra = new JsonObject();
 				foreach (KeyValuePair<string, JsonNode> kv in answer)
 				{
-					if (kv.Key == "store")
+					if (kv.Key == "store" || kv.Key == "required" || kv.Key == "forward")
 						continue;
 					JsonObject into = player.Document.ContainsKey(kv.Key) ? player.Document : extra;
 					into[kv.Key] = kv.Value?.DeepClone();
@@ -473,15 +482,53 @@ namespace GameSparksServer
 			return changed;
 		}
 
-		JsonObject Downloadable(string shortCode) => shortCode != m_BundleShortCode ? Error("shortCode", "INVALID")
-			: new JsonObject { ["shortCode"] = shortCode, ["size"] = m_Bundle.Length, ["url"] = "http://127.0.0.1:" + Port + "/downloadable/" + shortCode };
+		JsonObject Downloadable(string shortCode)
+		{
+			string file = DownloadableFile(shortCode);
+			if (shortCode != m_BundleShortCode && file == null)
+				return Error("shortCode", "INVALID");
+			long size = file != null ? new FileInfo(file).Length : m_Bundle.Length;
+			return new JsonObject { ["shortCode"] = shortCode, ["size"] = size, ["url"] = "http://127.0.0.1:" + Port + "/downloadable/" + shortCode };
+		}
 
-		/// <summary>Entries from data/leaderboard.json (a JSON array), at most entryCount of them.</summary>
+		/// <summary>data/downloadables/&lt;shortCode&gt;.png, or null when there is none.</summary>
+		string DownloadableFile(string shortCode)
+		{
+			string file = shortCode != null && s_Key.IsMatch(shortCode) ? Path.Combine(DataFolder, "downloadables", shortCode + ".png") : null;
+			return file != null && File.Exists(file) ? file : null;
+		}
+
+		/// <summary>
+		/// The entries of data/leaderboard.json (a JSON array) and every registered player (its
+		/// playerDetails.elo as LAST-Elo), ranked by LAST-Elo, at most entryCount of them.
+		/// </summary>
 		JsonObject Leaderboard(JsonObject request)
 		{
 			int count = request["entryCount"] is JsonValue n && n.TryGetValue(out int c) ? c : int.MaxValue;
-			JsonNode[] entries = ((ReadData("leaderboard.json") as JsonArray) ?? new JsonArray()).Take(count).Select(e => e?.DeepClone()).ToArray();
-			return new JsonObject { ["leaderboardShortCode"] = request["leaderboardShortCode"]?.DeepClone(), ["data"] = new JsonArray(entries) };
+			List<JsonObject> entries = ((ReadData("leaderboard.json") as JsonArray) ?? new JsonArray()).OfType<JsonObject>().Select(e => (JsonObject)e.DeepClone()).ToList();
+			lock (m_Lock)
+			{
+				foreach (Player p in m_Players.All)
+					entries.Add(new JsonObject { ["userId"] = p.UserId, ["userName"] = p.DisplayName, ["LAST-Elo"] = p.Document["playerDetails"]?["elo"]?.DeepClone() });
+			}
+			entries = entries.OrderByDescending(e => e["LAST-Elo"] is JsonValue v && v.TryGetValue(out double elo) ? elo : 0).ToList();
+			for (int i = 0; i < entries.Count; i++)
+				entries[i]["rank"] = i + 1;
+			return new JsonObject { ["leaderboardShortCode"] = request["leaderboardShortCode"]?.DeepClone(), ["data"] = new JsonArray(entries.Take(count).ToArray()) };
+		}
+
+		/// <summary>Sets the value at a document path ("playerDetails.is_developer") of a player; false when there is no such player.</summary>
+		public bool SetDocumentValue(string userId, string path, JsonNode value)
+		{
+			lock (m_Lock)
+			{
+				Player player = m_Players.ById(userId);
+				if (player == null)
+					return false;
+				Store(player.Document, new JsonObject { ["value"] = path }, new JsonObject { ["value"] = value });
+				m_Players.Save();
+				return true;
+			}
 		}
 
 		void Log(string line)

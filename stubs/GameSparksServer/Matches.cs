@@ -1,5 +1,5 @@
 // Game backend stand-in (a game's server is not rebuilt): it answers from data files and applies no
-// game rules. This part passes matchmaking and challenge messages between connected players.
+// game rules. This part passes matchmaking, challenge and friend messages between connected players.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -119,6 +119,24 @@ namespace GameSparksServer
 				await Notify(challenge, "Withdrawn", challenge.Challenged);
 			}
 			return new JsonObject { ["challengeInstanceId"] = id };
+		}
+
+		/// <summary>
+		/// An event answer's "forward": {"to": ATTR, "extCode": CODE, "answer": KEY}: when the request
+		/// attribute ATTR names another registered player, it gets .ScriptMessage CODE about this one
+		/// (PlayerId, DisplayName, AvatarId, Status 1: online), and the answer gets that player's name
+		/// and avatarId under KEY. Called under m_Lock.
+		/// </summary>
+		void Forward(Player from, JsonObject forward, JsonObject request, JsonObject answer)
+		{
+			Player to = m_Players.ById(request[forward["to"]?.ToString() ?? ""]?.ToString());
+			if (to == null || to == from)
+				return;
+			var about = new JsonObject { ["PlayerId"] = from.UserId, ["DisplayName"] = from.DisplayName, ["AvatarId"] = from.Document["playerDetails"]?["avatar_id"]?.DeepClone(), ["Status"] = 1 };
+			var message = new JsonObject { ["@class"] = ".ScriptMessage", ["extCode"] = forward["extCode"]?.ToString(), ["data"] = about };
+			_ = Task.Run(() => Push(to.UserId, message));
+			if (forward["answer"] != null)
+				answer[forward["answer"].ToString()] = new JsonObject { ["name"] = to.DisplayName, ["avatarId"] = to.Document["playerDetails"]?["avatar_id"]?.DeepClone() };
 		}
 
 		/// <summary>Sends .Challenge&lt;kind&gt;Message {challenge: {challengeId, shortCode, challenger: {id, name}}}.</summary>

@@ -55,6 +55,8 @@ namespace GameSparksServer
 		/// <summary>A new id in the backend's form: 24 lowercase hex digits.</summary>
 		public static string NewId() => Guid.NewGuid().ToString("N").Substring(0, 24);
 
+		public IEnumerable<Player> All => m_Players;
+
 		public Player ById(string userId) => userId == null ? null : m_Players.Find(p => p.UserId == userId);
 
 		public Player ByToken(string authToken) => string.IsNullOrEmpty(authToken) ? null : m_Players.Find(p => p.AuthToken == authToken);

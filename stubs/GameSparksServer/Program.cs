@@ -41,7 +41,8 @@ namespace GameSparksServer
 
 			Console.WriteLine("listening on " + backend.Address);
 			Console.WriteLine("data: " + backend.DataFolder + "  state: " + backend.StateFolder + "  config bundle: " + backend.ConfigBundleHash);
-			Console.WriteLine("type: message USERID|* EXTCODE [JSON]  (push a script message),  update-details on|off");
+			Console.WriteLine("type: message USERID|* EXTCODE [JSON]  (push a script message),  update-details on|off,");
+			Console.WriteLine("      answer EVENTKEY JSON|off  (answer that event so until off),  set USERID PATH JSON  (a value in a player's document)");
 			Console.Out.Flush();
 			new Thread(() => ReadConsole(backend)) { IsBackground = true }.Start();
 			quit.WaitOne();
@@ -49,13 +50,13 @@ namespace GameSparksServer
 			return 0;
 		}
 
-		/// <summary>The operator's console: pushes script messages and switches the update answer.</summary>
+		/// <summary>The operator's console: pushes script messages, switches the update answer, sets event answers and document values.</summary>
 		static void ReadConsole(Backend backend)
 		{
 			string line;
 			while ((line = Console.ReadLine()) != null)
 			{
-				string[] parts = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+				string[] parts = line.Trim().Split(' ', line.TrimStart().StartsWith("answer ") ? 3 : 4, StringSplitOptions.RemoveEmptyEntries);
 				if (parts.Length >= 3 && parts[0] == "message")
 				{
 					var data = parts.Length > 3 ? System.Text.Json.Nodes.JsonNode.Parse(parts[3]).AsObject() : null;
@@ -64,6 +65,17 @@ namespace GameSparksServer
 				else if (parts.Length == 2 && parts[0] == "update-details")
 				{
 					backend.UpdateDetails = parts[1] == "on";
+				}
+				else if (parts.Length == 3 && parts[0] == "answer")
+				{
+					if (parts[2] == "off")
+						backend.EventAnswers.TryRemove(parts[1], out _);
+					else
+						backend.EventAnswers[parts[1]] = System.Text.Json.Nodes.JsonNode.Parse(parts[2]).AsObject();
+				}
+				else if (parts.Length == 4 && parts[0] == "set")
+				{
+					Console.WriteLine(backend.SetDocumentValue(parts[1], parts[2], System.Text.Json.Nodes.JsonNode.Parse(parts[3])) ? "set" : "no such player");
 				}
 				else if (parts.Length > 0)
 				{

@@ -1,5 +1,5 @@
 // Stand-in for the engine's player loop: boot, frames (Start, FixedUpdate, Update, coroutines,
-// LateUpdate, end-of-frame destroys), pause/resume and quit. Driven by the host program.
+// LateUpdate, OnGUI, end-of-frame destroys), pause/resume and quit. Driven by the host program.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -125,6 +125,9 @@ namespace UnityEngine
 			StepCoroutines(Coroutine.WaitKind.Frame);
 			Guard(OnLateTick);
 			foreach (var b in Live()) if (b.m_Started && b.isActiveAndEnabled) Messages.Invoke(b, "LateUpdate", null, false);
+			GUILayout.BeginPass();
+			foreach (var b in Live()) if (b.m_Started && b.isActiveAndEnabled) Messages.Invoke(b, "OnGUI", null, false);
+			GUILayout.EndPass();
 			StepCoroutines(Coroutine.WaitKind.EndOfFrame);
 			RunDestroys();
 		}

@@ -9,13 +9,19 @@ using UnityEngine;
 namespace Helpshift
 {
 	/// <summary>
-	/// The SDK with no support service behind it: each call is logged and nothing else happens.
-	/// There is no FAQ or conversation screen, and the unread count callback
-	/// (didReceiveUnreadMessagesCount) never comes.
+	/// The SDK with no support service behind it: each call is logged. There is no FAQ or
+	/// conversation screen. An unread count request is answered on the next frame, as the SDK's
+	/// callback to the "HelpshiftManager" object (didReceiveUnreadMessagesCount), with the replies
+	/// the support team sent (AddReply, from the host) since the conversation was last shown: 0
+	/// while nobody answers.
 	/// </summary>
 	public class HelpshiftSdk
 	{
 		static readonly HelpshiftSdk s_Instance = new HelpshiftSdk();
+		int m_Unread;
+
+		/// <summary>A reply from the support team arrives (the host's stand-in for the service).</summary>
+		internal void AddReply() { m_Unread++; }
 
 		HelpshiftSdk()
 		{
@@ -44,11 +50,14 @@ namespace Helpshift
 		public void showConversation(Dictionary<string, object> configMap)
 		{
 			Debug.Log("[Helpshift] showConversation(" + Describe(configMap) + "): no support screen on this device");
+			m_Unread = 0;
 		}
 
 		public void requestUnreadMessagesCount(bool isAsync)
 		{
-			Debug.Log("[Helpshift] requestUnreadMessagesCount(" + (isAsync ? "true" : "false") + "): no support service, no answer");
+			Debug.Log("[Helpshift] requestUnreadMessagesCount(" + (isAsync ? "true" : "false") + "): " + m_Unread);
+			string count = m_Unread.ToString();
+			EngineLoop.Post(() => GameObject.Find("HelpshiftManager")?.SendMessage("didReceiveUnreadMessagesCount", count, SendMessageOptions.DontRequireReceiver));
 		}
 
 		public void setNameAndEmail(string userName, string email)
