@@ -27,10 +27,11 @@ namespace Host
 			return s_Loaded.Contains("Assets/" + name + ".unity");
 		}
 
-		/// <summary>Prints each visible text whose content changed since the last call.</summary>
+		/// <summary>Prints each visible text whose content changed, or that came (back) into view, since the last call.</summary>
 		internal static void PrintChangedTexts()
 		{
-			foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+			var visible = UnityEngine.Object.FindObjectsOfType<TMP_Text>();
+			foreach (var text in visible)
 			{
 				string now = text.text;
 				string was;
@@ -38,7 +39,7 @@ namespace Host
 				s_Shown[text] = now;
 				Console.WriteLine("[screen] " + Path(text.transform) + ": " + now);
 			}
-			foreach (var gone in s_Shown.Keys.Where(t => t == null).ToList()) s_Shown.Remove(gone);
+			foreach (var gone in s_Shown.Keys.Where(t => t == null || !t.isActiveAndEnabled || !visible.Contains(t)).ToList()) s_Shown.Remove(gone);
 		}
 
 		internal static string Path(Transform t)

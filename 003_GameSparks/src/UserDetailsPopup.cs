@@ -112,7 +112,7 @@ public class UserDetailsPopup : MonoBehaviour
 
                 if (changedAvatar)
                 {
-                    new Events.player_details_changed().Submit(Events.player_details_changed.event_type.name);
+                    new Events.player_details_changed().Submit(Events.player_details_changed.event_type.avatar_id);
                 }
             }
         });

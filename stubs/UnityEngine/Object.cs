@@ -195,10 +195,14 @@ namespace UnityEngine
 			if (value is IDictionary || value is IEnumerator) return value;
 			if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return value;
 			object dst = t.IsValueType ? Activator.CreateInstance(t) : NewInstance(t);
-			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
 			{
-				if (f.IsLiteral) continue;
-				f.SetValue(dst, CopyValue(f.GetValue(value), map));
+				// The base classes' private fields too (a UnityEvent's persistent calls); readonly and [NonSerialized] ones are not serialised.
+				foreach (var f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsLiteral || f.IsInitOnly || f.IsNotSerialized) continue;
+					f.SetValue(dst, CopyValue(f.GetValue(value), map));
+				}
 			}
 			return dst;
 		}
