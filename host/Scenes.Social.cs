@@ -196,6 +196,8 @@ namespace Host
 				}
 
 				Object("DeepLinkHandler", root.transform, typeof(DeepLinkHandler));
+				// The loader's downloader goes with the loader; the news images are downloaded by this one.
+				Object("FileDownloader", root.transform, typeof(FileDownloader));
 
 				// The developer tools, switched on for a developer account; the menu keeps itself (and the network window) across scenes.
 				var tools = Object("DebugTools", root.transform, typeof(DebugEnabler));

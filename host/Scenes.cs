@@ -53,8 +53,9 @@ namespace Host
 		/// <summary>The loader: the persistent managers, the loading screen and the startup chain.</summary>
 		static void BuildLoader()
 		{
-			Object("App", null, typeof(MagicBrickWars), typeof(SmartConsole), typeof(FileDownloader));
+			Object("App", null, typeof(MagicBrickWars), typeof(SmartConsole));
 			var gameSparks = Object("GameSparks", null, typeof(GameSparksUnity), typeof(GameSparksManager));
+			Object("FileDownloader", null, typeof(FileDownloader));
 			Object("Attribution", null, typeof(GameSparksManager).Assembly.GetType("Ixrero.Attribution.AttributionSystem"));
 
 			var canvas = UI("LoadingScreen", null, typeof(Canvas), typeof(LoadingScreen));

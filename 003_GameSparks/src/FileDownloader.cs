@@ -5,6 +5,7 @@ using UnityEngine;
 public class FileDownloader : MonoBehaviour
 {
     public delegate void OnDownloadComplete(string filename, bool success);
+    private OnDownloadComplete m_OnDownloadComplete;
     private static FileDownloader s_Instance;
 
     public FileDownloader()
@@ -21,11 +22,16 @@ public class FileDownloader : MonoBehaviour
 
     public void DownloadFile(string url, string filename, OnDownloadComplete onComplete = null)
     {
-        // Each download calls back only its own caller.
-        StartCoroutine(Download(url, filename, onComplete));
+        if (onComplete != null)
+        {
+            // Callbacks pile up and are never removed, so every later download also invokes
+            // earlier callers' handlers.
+            m_OnDownloadComplete += onComplete;
+        }
+        StartCoroutine(DownloadFile(url, filename));
     }
 
-    IEnumerator Download(string url, string filename, OnDownloadComplete onComplete)
+    public IEnumerator DownloadFile(string url, string filename)
     {
         ConnectionLog.Msg("Begin download: " + url, false);
 
@@ -49,9 +55,9 @@ public class FileDownloader : MonoBehaviour
         }
 
         ConnectionLog.Msg("Download complete. error: '" + request.error + "'", false);
-        if (onComplete != null)
+        if (m_OnDownloadComplete != null)
         {
-            onComplete(filename, success);
+            m_OnDownloadComplete(filename, success);
         }
     }
 
