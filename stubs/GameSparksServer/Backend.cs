@@ -405,8 +405,9 @@ namespace GameSparksServer
 
 		/// <summary>
 		/// LogEventRequest / LogChallengeEventRequest: the event's answer (EventAnswers, else
-		/// data/events/&lt;key&gt;.json). Its "error" fails the request; its "store" map (request
-		/// attribute to document path) keeps attributes the client sent; its sections that the
+		/// data/events/&lt;key&gt;.json). Its "error" fails the request, as does an empty or missing
+		/// attribute it lists as "required"; its "forward" tells another player (Matches.cs); its
+		/// "store" map (request attribute to document path) keeps attributes the client sent; its sections that the
 		/// document has replace them; the rest goes into the answer. PlayerLogin adds updateDetails
 		/// when login.json's sendUpdateDetails or UpdateDetails is set. (ChangeUserDetailsRequest
 		/// comes here with its own answer: a store of displayName.)

@@ -42,7 +42,7 @@ namespace GameSparksServer
 			Console.WriteLine("listening on " + backend.Address);
 			Console.WriteLine("data: " + backend.DataFolder + "  state: " + backend.StateFolder + "  config bundle: " + backend.ConfigBundleHash);
 			Console.WriteLine("type: message USERID|* EXTCODE [JSON]  (push a script message),  update-details on|off,");
-			Console.WriteLine("      answer EVENTKEY JSON|off  (answer that event so until off),  set USERID PATH JSON  (a value in a player's document)");
+			Console.WriteLine("      answer EVENTKEY JSON|off  (that event's answer until off),  set USERID PATH JSON  (a value in a player's document)");
 			Console.Out.Flush();
 			new Thread(() => ReadConsole(backend)) { IsBackground = true }.Start();
 			quit.WaitOne();
