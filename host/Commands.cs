@@ -42,6 +42,7 @@ namespace Host
 			Add("board", "- shows the match board (units and blocks per cell) and each unit's health", a => Scenes.PrintBoard());
 			Add("console", "LINE - types a line into the developer console (SmartConsole)", a => { SmartConsole.ExecuteLine(string.Join(" ", a)); Program.Skip(2 * Program.FrameTime); });
 			Touch.Register();
+			Device.Register();
 		}
 
 		internal static void Run(string line)

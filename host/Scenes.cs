@@ -122,6 +122,7 @@ namespace Host
 
 			var version = UI("VersionLabel", root.transform, typeof(TextMeshProUGUI), typeof(VersionStringComponent));
 			version.GetComponent<VersionStringComponent>().m_Text = version.GetComponent<TextMeshProUGUI>();
+			BuildFramePopups(root);
 		}
 
 		/// <summary>A front-end page: its content root, which the frame moves into its swiping list, and what the page holds.</summary>
@@ -146,6 +147,7 @@ namespace Host
 		static partial void BuildSocialPage(GameObject root);
 		static partial void BuildNewsPage(GameObject root);
 		static partial void BuildTopPanel(GameObject topPanel);
+		static partial void BuildFramePopups(GameObject root);
 		static partial void BuildGameplay();
 	}
 }

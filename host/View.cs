@@ -29,7 +29,7 @@ namespace Host
 
 		static string s_Page;
 
-		/// <summary>Prints the front-end page in view when it changed, then each visible text whose content changed since the last call.</summary>
+		/// <summary>Prints the front-end page in view when it changed, then each visible text whose content changed, or that came (back) into view, since the last call.</summary>
 		internal static void PrintChangedTexts()
 		{
 			var frame = MainFrameController.Instance;
@@ -39,7 +39,8 @@ namespace Host
 				s_Page = page.m_Content.name;
 				Console.WriteLine("[page] " + s_Page);
 			}
-			foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+			var visible = UnityEngine.Object.FindObjectsOfType<TMP_Text>();
+			foreach (var text in visible)
 			{
 				string now = text.text;
 				string was;
@@ -47,7 +48,7 @@ namespace Host
 				s_Shown[text] = now;
 				Console.WriteLine("[screen] " + Path(text.transform) + ": " + now);
 			}
-			foreach (var gone in s_Shown.Keys.Where(t => t == null).ToList()) s_Shown.Remove(gone);
+			foreach (var gone in s_Shown.Keys.Where(t => t == null || !t.isActiveAndEnabled || !visible.Contains(t)).ToList()) s_Shown.Remove(gone);
 		}
 
 		internal static string Path(Transform t)

@@ -195,12 +195,12 @@ namespace UnityEngine
 			if (value is IDictionary || value is IEnumerator) return value;
 			if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return value;
 			object dst = t.IsValueType ? Activator.CreateInstance(t) : NewInstance(t);
-			for (Type declaring = t; declaring != null && declaring != typeof(object); declaring = declaring.BaseType)
+			for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
 			{
-				// Base classes' private fields too (a UnityEvent's persistent calls live in its base).
-				foreach (var f in declaring.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				// The base classes' private fields too (a UnityEvent's persistent calls); readonly and [NonSerialized] ones are not serialised.
+				foreach (var f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsLiteral) continue;
+					if (f.IsLiteral || f.IsInitOnly || f.IsNotSerialized) continue;
 					f.SetValue(dst, CopyValue(f.GetValue(value), map));
 				}
 			}
