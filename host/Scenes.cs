@@ -30,6 +30,7 @@ namespace Host
 				SceneManager.RegisterBuilder("FrontEnd/" + name, () => BuildPage(name));
 			}
 			SceneManager.RegisterBuilder("Gameplay", () => BuildGameplay());
+			SceneManager.RegisterBuilder(MiningScene, BuildMining);
 			return First;
 		}
 
@@ -75,6 +76,8 @@ namespace Host
 		static void BuildFrontEnd()
 		{
 			var root = UI("MainFrame", null, typeof(Canvas), typeof(CanvasGroup), typeof(MainFrameController));
+			PageParts.Stretch(root);
+			root.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
 			var frame = root.GetComponent<MainFrameController>();
 			frame.m_RootCanvasGroup = root.GetComponent<CanvasGroup>();
 			frame.m_MenuPageScenes = Pages;
@@ -82,6 +85,8 @@ namespace Host
 
 			var swipie = UI("Swipie", root.transform, typeof(SwipieController), typeof(Swipie)).GetComponent<Swipie>();
 			var content = UI("Content", swipie.transform);
+			PageParts.Stretch(swipie.gameObject);
+			PageParts.Stretch(content);
 			swipie.m_ContentRoot = content;
 			frame.m_Swipie = swipie;
 			frame.m_ContentRoot = content;
@@ -92,10 +97,16 @@ namespace Host
 			shelf.m_Buttons = new System.Collections.Generic.List<ShelfButton>();
 			foreach (var page in Pages)
 			{
-				var button = UI(page.Substring(4) + "Button", shelf.transform, typeof(ShelfButton), typeof(BasicButton));
+				var button = UI(page.Substring(4) + "Button", shelf.transform, typeof(ShelfButton), typeof(BasicButton), typeof(UnityEngine.UI.Button));
+				button.GetComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(shelf, "UI_OnButtonClicked", shelf.m_Buttons.Count);
 				var label = UI("Label", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 				label.text = page.Substring(4);
 				button.GetComponent<ShelfButton>().m_LabelComponent = label;
+				if (page == "scn_Forge")
+				{
+					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+					button.AddComponent<ForgeItemNotificationSetter>();
+				}
 				if (page == "scn_News")
 				{
 					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
@@ -111,6 +122,7 @@ namespace Host
 
 			var version = UI("VersionLabel", root.transform, typeof(TextMeshProUGUI), typeof(VersionStringComponent));
 			version.GetComponent<VersionStringComponent>().m_Text = version.GetComponent<TextMeshProUGUI>();
+			BuildFramePopups(root);
 		}
 
 		/// <summary>A front-end page: its content root, which the frame moves into its swiping list, and what the page holds.</summary>
@@ -119,7 +131,7 @@ namespace Host
 			var root = UI(name, null, typeof(CanvasGroup), typeof(FrameContent));
 			switch (name)
 			{
-				case "scn_Battle": BuildBattlePage(root); break;
+				case "scn_Battle": BuildBattlePage(root); BuildChests(root); break;
 				case "scn_Cards": BuildCardsPage(root); break;
 				case "scn_Forge": BuildForgePage(root); break;
 				case "scn_Social": BuildSocialPage(root); break;
@@ -129,11 +141,13 @@ namespace Host
 
 		// What each page and scene holds, built in its own file.
 		static partial void BuildBattlePage(GameObject root);
+		static partial void BuildChests(GameObject root);
 		static partial void BuildCardsPage(GameObject root);
 		static partial void BuildForgePage(GameObject root);
 		static partial void BuildSocialPage(GameObject root);
 		static partial void BuildNewsPage(GameObject root);
 		static partial void BuildTopPanel(GameObject topPanel);
+		static partial void BuildFramePopups(GameObject root);
 		static partial void BuildGameplay();
 	}
 }
