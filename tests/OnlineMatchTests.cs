@@ -119,6 +119,35 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnAcceptedFriendChallengeStartsTheOnlineMatchWithTheChallengerHosting()
+		{
+			using (var challenger = Start())
+			using (var friend = Start())
+			{
+				var both = new[] { challenger, friend };
+				Do(both, "wait-scene FrontEnd/scn_FrontEnd", "wait 2", "tap Shelf/SocialButton", "wait 1");
+				string link = Regex.Match(Do(new[] { challenger }, "tap InviteButton", "wait 0.5")[0], @"brickwars://friends/accept/\w+").Value;
+				Do(new[] { friend }, "url " + link, "wait 1");
+				Do(new[] { challenger }, "wait 0.5", "tap FriendRow(Clone)/BattleButton#2", "wait 0.5");
+				Do(new[] { friend }, "wait 0.5", "tap AcceptButton", "wait-scene Gameplay 30");
+				Do(new[] { challenger }, "wait-scene Gameplay 30");
+				for (int i = 0; i < 10 && !both.All(h => h.Output.Contains("VsIntro/OpponentName")); i++) Do(both, "wait 1");
+
+				// The challenge's id names the match: the challenger creates and hosts it, the friend finds and joins it.
+				Assert.Equal(2, Count(BackendLog, "-> .ChallengeStartedMessage"));
+				string match = Regex.Match(challenger.Output, @"\[NetworkMatch\] CreateMatch (\w+): \d+").Groups[1].Value;
+				Assert.Contains("[NetworkMatch] ListMatches " + match + ": 1", friend.Output);
+				Assert.Matches(@"\[NetworkMatch\] JoinMatch \d+: 127\.0\.0\.1:\d+", friend.Output);
+				Assert.DoesNotContain("CreateMatch", friend.Output);
+				Assert.Equal(Name(challenger.Output, "PlayerName"), Name(friend.Output, "OpponentName"));
+				Assert.Equal(Name(friend.Output, "PlayerName"), Name(challenger.Output, "OpponentName"));
+				Assert.Equal(2, Count(BackendLog, "GameBegin ArenaId=5000 "));
+				challenger.Finish();
+				friend.Finish();
+			}
+		}
+
+		[Fact]
 		public void ReadyRequestReadyAndTurnPacketsSentToThePeersArriveWhole()
 		{
 			Application.DataRoot = HostProcess.NewDataDir();
