@@ -111,16 +111,6 @@ namespace Host
 			internal static void Frame(GameObject root)
 			{
 				var frame = root.GetComponent<MainFrameController>();
-				// The overlay canvas covers the screen (centred on it) and the swiping pages fill it, so a swipe moves a page width.
-				((RectTransform)root.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
-				root.transform.localPosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-				foreach (var stretched in new[] { frame.m_Swipie.transform, frame.m_ContentRoot.transform })
-				{
-					var rect = (RectTransform)stretched;
-					rect.anchorMin = Vector2.zero;
-					rect.anchorMax = Vector2.one;
-					rect.sizeDelta = Vector2.zero;
-				}
 				var error = Popup("ErrorPopup", root.transform, null, typeof(ErrorMessagePopupController));
 				frame.m_ErrorPopup = error.GetComponent<ErrorMessagePopupController>();
 				frame.m_ErrorPopup.m_Popup = error;
