@@ -126,9 +126,6 @@ namespace Tests
 				Do(a, "tap WaitingForOpponentPopup/CancelButton", "wait 0.5");
 				Do(b, "wait 0.5");
 				Assert.Contains("ChallengesInfo(Clone)/Text: No challenges: battle a friend!", b.Output.Substring(fromB));
-				Do(a, "tap FriendRow(Clone)/BattleButton#2", "wait 0.5");
-				Assert.Contains("JoiningChallengePopup/Text: Joining the battle...", Do(b, "wait 0.5", "tap AcceptButton", "wait 0.5"));
-				Assert.Equal(2, Count(BackendLog, ".ChallengeStartedMessage"));
 
 				// Removed on one side, told on the other; a status pushed by the backend.
 				fromA = a.Output.Length;
@@ -140,10 +137,16 @@ namespace Tests
 				Do(a, "wait 0.5");
 				Assert.Contains("FriendRow(Clone)/Status: busy", a.Output.Substring(fromA));
 
+				// Friends again through the link; the challenge accepted last, as it takes both into the online match.
+				Do(b, "url " + link, "wait 0.5");
+				Do(a, "wait 0.5", "tap FriendRow(Clone)/BattleButton#2", "wait 0.5");
+				Assert.Contains("JoiningChallengePopup/Text: Joining the battle...", Do(b, "wait 0.5", "tap AcceptButton", "wait 0.5"));
+				Assert.Equal(2, Count(BackendLog, ".ChallengeStartedMessage"));
+
 				Do(both, "pause", "resume", "wait 2");
 			}
 			Assert.Equal("social_screen", Events("friend_request").Single()["location"].GetValue<string>());
-			Assert.Equal("open_url", Events("friend_accept").Single()["location"].GetValue<string>());
+			Assert.Equal(new[] { "open_url", "open_url" }, Events("friend_accept").Select(e => e["location"].GetValue<string>()));
 			Assert.Equal(new[] { 3, 3, 1, 1, 1 }, new[] { "issued", "received", "rejected", "cancelled", "accepted" }.Select(e => Events("friend_challenge_" + e).Count));
 		}
 
