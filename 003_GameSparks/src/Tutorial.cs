@@ -63,6 +63,7 @@ public class Tutorial : MonoBehaviour {
             while(m_currentStep < Stages.Count) {
                 TutorialStage stage = Stages[m_currentStep];
                 foreach (TutorialStep step in stage.Steps) {
+                    step.SourceTutorial = this;
                     step.PerformStep();
                 }
                 DestroyCurrentStep();
@@ -94,6 +95,7 @@ public class Tutorial : MonoBehaviour {
         tutorial_progress.Submit(Name, m_currentStep, nextStage.Name);
 
         foreach (TutorialStep step in nextStage.Steps) {
+            step.SourceTutorial = this;
             step.PerformStep();
         }
 
