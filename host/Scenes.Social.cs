@@ -111,8 +111,7 @@ namespace Host
 			internal static void Frame(GameObject root)
 			{
 				var frame = root.GetComponent<MainFrameController>();
-				// The overlay canvas covers the screen (centred on it) and the swiping pages fill it, so a swipe moves a page width.
-				((RectTransform)root.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+				// The overlay canvas covers the screen (stretched over it and centred on it) and the swiping pages fill it, so a swipe moves a page width.
 				root.transform.localPosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
 				foreach (var stretched in new[] { frame.m_Swipie.transform, frame.m_ContentRoot.transform })
 				{
