@@ -93,8 +93,8 @@ public class MusicPlayer : MonoBehaviour
         m_playlist.m_loopType = playlist.m_loopType;
         m_playlist.m_transitionType = playlist.m_transitionType;
         m_playlist.ReShuffle();    // Will only reshuffle if the play order is shuffled
-        // Zero here makes SetupNextTrack's default -1 advance to index 1 (or wrap) rather than 0.
-        m_playlist.CurrentTrackIndex = 0;
+        // -1 (nothing played yet) makes SetupNextTrack's default advance start at the first track.
+        m_playlist.CurrentTrackIndex = -1;
         if (!SetupNextTrack())
         {
             return false;

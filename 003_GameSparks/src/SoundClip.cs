@@ -41,8 +41,9 @@ public class SoundClip : ISound
             parentContext = new SoundPlaybackContext(audioSourceProvider);
         }
 
-        parentContext.AddSource(source);
+        // The source's volume is set first: taking ownership keeps it as the level fades aim for.
         SetupParametersForPlay(source.m_source, position, parentSoundProperties);
+        parentContext.AddSource(source);
         source.m_source.PlayDelayed(delay);
     }
 
