@@ -152,8 +152,8 @@ namespace Host
 				var settings = Popup("SettingsPopup", root.transform, "Settings", typeof(SettingsPopup));
 				var options = settings.GetComponent<SettingsPopup>();
 				options.m_SupportButton = Badged(Basic("SupportButton", settings.transform, options, "UI_Support", "Support"));
-				ButtonTo("MusicButton", settings.transform, options, "UI_ToggleMusic", "Music");
-				ButtonTo("SoundButton", settings.transform, options, "UI_ToggleSound", "Sound");
+				MuteToggle(Basic("MusicButton", settings.transform, options, "UI_ToggleMusic", "Music"), GameAudio.MusicGroup, "MusicEnabled");
+				MuteToggle(Basic("SoundButton", settings.transform, options, "UI_ToggleSound", "Sound"), GameAudio.SoundGroup, "SoundEnabled");
 				options.m_FacebookDisconnectedButton = ButtonTo("FacebookConnectButton", settings.transform, options, "UI_OnConnectFacebook", "Connect Facebook").gameObject;
 				options.m_FacebookConnectedButton = ButtonTo("FacebookDisconnectButton", settings.transform, options, "UI_OnDisconnectFacebook", "Disconnect Facebook").gameObject;
 				ButtonTo("FeedbackButton", settings.transform, feedback, "ShowPopup", "Feedback");

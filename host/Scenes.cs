@@ -29,8 +29,8 @@ namespace Host
 				string name = page;
 				SceneManager.RegisterBuilder("FrontEnd/" + name, () => BuildPage(name));
 			}
-			SceneManager.RegisterBuilder("Gameplay", () => BuildGameplay());
-			SceneManager.RegisterBuilder(MiningScene, BuildMining);
+			SceneManager.RegisterBuilder("Gameplay", () => { BuildGameplay(); BuildGameplayAudio(); BuildGameplayTutorial(); });
+			SceneManager.RegisterBuilder(MiningScene, () => { BuildMining(); BuildMiningAudio(); });
 			return First;
 		}
 
@@ -70,6 +70,7 @@ namespace Host
 			var startup = Object("StartupManager", null, typeof(StartupManager)).GetComponent<StartupManager>();
 			startup.m_LoadingScreen = loading;
 			startup.m_InitialScene = FrontEnd;
+			BuildLoaderAudio();
 		}
 
 		/// <summary>The front end's frame: the swiping pages, the top panel and the shelf; the pages come from their own scenes.</summary>
@@ -123,6 +124,8 @@ namespace Host
 			var version = UI("VersionLabel", root.transform, typeof(TextMeshProUGUI), typeof(VersionStringComponent));
 			version.GetComponent<VersionStringComponent>().m_Text = version.GetComponent<TextMeshProUGUI>();
 			BuildFramePopups(root);
+			BuildFrontEndAudio(root);
+			BuildTutorialUI(root);
 		}
 
 		/// <summary>A front-end page: its content root, which the frame moves into its swiping list, and what the page holds.</summary>
@@ -137,6 +140,8 @@ namespace Host
 				case "scn_Social": BuildSocialPage(root); break;
 				case "scn_News": BuildNewsPage(root); break;
 			}
+			BuildPageAudio(name, root);
+			BuildPageTutorial(name, root);
 		}
 
 		// What each page and scene holds, built in its own file.
@@ -149,5 +154,14 @@ namespace Host
 		static partial void BuildTopPanel(GameObject topPanel);
 		static partial void BuildFramePopups(GameObject root);
 		static partial void BuildGameplay();
+		// The audio (Scenes.Audio.cs) and the tutorials (Scenes.Tutorials.cs) each scene holds.
+		static partial void BuildLoaderAudio();
+		static partial void BuildFrontEndAudio(GameObject root);
+		static partial void BuildPageAudio(string name, GameObject root);
+		static partial void BuildMiningAudio();
+		static partial void BuildGameplayAudio();
+		static partial void BuildTutorialUI(GameObject canvas);
+		static partial void BuildPageTutorial(string name, GameObject root);
+		static partial void BuildGameplayTutorial();
 	}
 }

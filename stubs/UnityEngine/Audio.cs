@@ -28,6 +28,9 @@ namespace UnityEngine
 		float m_PausedAt;
 		float m_StoppedTime;
 
+		/// <summary>Raised when a source starts playing (true) or is stopped while playing (false); the host prints it.</summary>
+		internal static event Action<AudioSource, bool> OnPlayChanged;
+
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
@@ -46,6 +49,9 @@ namespace UnityEngine
 		/// <summary>Seconds of the clip played since the start (or the delayed start), at the current pitch.</summary>
 		float Elapsed { get { return Math.Max(0f, Time.time - m_StartTime) * Math.Abs(pitch) + m_StartOffset; } }
 		bool Finished { get { return !loop && pitch != 0f && clip != null && Elapsed >= clip.length; } }
+
+		/// <summary>Seconds until a delayed start begins (0 once it has).</summary>
+		internal float Delay { get { return m_Playing ? Math.Max(0f, m_StartTime - Time.time) : 0f; } }
 
 		public bool isPlaying { get { Settle(); return m_Playing && !m_Paused && clip != null; } }
 
@@ -84,9 +90,11 @@ namespace UnityEngine
 			m_StartTime = Time.time + Math.Max(0f, delay);
 			m_Playing = true;
 			m_Paused = false;
+			OnPlayChanged?.Invoke(this, true);
 		}
 		public void Stop()
 		{
+			if (isPlaying) OnPlayChanged?.Invoke(this, false);
 			m_Playing = false;
 			m_Paused = false;
 			m_StoppedTime = 0f;
