@@ -168,7 +168,9 @@ public class MusicPlayer : MonoBehaviour
 
     public bool PlayPreviousTrack()
     {
-        if (!SetupNextTrack(m_playlist.CurrentTrackIndex - 1))
+        // The first track has none before it, as the last has none after it (index -1 would ask
+        // the playlist for its next track instead).
+        if (m_playlist.CurrentTrackIndex <= 0 || !SetupNextTrack(m_playlist.CurrentTrackIndex - 1))
         {
             return false;
         }
