@@ -43,6 +43,7 @@ namespace Host
 			Add("console", "LINE - types a line into the developer console (SmartConsole)", a => { SmartConsole.ExecuteLine(string.Join(" ", a)); Program.Skip(2 * Program.FrameTime); });
 			Touch.Register();
 			Device.Register();
+			GameAudio.RegisterCommands();
 		}
 
 		internal static void Run(string line)

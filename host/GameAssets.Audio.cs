@@ -63,7 +63,11 @@ namespace Host
 			FrontEndMusic = Playlist("FrontEndMusic", MusicPlaylist.PlayOrder.Sequential, 2f, Enumerable.Range(1, 3).Select(i => Music("FrontEnd_" + i, 30f)).ToArray());
 			BattleMusic = Playlist("BattleMusic", MusicPlaylist.PlayOrder.Shuffled, 1f, Enumerable.Range(1, 3).Select(i => Music("Battle_" + i, 40f)).ToArray());
 			ResultsTheme = Music("Results", 12f);
+		}
 
+		/// <summary>Prints each clip as it starts or is stopped, and adds the audio command.</summary>
+		internal static void RegisterCommands()
+		{
 			AudioSource.OnPlayChanged += (source, playing) => Console.WriteLine("[audio] " + Describe(source, playing));
 			Commands.Add("audio", "- shows the clips playing now (volume, mixer group) and the mixer's group volumes", a => PrintPlaying());
 		}

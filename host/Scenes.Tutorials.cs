@@ -61,8 +61,8 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The match's tutorial, once the front end's is done, from the start of play: a forced card onto the one open
-		/// cell, an enemy unit to beat, a forced block formation, a weakened enemy wall and a short clock, to the end.
+		/// The match's tutorial, once the front end's is done: a forced card onto the one open cell, an enemy unit to
+		/// beat, a forced block formation, a weakened enemy wall and a short clock, to the end.
 		/// </summary>
 		static partial void BuildGameplayTutorial()
 		{
@@ -71,8 +71,8 @@ namespace Host
 			BuildTutorialUI(hud);
 			Transform unitButton = hud.transform.Find("Bottom/UnitButton0Slot/UnitButton0"), blockButton = hud.transform.Find("Bottom/BlockButtonSlot/BlockButton");
 
+			// From the wait for both players, before the hand is dealt onto the buttons.
 			var tutorial = NewTutorial(MatchTutorial, null, typeof(GameStateTrigger));
-			tutorial.GetComponent<GameStateTrigger>().TargetState = GameManager.GameState.GAME;
 			tutorial.gameObject.AddComponent<TutorialCompleteCondition>().PriorTutorials.Add(FrontEndTutorial);
 
 			var persona = ScriptableObject.CreateInstance<AI_Persona>();
@@ -83,15 +83,14 @@ namespace Host
 			persona.m_LanePlayChance = new[] { 1 };
 			persona.m_ForcedDeckCards = new[] { 1001 };
 			var open = new GameBoard.CellCoord { m_CellX = 4, m_CellZ = 1 };
+			Stage(tutorial, "Setup", Step<ForcePlayerCard>(s => { s.CardId = 1001; s.Slot = 0; }), Step<DisableBoardCells>(s => s.Exceptions.Add(open)),
+				Step<WaitForGameState>(s => s.State = GameManager.GameState.GAME));
 			Stage(tutorial, "Intro", Step<SetAIPersona>(s => s.Persona = persona), Step<ControlAIPlayer>(s => s.EnableAIPlayer = false),
-				Step<ControlSimulation>(s => { s.EnableSim = false; s.ResetOnStepEnd = true; }),
-				Step<ForcePlayerCard>(s => { s.CardId = 1001; s.Slot = 0; }),
-				Step<ForceBlockFormation>(s => s.Formation = "-1,-1,-1,-1,-1\n-1,-1,-1,-1,-1\n-1,0,0,0,-1\n-1,-1,-1,-1,-1\n-1,-1,-1,-1,-1"),
-				Step<DisableBoardCells>(s => s.Exceptions.Add(open)),
-				Dialogue("Welcome to training! Tap to continue.", true));
+				Step<ControlSimulation>(s => { s.EnableSim = false; s.ResetOnStepEnd = true; }), Dialogue("Welcome to training! Tap to continue.", true));
 			Stage(tutorial, "Deploy", Dialogue("Drag your card onto the open cell.", false), Highlight(unitButton), Hand(unitButton), Step<WaitForPlayerCommand>(s => s.Commandtype = UserCommand.Type.Unit));
 			Stage(tutorial, "Enemy", Step<DeployUnit>(s => { s.CardId = 1001; s.x = 4; s.z = 10; }), Dialogue("An enemy! Your unit will fight it.", false), Step<WaitForUnitDeath>(s => s.Type = WaitForUnitDeath.ObjectType.Unit));
-			Stage(tutorial, "Blocks", Step<EnableBoardCells>(), Dialogue("Place blocks to guard your lanes.", false), Highlight(blockButton), Hand(blockButton), Step<WaitForPlayerCommand>(s => s.Commandtype = UserCommand.Type.Block));
+			Stage(tutorial, "Blocks", Step<EnableBoardCells>(), Step<ForceBlockFormation>(s => s.Formation = "-1,-1,-1,-1,-1\n-1,-1,-1,-1,-1\n-1,0,0,0,-1\n-1,-1,-1,-1,-1\n-1,-1,-1,-1,-1"),
+				Dialogue("Place blocks to guard your lanes.", false), Highlight(blockButton), Hand(blockButton), Step<WaitForPlayerCommand>(s => s.Commandtype = UserCommand.Type.Block));
 			Stage(tutorial, "Finish", Step<DealDamage>(s => s.Damage = 1), Step<SetGameTime>(s => s.Time = (Fix64)30), Step<ControlAIPlayer>(s => s.EnableAIPlayer = true),
 				Dialogue("Their wall is cracked and 30 seconds are left. Win!", false), Step<WaitForGameState>(s => s.State = GameManager.GameState.GAME_OVER));
 			Stage(tutorial, "Results", Step<WaitForGameEnd>());

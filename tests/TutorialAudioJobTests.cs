@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using AnalyticsServer;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The tutorials, the sounds and the music, run as a user plays, through the host against the backend and
+	/// collector stand-ins in this process.
+	/// </summary>
+	public class TutorialAudioJobTests : IDisposable
+	{
+		const string FrontEnd = "wait-scene FrontEnd/scn_FrontEnd";
+		const string Tap = "touch 540 960";
+		const string Upload = "pause; resume; wait 2";
+		readonly GameSparksServer.Backend m_Backend = new GameSparksServer.Backend();
+		readonly Collector m_Collector = new Collector { Output = null };
+		readonly string m_Data = HostProcess.NewDataDir();
+
+		public TutorialAudioJobTests()
+		{
+			m_Backend.StateFolder = HostProcess.NewDataDir();
+			m_Backend.Output = TextWriter.Null;
+			m_Backend.Start(0);
+			m_Collector.Start(0);
+		}
+
+		public void Dispose()
+		{
+			m_Backend.Dispose();
+			m_Collector.Dispose();
+		}
+
+		Dictionary<string, string> Env()
+		{
+			return new Dictionary<string, string> { { "GAMESPARKS_PORT", m_Backend.Port.ToString() }, { "ANALYTICS_SERVER_URL", m_Collector.BaseUrl.TrimEnd('/') } };
+		}
+
+		string Run(params string[] commands) { return HostProcess.Run(m_Data, Env(), string.Join(";", commands)); }
+
+		static int Index(string output, string part, int from = 0)
+		{
+			int at = output.IndexOf(part, from, StringComparison.Ordinal);
+			Assert.True(at >= 0, "missing: " + part + "\n" + output);
+			return at;
+		}
+
+		/// <summary>Asserts that the parts appear in this order.</summary>
+		static void InOrder(string output, params string[] parts)
+		{
+			int at = 0;
+			foreach (var part in parts) at = Index(output, part, at) + part.Length;
+		}
+
+		static List<string> Played(string output, string clipPrefix)
+		{
+			return Regex.Matches(output, @"\[audio\] (" + clipPrefix + @"\w*) plays").Select(m => m.Groups[1].Value).ToList();
+		}
+
+		[Fact]
+		public void ANewPlayerIsWalkedFromTheFreeChestThroughATrainingBattleAndNotAgain()
+		{
+			string output = Run(FrontEnd, "wait 2", Tap, "wait 0.5", "tap FreeChest", "wait 2", "tap DoneButton", "wait 1", Tap, "wait-scene Gameplay", "wait 4",
+				Tap, "wait 0.5", "hand", "press UnitButton0", "drag cell 4 1", "release", "skip 20", "hand", "tap BlockButton", "touch cell 6 2", "skip 60", "wait 2",
+				"tap ContinueButton", "wait 2", Upload);
+
+			InOrder(output, "Dialogue/Text: Welcome, commander!", "Dialogue/Text: A free chest is waiting", "[audio] Pop plays", "[audio] ChestOpen plays",
+				"Dialogue/Text: Your reward!", "Dialogue/Text: Now learn to fight", "[scene] Gameplay loaded", "OpponentName: Training Bot", "OpponentScore/Text: 3", "Dialogue/Text: Welcome to training!",
+				"Dialogue/Text: Drag your card", "[hand] UnitButton0: Card 1001 [1001] cost 2", "Dialogue/Text: An enemy!", "[audio] Death plays",
+				"Dialogue/Text: Place blocks", "[hand] BlockButton: .###.", "> touch cell 6 2", "Time/Text: 0:29", "OpponentScore/Text: ", "Dialogue/Text: Their wall is cracked", "Broadcast 'AnimEventCallback_WaitForResults'",
+				"[audio] Fanfare plays", "[scene] FrontEnd/scn_FrontEnd loaded");
+			Assert.Single(Played(output, "ChestOpen"));
+			Assert.Single(Played(output, "Fanfare"));
+			Assert.Equal(new[] { "True\tFree Chest Tutorial", "True\tBattle Tutorial" }, File.ReadAllLines(Path.Combine(m_Data, "persistent", "tutorial_states")));
+			var events = m_Collector.Received.Select(l => JsonNode.Parse(l)).ToList();
+			Func<string, IEnumerable<string>> names = type => events.Where(e => (string)e["event_type"] == type).Select(e => (string)e["data"]["tutorial_name"]);
+			Assert.Equal(new[] { "Free Chest Tutorial", "Battle Tutorial" }, names("tutorial_complete"));
+			Assert.Equal(5 + 7, names("tutorial_progress").Count());
+
+			string again = Run(FrontEnd, "wait 2", Tap, "wait 0.5");
+			Assert.DoesNotContain("TutorialDialogue", again);
+		}
+
+		[Fact]
+		public void ADeveloperSkippingAllTutorialsGoesThroughTheRestAtOnce()
+		{
+			using (var host = new HostProcess(m_Data, Env(), FrontEnd + "; wait 1; player"))
+			{
+				string id = Regex.Match(host.Finish(), @"player \w+ \((\w+)\)").Groups[1].Value;
+				m_Backend.SetDocumentValue(id, "playerDetails.is_developer", true);
+			}
+			string output = Run(FrontEnd, "wait 2", "gui Debug", "gui Tutorials", "gui Skip tutorials", "key Tab", Tap, "wait-scene Gameplay", "wait 4");
+
+			InOrder(output, "Dialogue/Text: Welcome, commander!", "[Skip tutorials [ON]]", "[scene] Gameplay loaded");
+			Assert.DoesNotContain("Training Bot", output);
+			Assert.DoesNotContain("Welcome to training", output);
+			Assert.False(File.Exists(Path.Combine(m_Data, "persistent", "tutorial_states")));
+		}
+
+		[Fact]
+		public void SoundsAndMusicPlayByTheirRulesAndMutingIsKeptForTheNextStart()
+		{
+			string output = Run(FrontEnd, "wait 2", "tap Shelf/CardsButton", "tap Shelf/ForgeButton", "wait 1", "tap Shelf/BattleButton", "wait 1", "tap Shelf/SocialButton",
+				"wait 4", "tap Shelf/BattleButton", "wait 1", "skip 24", "tap MineButton", "wait 1", "tap MinePopup/Body/CloseButton", "wait 0.5",
+				"tap SettingsButton", "wait 0.5", "tap MusicButton", "wait 0.5", "audio");
+
+			Assert.Equal("FrontEnd_1", Played(output, "FrontEnd_").First());
+			InOrder(output, "[audio] FrontEnd_2 plays", "[scene] FrontEnd/scn_Mining loaded", "[audio] FrontEnd_3 plays");
+			Assert.Equal(new[] { "Slide_1", "Slide_2", "Slide_3", "Slide_1" }, Played(output, "Slide_"));
+			Assert.Equal(5, Played(output, "Click_").Count);
+			Assert.Contains("[audio] mixer AudioMixer: Music -80 dB, Sound 0 dB", output);
+
+			string next = Run(FrontEnd, "wait 1", "audio", "tap SettingsButton", "wait 0.5", "look SettingsPopup");
+			Assert.Contains("(volume 0.80, Music muted)", next);
+			Assert.Contains("[audio] mixer AudioMixer: Music -80 dB, Sound 0 dB", next);
+			Assert.DoesNotContain("MusicButton/On", next);
+			Assert.Contains("SettingsPopup/SoundButton/On: \"On\"", next);
+		}
+	}
+}
