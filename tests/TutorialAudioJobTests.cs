@@ -97,6 +97,7 @@ namespace Tests
 			string output = Run(FrontEnd, "wait 2", "gui Debug", "gui Tutorials", "gui Skip tutorials", "key Tab", Tap, "wait-scene Gameplay", "wait 4");
 
 			InOrder(output, "Dialogue/Text: Welcome, commander!", "[Skip tutorials [ON]]", "[scene] Gameplay loaded");
+			Assert.DoesNotContain("[Exception]", output);
 			Assert.DoesNotContain("Training Bot", output);
 			Assert.DoesNotContain("Welcome to training", output);
 			Assert.False(File.Exists(Path.Combine(m_Data, "persistent", "tutorial_states")));

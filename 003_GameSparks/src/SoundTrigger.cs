@@ -92,11 +92,15 @@ public abstract class SoundTrigger : MonoBehaviour
     }
 
     /// <summary>
-    /// Play always runs through a coroutine, so m_coroutineRunner must be set before any play event
-    /// fires.
+    /// Play always runs through a coroutine on m_coroutineRunner; without one (no player or manager,
+    /// or destroyed before Start set it) nothing plays.
     /// </summary>
     public virtual void Play()
     {
+        if (m_coroutineRunner == null)
+        {
+            return;
+        }
         m_coroutineRunner.StartCoroutine(PlayRoutine());
     }
     
