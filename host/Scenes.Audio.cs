@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using UnityEngine.UI;
 
@@ -35,8 +34,8 @@ namespace Host
 		/// <summary>The battle page's chest reward popup: a sound as each item is revealed, and the chest opening on its timeline.</summary>
 		static partial void BuildPageAudio(string name, GameObject root)
 		{
+			if (name != "scn_Battle") return;
 			var reward = root.GetComponentInChildren<ChestRewardPopup>(true);
-			if (reward == null) return;
 			reward.m_ItemRevealSound = GameAudio.ChestReveal;
 			SoundCueClip((TimelineAsset)reward.m_ScreenAnimationDirector.playableAsset, GameAudio.ChestOpen, 0.05);
 		}
