@@ -111,6 +111,15 @@ namespace Host
 			internal static void Frame(GameObject root)
 			{
 				var frame = root.GetComponent<MainFrameController>();
+				// The overlay canvas covers the screen (stretched over it and centred on it) and the swiping pages fill it, so a swipe moves a page width.
+				root.transform.localPosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+				foreach (var stretched in new[] { frame.m_Swipie.transform, frame.m_ContentRoot.transform })
+				{
+					var rect = (RectTransform)stretched;
+					rect.anchorMin = Vector2.zero;
+					rect.anchorMax = Vector2.one;
+					rect.sizeDelta = Vector2.zero;
+				}
 				var error = Popup("ErrorPopup", root.transform, null, typeof(ErrorMessagePopupController));
 				frame.m_ErrorPopup = error.GetComponent<ErrorMessagePopupController>();
 				frame.m_ErrorPopup.m_Popup = error;
@@ -143,8 +152,8 @@ namespace Host
 				var settings = Popup("SettingsPopup", root.transform, "Settings", typeof(SettingsPopup));
 				var options = settings.GetComponent<SettingsPopup>();
 				options.m_SupportButton = Badged(Basic("SupportButton", settings.transform, options, "UI_Support", "Support"));
-				ButtonTo("MusicButton", settings.transform, options, "UI_ToggleMusic", "Music");
-				ButtonTo("SoundButton", settings.transform, options, "UI_ToggleSound", "Sound");
+				MuteToggle(Basic("MusicButton", settings.transform, options, "UI_ToggleMusic", "Music"), GameAudio.MusicGroup, "MusicEnabled");
+				MuteToggle(Basic("SoundButton", settings.transform, options, "UI_ToggleSound", "Sound"), GameAudio.SoundGroup, "SoundEnabled");
 				options.m_FacebookDisconnectedButton = ButtonTo("FacebookConnectButton", settings.transform, options, "UI_OnConnectFacebook", "Connect Facebook").gameObject;
 				options.m_FacebookConnectedButton = ButtonTo("FacebookDisconnectButton", settings.transform, options, "UI_OnDisconnectFacebook", "Disconnect Facebook").gameObject;
 				ButtonTo("FeedbackButton", settings.transform, feedback, "ShowPopup", "Feedback");
