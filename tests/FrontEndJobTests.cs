@@ -12,42 +12,12 @@ namespace Tests
 	/// The front end's jobs run as a user runs them: the host's pages, touches on their buttons, the backend
 	/// stand-in's answers and the events that reach the analytics collector (all in this process but the host).
 	/// </summary>
-	public class FrontEndJobTests : IDisposable
+	public class FrontEndJobTests : JobTest
 	{
-		const string Start = "wait-scene FrontEnd/scn_FrontEnd; skip 1";
+		const string Opened = "wait-scene FrontEnd/scn_FrontEnd; skip 1";
 		const string Upload = "pause; resume; wait 2";
-		readonly GameSparksServer.Backend m_Backend = new GameSparksServer.Backend();
-		readonly Collector m_Collector = new Collector { Output = null };
-		readonly StringWriter m_BackendLog = new StringWriter();
-		readonly string m_Data = HostProcess.NewDataDir();
 
-		public FrontEndJobTests()
-		{
-			m_Backend.StateFolder = HostProcess.NewDataDir();
-			m_Backend.Output = TextWriter.Synchronized(m_BackendLog);
-			m_Backend.Start(0);
-			m_Collector.Start(0);
-		}
-
-		public void Dispose()
-		{
-			m_Backend.Dispose();
-			m_Collector.Dispose();
-		}
-
-		string Run(params string[] commands)
-		{
-			var env = new Dictionary<string, string> { { "GAMESPARKS_PORT", m_Backend.Port.ToString() }, { "ANALYTICS_SERVER_URL", m_Collector.BaseUrl.TrimEnd('/') } };
-			return HostProcess.Run(m_Data, env, string.Join(";", commands));
-		}
-
-		int Requests(string eventKey) { lock (m_BackendLog) return m_BackendLog.ToString().Split(".LogEventRequest " + eventKey + " ").Length - 1; }
-
-		/// <summary>The data of each event of that type the collector received, in order.</summary>
-		List<JsonNode> Events(string type)
-		{
-			return m_Collector.Received.Select(l => JsonNode.Parse(l)).Where(e => e["event_type"].GetValue<string>() == type).Select(e => e["data"]).ToList();
-		}
+		int Requests(string eventKey) { return Count(BackendLog, ".LogEventRequest " + eventKey + " "); }
 
 		List<string> Interactions(string location)
 		{
@@ -79,7 +49,7 @@ namespace Tests
 		[Fact]
 		public void ShelfAndSwipesMoveBetweenPagesUnderTheTopPanel()
 		{
-			string output = Run(Start, "tap Shelf/CardsButton", "skip 1.5", "press 700 900", "drag 300 900", "release", "skip 1.5",
+			string output = Run(Opened, "tap Shelf/CardsButton", "skip 1.5", "press 700 900", "drag 300 900", "release", "skip 1.5",
 				"press 300 900", "drag 800 900", "release", "skip 1.5", "tap XPButton", Upload);
 
 			int battle = Index(output, "[page] Content_2 [scn_Battle]");
@@ -97,7 +67,7 @@ namespace Tests
 		[Fact]
 		public void DeckEditsAreSavedAndShownOnTheNextStart()
 		{
-			string output = Run(Start, "tap Shelf/CardsButton", "skip 1.5", "tap DeckSlot2", "wait 0.5", "tap BlocksTab", "tap SortButton", "tap TroopsTab",
+			string output = Run(Opened, "tap Shelf/CardsButton", "skip 1.5", "tap DeckSlot2", "wait 0.5", "tap BlocksTab", "tap SortButton", "tap TroopsTab",
 				"tap CardSlot_0/Card(Clone)", "tap Extras/UseButton", "wait 0.5", "press SelectedCardSlot/Card(Clone)", "drag DeckArea/CardSlot(Clone)#3", "release", "wait 1", Upload);
 
 			Assert.True(Index(output, "Body/AverageCost: 3.5") < Index(output, "Body/AverageCost: 3.3"), output);
@@ -115,7 +85,7 @@ namespace Tests
 		{
 			m_Backend.EventAnswers["UpgradeCard"] = Answer("UpgradeCard", "{'store':{'CardId':'sent.upgraded'}}");
 			// A tapped card's slot moves to the end of the deck area, so the first slot then holds the second card.
-			string output = Run(Start, "tap Shelf/CardsButton", "skip 1.5", "tap DeckArea/CardSlot(Clone)/Card(Clone)", "tap Extras/InfoButton", "wait 0.5",
+			string output = Run(Opened, "tap Shelf/CardsButton", "skip 1.5", "tap DeckArea/CardSlot(Clone)/Card(Clone)", "tap Extras/InfoButton", "wait 0.5",
 				"tap CardInfoPopup/Body/UpgradeButton", "wait 1", "tap CardUpgradedPopup/Body/OKButton", "wait 0.5",
 				"tap DeckArea/CardSlot(Clone)/Card(Clone)", "tap Extras/InfoButton", "wait 0.5", "tap CardInfoPopup/Body/UpgradeButton", "wait 0.5", Upload);
 
@@ -145,7 +115,7 @@ namespace Tests
 				["playerChests"] = JsonNode.Parse("{'freeChests':{'0':{'chest_id':4000,'opening_time':'$now-10'}},'slotChests':{'0':{'chest_id':4002,'opening_time':0,'total_opening_time':10800},'1':{'chest_id':4002,'opening_time':0,'total_opening_time':36000}}}".Replace('\'', '"')),
 			};
 			m_Backend.EventAnswers["OpenFreeChest"] = Answer("OpenFreeChest", "{'playerBank':{'coins':115,'gems':21}}");
-			string output = Run(Start, "tap RewardChest", "wait 0.5", "skip 2", "tap DoneButton", "wait 0.5", "tap FreeChest", "wait 0.5", "skip 2", "tap DoneButton", "wait 0.5",
+			string output = Run(Opened, "tap RewardChest", "wait 0.5", "skip 2", "tap DoneButton", "wait 0.5", "tap FreeChest", "wait 0.5", "skip 2", "tap DoneButton", "wait 0.5",
 				"tap ChestSlot1", "wait 0.5", "tap ChestPopup/Body/Locked/UnlockButton", "skip 1.5", "tap ChestPopup/Body/CloseButton", "wait 0.5",
 				"tap ChestSlot2", "wait 0.5", "tap CannotUnlock/UnlockNowButton", "wait 0.5", "tap NotEnoughGemsPopup/Body/OKButton", "wait 0.5",
 				"tap ChestSlot1", "wait 0.5", "tap Unlocking/UnlockNowButton", "wait 0.5", "skip 2", "tap DoneButton", "wait 0.5", "player", Upload);
@@ -175,7 +145,7 @@ namespace Tests
 			login["playerInventory"]["items"]["2100"] = 2;
 			m_Backend.EventAnswers["PlayerLogin"] = new JsonObject { ["playerInventory"] = login["playerInventory"].DeepClone() };
 			m_Backend.EventAnswers["ForgeItem"] = Answer("ForgeItem", "{'store':{'RecipeId':'sent.recipe','RecipeQuantity':'sent.quantity'}}");
-			string output = Run(Start, "tap Shelf/ForgeButton", "skip 1.5", "tap InventorySlot(Clone)#2", "tap OpenForgeButton", "wait 0.5",
+			string output = Run(Opened, "tap Shelf/ForgeButton", "skip 1.5", "tap InventorySlot(Clone)#2", "tap OpenForgeButton", "wait 0.5",
 				"tap ForgePopup/Body/ForgeButton", "wait 1", "tap ForgeSuccessPopup/Body/OKButton", "wait 0.5", "tap NextRecipeButton", "tap ForgePopup/Body/ForgeButton", "wait 0.5", Upload);
 
 			Assert.Contains("[screen] MainFrame/Shelf/ForgeButton/Badge: 1", output);
@@ -195,7 +165,7 @@ namespace Tests
 		public void MineDigsNextToDugCellsWhileStaminaLasts()
 		{
 			m_Backend.EventAnswers["Dig"] = Answer("Dig", "{'store':{'XCoordinate':'sent.x','YCoordinate':'sent.y'},'playerMiningState':{'stamina':0,'last_refresh':'$nowms'}}");
-			string output = Run(Start, "tap MineButton", "wait 1", "tap Shelf/CardsButton", "mine", "touch map 5 1", "wait 2", "mine", "touch map 0 5", "wait 0.5",
+			string output = Run(Opened, "tap MineButton", "wait 1", "tap Shelf/CardsButton", "mine", "touch map 5 1", "wait 2", "mine", "touch map 0 5", "wait 0.5",
 				"touch map 4 0", "wait 0.5", "tap MinePopup/Body/CloseButton", "wait 1", "tap Shelf/CardsButton", Upload);
 
 			Assert.Contains("[scene] FrontEnd/scn_Mining loaded", output);

@@ -10,63 +10,19 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>A match against the AI, from the arena screen to the results, run as a user plays it against the backend and collector stand-ins.</summary>
-	public class MatchJobTests : IDisposable
+	public class MatchJobTests : JobTest
 	{
-		const string FrontEnd = "wait-scene FrontEnd/scn_FrontEnd";
 		static readonly string[] s_IntoAIMatch = { FrontEnd, "wait 1", "tap BattleButton", "wait 1", "tap EnterArenaButton", "wait 1", "tap PlayAIButton", "wait-scene Gameplay" };
-		readonly GameSparksServer.Backend m_Backend = new GameSparksServer.Backend();
-		readonly Collector m_Collector = new Collector { Output = null };
-		readonly StringWriter m_BackendLog = new StringWriter();
-		readonly string m_Data = HostProcess.NewDataDir();
-
-		public MatchJobTests()
-		{
-			m_Backend.StateFolder = HostProcess.NewDataDir();
-			m_Backend.Output = TextWriter.Synchronized(m_BackendLog);
-			m_Backend.Start(0);
-			m_Collector.Start(0);
-		}
-
-		public void Dispose()
-		{
-			m_Backend.Dispose();
-			m_Collector.Dispose();
-		}
-
-		Dictionary<string, string> Env()
-		{
-			return new Dictionary<string, string> { { "GAMESPARKS_PORT", m_Backend.Port.ToString() }, { "ANALYTICS_SERVER_URL", m_Collector.BaseUrl.TrimEnd('/') } };
-		}
-
-		string Run(params string[] commands) { return HostProcess.Run(m_Data, Env(), string.Join(";", commands)); }
-		string BackendLog { get { lock (m_BackendLog) return m_BackendLog.ToString(); } }
-		static int Count(string text, string part) { return text.Split(part).Length - 1; }
-
-		/// <summary>Types a command into the running host and returns what it printed for it.</summary>
-		static string Do(HostProcess host, string command)
-		{
-			string mark = "> wait 0" + Environment.NewLine;
-			int marks = Count(host.Output, mark);
-			host.Send(command);
-			host.Send("wait 0");
-			HostProcess.WaitFor(() => Count(host.Output, mark) > marks, 120);
-			string output = host.Output;
-			int start = output.LastIndexOf("> " + command + Environment.NewLine);
-			return output.Substring(start, output.LastIndexOf(mark) - start);
-		}
 
 		/// <summary>The dock's unit buttons as the hand command shows them: button, card id, cost, affordable.</summary>
-		static List<(string Button, int Card, int Cost, bool Affordable)> Hand(HostProcess host)
+		List<(string Button, int Card, int Cost, bool Affordable)> Hand(HostProcess host)
 		{
 			return Regex.Matches(Do(host, "hand"), @"\[hand\] (UnitButton\d): Card \d+ \[(\d+)\] cost (\d+)( \(not enough mana\))?")
 				.Select(m => (m.Groups[1].Value, int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), !m.Groups[4].Success)).ToList();
 		}
 
-		/// <summary>The analytics events of a type the collector received, as JSON.</summary>
-		List<JsonNode> Events(string type)
-		{
-			return m_Collector.Received.Select(l => JsonNode.Parse(l)).Where(e => e["event_type"].GetValue<string>() == type).ToList();
-		}
+		/// <summary>The fireball and row laser cards.</summary>
+		static bool Magic(int card) { return card == 1008 || card == 1011; }
 
 		[Fact]
 		public void EnteringAnArenaAloneStartsAMatchAgainstTheAI()
@@ -83,7 +39,7 @@ namespace Tests
 			Assert.Equal(4, Regex.Matches(output, @"\[hand\] \w+: Card (1001|1002|1005|1007|1008|1011) ").Count);
 			Assert.Contains(".LogEventRequest GameBegin", BackendLog);
 			HostProcess.WaitFor(() => Events("matchmaking").Count >= 3, 10);
-			Assert.Equal(new[] { "start", "found_opponent", "game_start" }, Events("matchmaking").Select(e => e["data"]["type"].GetValue<string>()));
+			Assert.Equal(new[] { "start", "found_opponent", "game_start" }, Events("matchmaking").Select(e => e["type"].GetValue<string>()));
 			Assert.Single(Events("spend_arena_entry"));
 		}
 
@@ -111,16 +67,22 @@ namespace Tests
 				Do(host, "wait 3");
 
 				// A unit: tap its card, tap a cell; its cost leaves the mana bar and it marches up its lane.
-				var unit = Hand(host).Where(c => c.Affordable && c.Card != 1008 && c.Card != 1011).OrderBy(c => -c.Cost).First();
+				// The hand is shuffled: mana is waited for until a unit card (a hand always holds one) is affordable.
+				var unit = Hand(host).Where(c => c.Affordable && !Magic(c.Card)).OrderBy(c => -c.Cost).FirstOrDefault();
+				for (int i = 0; i < 10 && unit.Button == null; i++)
+				{
+					Do(host, "skip 1");
+					unit = Hand(host).Where(c => c.Affordable && !Magic(c.Card)).OrderBy(c => -c.Cost).FirstOrDefault();
+				}
 				int mana = int.Parse(Regex.Matches(host.Output, @"Mana/Value: (\d+)").Last().Groups[1].Value);
 				Do(host, "tap " + unit.Button);
 				string placed = Do(host, "touch cell 4 1");
 				Assert.Contains("SpendMana(Clone)/Name: Card " + unit.Card, placed);
 				Assert.InRange(int.Parse(Regex.Match(placed, @"Mana/Value: (\d+)").Groups[1].Value), 0, mana - unit.Cost + 1);
-				for (int i = 0; i < 3 && Hand(host).All(c => c.Affordable); i++)
+				for (int i = 0; i < 8 && Hand(host).All(c => c.Affordable); i++)
 				{
-					Do(host, "tap " + Hand(host).First().Button);
-					Do(host, "touch cell 5 1");
+					Do(host, "tap " + Hand(host).OrderBy(c => -c.Cost).First().Button);
+					Do(host, "touch cell " + (i % 2 == 0 ? 5 : 3) + " 1");
 				}
 				Do(host, "tap " + Hand(host).First(c => !c.Affordable).Button);
 				Assert.Contains("NotEnoughMana(Clone): Not enough mana!", Do(host, "touch cell 5 1"));
@@ -143,13 +105,13 @@ namespace Tests
 				// A magic card dragged onto the opponent's blocks burns them.
 				Do(host, "skip 10");
 				Assert.Contains("AI Blocks Disabled", Do(host, "console ai_blocks"));
-				for (int i = 0; i < 3 && !Hand(host).Any(c => c.Card == 1008 || c.Card == 1011); i++)
+				for (int i = 0; i < 8 && !Hand(host).Any(c => Magic(c.Card)); i++)
 				{
-					Do(host, "tap " + Hand(host).First(c => c.Card != 1008 && c.Card != 1011).Button);
-					Do(host, "touch cell 0 1");
 					Do(host, "skip 6");
+					Do(host, "tap " + Hand(host).OrderBy(c => c.Cost).First().Button);
+					Do(host, "touch cell 0 1");
 				}
-				var magic = Hand(host).First(c => c.Card == 1008 || c.Card == 1011);
+				var magic = Hand(host).First(c => Magic(c.Card));
 				var target = Regex.Match(Do(host, "board"), @"\[board\] +(\d+) ((?:[.=xo#] )*)=").Groups;
 				int row = int.Parse(target[1].Value), lane = target[2].Value.Length / 2;
 				Do(host, "skip 3");
@@ -188,7 +150,7 @@ namespace Tests
 			Func<string, string[]> result = o => o.Split('\n').Where(l => l.Contains("Score/Text") || l.Contains("VsResults/") && !l.Contains("/Name:")).ToArray();
 			Assert.Equal(result(first), result(second));
 			HostProcess.WaitFor(() => Events("match").Count >= 2, 10);
-			Assert.All(Events("match"), e => Assert.Equal("win", e["data"]["result"].GetValue<string>()));
+			Assert.All(Events("match"), e => Assert.Equal("win", e["result"].GetValue<string>()));
 		}
 
 		[Fact]

@@ -14,50 +14,14 @@ namespace Tests
 	/// The online match: two players' games on this machine (each with its own data folder) against one
 	/// backend and collector, found by matchmaking and playing in lockstep; the packets they exchange.
 	/// </summary>
-	public class OnlineMatchTests : IDisposable
+	public class OnlineMatchTests : JobTest
 	{
-		static readonly string[] s_IntoArena = { "wait-scene FrontEnd/scn_FrontEnd", "wait 1", "tap BattleButton", "wait 1", "tap EnterArenaButton" };
-		readonly GameSparksServer.Backend m_Backend = new GameSparksServer.Backend();
-		readonly Collector m_Collector = new Collector { Output = null };
-		readonly StringWriter m_BackendLog = new StringWriter();
-		readonly string m_Registry = HostProcess.NewDataDir();
+		static readonly string[] s_IntoArena = { FrontEnd, "wait 1", "tap BattleButton", "wait 1", "tap EnterArenaButton" };
 
-		public OnlineMatchTests()
-		{
-			m_Backend.StateFolder = HostProcess.NewDataDir();
-			m_Backend.Output = TextWriter.Synchronized(m_BackendLog);
-			m_Backend.Start(0);
-			m_Collector.Start(0);
-		}
+		public OnlineMatchTests() { m_ExtraEnv["UNET_MATCH_REGISTRY"] = HostProcess.NewDataDir(); }
 
-		public void Dispose()
-		{
-			m_Backend.Dispose();
-			m_Collector.Dispose();
-		}
-
-		HostProcess Start()
-		{
-			var env = new Dictionary<string, string> { { "GAMESPARKS_PORT", m_Backend.Port.ToString() }, { "ANALYTICS_SERVER_URL", m_Collector.BaseUrl.TrimEnd('/') }, { "UNET_MATCH_REGISTRY", m_Registry } };
-			return new HostProcess(HostProcess.NewDataDir(), env, "--");
-		}
-
-		string BackendLog { get { lock (m_BackendLog) return m_BackendLog.ToString(); } }
-		static int Count(string text, string part) { return text.Split(part).Length - 1; }
-
-		/// <summary>Types the commands into each host at once and returns what each printed for them.</summary>
-		static string[] Do(HostProcess[] hosts, params string[] commands)
-		{
-			string mark = "> wait 0" + Environment.NewLine;
-			var before = hosts.Select(h => (Marks: Count(h.Output, mark), Length: h.Output.Length)).ToArray();
-			foreach (var host in hosts)
-			{
-				foreach (string command in commands) host.Send(command);
-				host.Send("wait 0");
-			}
-			for (int i = 0; i < hosts.Length; i++) HostProcess.WaitFor(() => Count(hosts[i].Output, mark) > before[i].Marks, 90);
-			return hosts.Select((h, i) => h.Output.Substring(before[i].Length)).ToArray();
-		}
+		/// <summary>A player's game with its own data folder.</summary>
+		HostProcess Player() { return Start(HostProcess.NewDataDir()); }
 
 		static string Name(string output, string label) { return Regex.Match(output, @"VsIntro/" + label + @": (\S+)").Groups[1].Value; }
 
@@ -71,8 +35,8 @@ namespace Tests
 		[Fact]
 		public void TwoPlayersFoundByMatchmakingPlayOneMatchInLockstepUntilTheirStatesDiffer()
 		{
-			using (var first = Start())
-			using (var second = Start())
+			using (var first = Player())
+			using (var second = Player())
 			{
 				var hosts = new[] { first, second };
 				Do(hosts, s_IntoArena);
@@ -121,8 +85,8 @@ namespace Tests
 		[Fact]
 		public void AnAcceptedFriendChallengeStartsTheOnlineMatchWithTheChallengerHosting()
 		{
-			using (var challenger = Start())
-			using (var friend = Start())
+			using (var challenger = Player())
+			using (var friend = Player())
 			{
 				var both = new[] { challenger, friend };
 				Do(both, "wait-scene FrontEnd/scn_FrontEnd", "wait 2", "tap Shelf/SocialButton", "wait 1");
@@ -200,7 +164,7 @@ namespace Tests
 		{
 			m_Backend.MatchTimeout = TimeSpan.FromSeconds(1);
 			m_Backend.MatchAlone = false;
-			using (var host = Start())
+			using (var host = Player())
 			{
 				var player = new[] { host };
 				Do(player, s_IntoArena);

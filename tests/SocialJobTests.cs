@@ -14,59 +14,9 @@ namespace Tests
 	/// commands against the backend and collector stand-ins in this process (two hosts where two
 	/// players meet).
 	/// </summary>
-	public class SocialJobTests : IDisposable
+	public class SocialJobTests : JobTest
 	{
-		const string FrontEnd = "wait-scene FrontEnd/scn_FrontEnd";
 		const string NextPage = "press 900 900;drag 600 900;release";
-		readonly GameSparksServer.Backend m_Backend = new GameSparksServer.Backend();
-		readonly Collector m_Collector = new Collector { Output = null };
-		readonly StringWriter m_BackendLog = new StringWriter();
-		int m_Marks;
-
-		public SocialJobTests()
-		{
-			m_Backend.StateFolder = HostProcess.NewDataDir();
-			m_Backend.Output = TextWriter.Synchronized(m_BackendLog);
-			m_Backend.Start(0);
-			m_Collector.Start(0);
-		}
-
-		public void Dispose()
-		{
-			m_Backend.Dispose();
-			m_Collector.Dispose();
-		}
-
-		Dictionary<string, string> Env()
-		{
-			return new Dictionary<string, string>
-			{
-				{ "GAMESPARKS_PORT", m_Backend.Port.ToString() },
-				{ "ANALYTICS_SERVER_URL", m_Collector.BaseUrl.TrimEnd('/') },
-			};
-		}
-
-		string Run(params string[] commands) { return HostProcess.Run(HostProcess.NewDataDir(), Env(), string.Join(";", commands)); }
-		string BackendLog { get { lock (m_BackendLog) return m_BackendLog.ToString(); } }
-		static int Count(string text, string part) { return text.Split(part).Length - 1; }
-
-		/// <summary>Types the commands into each host (together, so no frame runs between them) and waits until all have run; returns what each printed meanwhile.</summary>
-		string[] Do(HostProcess[] hosts, params string[] commands)
-		{
-			string mark = "wait 0.00" + (++m_Marks);
-			var from = hosts.Select(h => h.Output.Length).ToArray();
-			foreach (var host in hosts) host.Send(string.Join("\n", commands.SelectMany(c => c.Split(';')).Append(mark)));
-			foreach (var host in hosts) HostProcess.WaitFor(() => host.Output.Contains("> " + mark), 90);
-			return hosts.Select((h, i) => h.Output.Substring(from[i])).ToArray();
-		}
-
-		string Do(HostProcess host, params string[] commands) { return Do(new[] { host }, commands)[0]; }
-
-		/// <summary>The events of that type the collector received, as their data.</summary>
-		List<JsonNode> Events(string type)
-		{
-			return m_Collector.Received.Select(l => JsonNode.Parse(l)).Where(e => e["event_type"].GetValue<string>() == type).Select(e => e["data"]).ToList();
-		}
 
 		[Fact]
 		public void NewsListsPublishedItemsNewestFirstAndReadingOneMarksItRead()
@@ -89,8 +39,8 @@ namespace Tests
 		[Fact]
 		public void TwoPlayersBecomeFriendsThroughAnInviteLinkChallengeEachOtherAndPart()
 		{
-			using (var a = new HostProcess(HostProcess.NewDataDir(), Env(), "--"))
-			using (var b = new HostProcess(HostProcess.NewDataDir(), Env(), "--"))
+			using (var a = Start(HostProcess.NewDataDir()))
+			using (var b = Start(HostProcess.NewDataDir()))
 			{
 				var both = new[] { a, b };
 				var start = Do(both, FrontEnd, "wait 2", NextPage, "wait 1");
@@ -179,7 +129,7 @@ namespace Tests
 		[Fact]
 		public void DeveloperAccountGetsTheDebugMenu()
 		{
-			using (var host = new HostProcess(HostProcess.NewDataDir(), Env(), "--"))
+			using (var host = Start())
 			{
 				string start = Do(host, FrontEnd, "wait 1", "player", "gui");
 				Assert.Contains("[gui] (nothing)", start);

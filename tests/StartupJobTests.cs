@@ -10,43 +10,9 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The game's start, run as a user starts it, against the backend and collector stand-ins in this process.</summary>
-	public class StartupJobTests : IDisposable
+	public class StartupJobTests : JobTest
 	{
-		const string FrontEnd = "wait-scene FrontEnd/scn_FrontEnd";
-		readonly GameSparksServer.Backend m_Backend = new GameSparksServer.Backend();
-		readonly Collector m_Collector = new Collector { Output = null };
-		readonly StringWriter m_BackendLog = new StringWriter();
-		readonly string m_Data = HostProcess.NewDataDir();
-
-		public StartupJobTests()
-		{
-			m_Backend.StateFolder = HostProcess.NewDataDir();
-			m_Backend.Output = TextWriter.Synchronized(m_BackendLog);
-			m_Backend.Start(0);
-			m_Collector.Start(0);
-		}
-
-		public void Dispose()
-		{
-			m_Backend.Dispose();
-			m_Collector.Dispose();
-		}
-
-		readonly Dictionary<string, string> m_ExtraEnv = new Dictionary<string, string>();
-
-		Dictionary<string, string> Env(int? port = null)
-		{
-			return new Dictionary<string, string>(m_ExtraEnv)
-			{
-				{ "GAMESPARKS_PORT", (port ?? m_Backend.Port).ToString() },
-				{ "ANALYTICS_SERVER_URL", m_Collector.BaseUrl.TrimEnd('/') },
-				{ "GAME_CONNECTION_LOG", "1" },
-			};
-		}
-
-		string Run(params string[] commands) { return HostProcess.Run(m_Data, Env(), string.Join(";", commands)); }
-		string BackendLog { get { lock (m_BackendLog) return m_BackendLog.ToString(); } }
-		static int Count(string text, string part) { return text.Split(part).Length - 1; }
+		public StartupJobTests() { m_ExtraEnv["GAME_CONNECTION_LOG"] = "1"; }
 
 		[Fact]
 		public void FirstRunRegistersLogsInLoadsTheConfigAndOpensTheFrontEnd()

@@ -13,35 +13,10 @@ namespace Tests
 	/// The tutorials, the sounds and the music, run as a user plays, through the host against the backend and
 	/// collector stand-ins in this process.
 	/// </summary>
-	public class TutorialAudioJobTests : IDisposable
+	public class TutorialAudioJobTests : JobTest
 	{
-		const string FrontEnd = "wait-scene FrontEnd/scn_FrontEnd";
 		const string Tap = "touch 540 960";
 		const string Upload = "pause; resume; wait 2";
-		readonly GameSparksServer.Backend m_Backend = new GameSparksServer.Backend();
-		readonly Collector m_Collector = new Collector { Output = null };
-		readonly string m_Data = HostProcess.NewDataDir();
-
-		public TutorialAudioJobTests()
-		{
-			m_Backend.StateFolder = HostProcess.NewDataDir();
-			m_Backend.Output = TextWriter.Null;
-			m_Backend.Start(0);
-			m_Collector.Start(0);
-		}
-
-		public void Dispose()
-		{
-			m_Backend.Dispose();
-			m_Collector.Dispose();
-		}
-
-		Dictionary<string, string> Env()
-		{
-			return new Dictionary<string, string> { { "GAMESPARKS_PORT", m_Backend.Port.ToString() }, { "ANALYTICS_SERVER_URL", m_Collector.BaseUrl.TrimEnd('/') } };
-		}
-
-		string Run(params string[] commands) { return HostProcess.Run(m_Data, Env(), string.Join(";", commands)); }
 
 		static int Index(string output, string part, int from = 0)
 		{

@@ -313,9 +313,6 @@ public class GameManager : MonoBehaviour
     /// </summary>
     void SaveReplay()
     {
-        if (!m_VCR.Recording)
-            return;
-
         m_VCR.SetPlayerDetails(0, m_PlayerDetails[0]);
         m_VCR.SetPlayerDetails(1, m_PlayerDetails[1]);
         m_VCR.SaveRecording("Replay_" + DateTime.UtcNow.ToString("yyyyMMdd_HHmmss") + ".replay");
