@@ -93,16 +93,16 @@ namespace Host
 				arenas.m_ArenaInfoPrefab = MatchPrefabs.ArenaInfo;
 				arenas.m_BasePopup = select;
 				arenas.m_EnterArenaButton = Wire(UI("EnterArenaButton", select.m_Body.transform, typeof(Button)), arenas, "UI_EnterSelectedArena");
-				arenas.m_EntryCostString = Label("Cost", arenas.m_EnterArenaButton.transform, "");
+				arenas.m_EntryCostString = PageParts.Text("Cost", arenas.m_EnterArenaButton.transform, "");
 				arenas.m_DisabledEnterArenaButton = UI("DisabledEnterArenaButton", select.m_Body.transform, typeof(Button));
-				arenas.m_DisabledEntryCostString = Label("Cost", arenas.m_DisabledEnterArenaButton.transform, "");
+				arenas.m_DisabledEntryCostString = PageParts.Text("Cost", arenas.m_DisabledEnterArenaButton.transform, "");
 				Wire(UI("CancelButton", select.m_Body.transform, typeof(Button)), arenas, "UI_Cancel");
 				screen.m_ArenaSelectPopup = select;
 
 				var finding = MatchPopup("FindingOpponent", root.transform);
 				var search = finding.gameObject.AddComponent<FindingOpponentScreen>();
 				search.m_SelfPopup = finding;
-				search.m_StatusText = Label("Status", finding.m_Body.transform, "");
+				search.m_StatusText = PageParts.Text("Status", finding.m_Body.transform, "");
 				Wire(UI("PlayAIButton", finding.m_Body.transform, typeof(Button)), search, "UI_ForceAIMatch");
 				Wire(UI("CancelButton", finding.m_Body.transform, typeof(Button)), search, "UI_Cancel");
 				screen.m_FindingOpponentPopup = finding;
@@ -113,7 +113,7 @@ namespace Host
 			internal static PopupBase NotEnoughCoinsPopup(Transform frame)
 			{
 				var popup = MatchPopup("NotEnoughCoins", frame);
-				Label("Message", popup.m_Body.transform, "Not enough coins!");
+				PageParts.Text("Message", popup.m_Body.transform, "Not enough coins!");
 				Wire(UI("OkButton", popup.m_Body.transform, typeof(Button)), popup, "OnDismiss");
 				popup.gameObject.SetActive(false);
 				return popup;
@@ -236,28 +236,28 @@ namespace Host
 				var top = At(UI("Top", hud.transform), 540f, TopRowY);
 				game.m_TopCanvasRoot = top;
 				var time = At(UI("Time", top.transform, typeof(TimeIndicator)), 540f, 1850f).GetComponent<TimeIndicator>();
-				time.m_TimeText = Label("Text", time.transform, "");
+				time.m_TimeText = PageParts.Text("Text", time.transform, "");
 				time.m_FlashStartTime = 30;
-				game.m_OpponentNameText = Label("OpponentName", top.transform, "");
+				game.m_OpponentNameText = PageParts.Text("OpponentName", top.transform, "");
 				game.m_OpponentNameText.gameObject.AddComponent<OpponentNameText>();
-				game.m_OpponentLevelText = Label("OpponentLevel", top.transform, "");
+				game.m_OpponentLevelText = PageParts.Text("OpponentLevel", top.transform, "");
 				game.m_OpponentAvatar = Avatar("OpponentAvatar", top.transform);
 				foreach (bool local in new[] { true, false })
 				{
 					var indicator = UI(local ? "PlayerScore" : "OpponentScore", top.transform, typeof(ScoreIndicator)).GetComponent<ScoreIndicator>();
 					indicator.m_LocalPlayer = local;
-					indicator.m_ScoreTextTMPro = Label("Text", indicator.transform, "");
+					indicator.m_ScoreTextTMPro = PageParts.Text("Text", indicator.transform, "");
 				}
-				game.m_ActivateRushUIElement = Label("Rush", top.transform, "Rush! Mana charges faster").gameObject;
+				game.m_ActivateRushUIElement = PageParts.Text("Rush", top.transform, "Rush! Mana charges faster").gameObject;
 				game.m_ActivateRushUIElement.SetActive(false);
-				game.m_ActivateTimeWarningUIElement = Label("TimeWarning", top.transform, "30 seconds left!").gameObject;
+				game.m_ActivateTimeWarningUIElement = PageParts.Text("TimeWarning", top.transform, "30 seconds left!").gameObject;
 				game.m_ActivateTimeWarningUIElement.SetActive(false);
 				BuildTaunts(game, top.transform);
 
 				var bottom = At(UI("Bottom", hud.transform), 540f, HandRowY);
 				game.m_BottomCanvasRoot = bottom;
 				var mana = At(UI("Mana", bottom.transform, typeof(ManaBarController)), 540f, 60f).GetComponent<ManaBarController>();
-				mana.m_ManaValueText = Label("Value", mana.transform, "");
+				mana.m_ManaValueText = PageParts.Text("Value", mana.transform, "");
 				mana.m_ProgressBar = UI("Bar", mana.transform, typeof(Image)).GetComponent<Image>();
 				mana.m_MaxManaDisplay = UI("Full", mana.transform);
 				var cost = UI("CastCost", mana.transform, typeof(ManaCastIndicator)).GetComponent<ManaCastIndicator>();
@@ -266,14 +266,14 @@ namespace Host
 
 				var next = DeployButton<UnitButton>("NextUnit", bottom.transform, 90f, line);
 				next.m_DisableInput = true;
-				next.m_CostDisplay = Label("Cost", next.transform, "");
+				next.m_CostDisplay = PageParts.Text("Cost", next.transform, "");
 				game.m_NextUnit = next;
 				game.m_UnitButtons = new UnitButton[3];
 				for (int slot = 0; slot < 3; slot++)
 				{
 					var button = DeployButton<UnitButton>("UnitButton" + slot, bottom.transform, 270f + 200f * slot, line);
 					button.m_CardSlot = slot;
-					button.m_CostDisplay = Label("Cost", button.transform, "");
+					button.m_CostDisplay = PageParts.Text("Cost", button.transform, "");
 					var flight = button.GetComponent<NextCardAnimator>();
 					flight.m_OriginalNextCard = (RectTransform)next.transform;
 					flight.m_TargetCardSlot = (RectTransform)button.transform;
@@ -324,7 +324,7 @@ namespace Host
 				{
 					var display = UI(local ? "PlayerTaunt" : "OpponentTaunt", taunts.transform, typeof(TauntDisplay)).GetComponent<TauntDisplay>();
 					display.m_TargetGameObject = UI("Bubble", display.transform);
-					display.m_Text = Label("Text", display.m_TargetGameObject.transform, "");
+					display.m_Text = PageParts.Text("Text", display.m_TargetGameObject.transform, "");
 					if (local) taunts.m_LocalDisplay = display; else taunts.m_OpponentDisplay = display;
 				}
 			}
@@ -333,25 +333,25 @@ namespace Host
 			static void BuildMatchScreens(GameManager game)
 			{
 				var screens = UI("Screens", null, typeof(Canvas));
-				game.m_VsWaitingOpponentScreen = Label("WaitingForOpponent", screens.transform, "Waiting for opponent...").gameObject;
+				game.m_VsWaitingOpponentScreen = PageParts.Text("WaitingForOpponent", screens.transform, "Waiting for opponent...").gameObject;
 				Wire(UI("CancelButton", game.m_VsWaitingOpponentScreen.transform, typeof(Button)), game, "UI_CancelWaitForOpponent");
 
 				var intro = UI("VsIntro", screens.transform, typeof(VsIntroManager)).GetComponent<VsIntroManager>();
-				intro.m_LocalPlayerNameText = Label("PlayerName", intro.transform, "");
-				intro.m_OpponentNameText = Label("OpponentName", intro.transform, "");
+				intro.m_LocalPlayerNameText = PageParts.Text("PlayerName", intro.transform, "");
+				intro.m_OpponentNameText = PageParts.Text("OpponentName", intro.transform, "");
 				intro.m_OpponentNameText.gameObject.AddComponent<OpponentNameText>();
 				intro.m_PlayerAvatar = Avatar("PlayerAvatar", intro.transform);
 				intro.m_OpponentAvatar = Avatar("OpponentAvatar", intro.transform);
 				game.m_VsIntroScreen = intro.gameObject;
 
-				game.m_OpponentTimedOutPopup = Label("OpponentTimedOut", screens.transform, "Your opponent did not respond").gameObject;
+				game.m_OpponentTimedOutPopup = PageParts.Text("OpponentTimedOut", screens.transform, "Your opponent did not respond").gameObject;
 				Wire(UI("OkButton", game.m_OpponentTimedOutPopup.transform, typeof(Button)), game, "ExitGame");
 				game.m_OpponentTimedOutPopup.SetActive(false);
-				game.m_NetworkErrorScreen = Label("NetworkError", screens.transform, "Connection problem").gameObject;
+				game.m_NetworkErrorScreen = PageParts.Text("NetworkError", screens.transform, "Connection problem").gameObject;
 				game.m_NetworkErrorScreen.SetActive(false);
 				// An online match's warnings: no turn from the opponent for a while (then a quit button), and states out of step.
 				var issues = UI("ConnectionIssues", screens.transform, typeof(ConnectionIssues)).GetComponent<ConnectionIssues>();
-				issues.m_ConnectionIssuesObject = Label("Warning", issues.transform, "Waiting for your opponent's connection...").gameObject;
+				issues.m_ConnectionIssuesObject = PageParts.Text("Warning", issues.transform, "Waiting for your opponent's connection...").gameObject;
 				// A BasicButton hands its Button its own click event, which holds the persistent call.
 				issues.m_QuitButton = UI("QuitButton", issues.m_ConnectionIssuesObject.transform, typeof(Button), typeof(BasicButton)).GetComponent<BasicButton>();
 				issues.m_QuitButton.m_SubElements.m_Button = issues.m_QuitButton.GetComponent<Button>();
@@ -359,37 +359,37 @@ namespace Host
 				issues.m_QuitButton.m_OnClicked.AddPersistentListener(issues, "UI_QuitGame");
 				issues.m_ConnectionIssuesObject.SetActive(false);
 				var desync = UI("Desync", screens.transform, typeof(DesyncIndicator)).GetComponent<DesyncIndicator>();
-				desync.m_DesyncIssuesObject = Label("Warning", desync.transform, "Out of sync").gameObject;
+				desync.m_DesyncIssuesObject = PageParts.Text("Warning", desync.transform, "Out of sync").gameObject;
 				desync.m_DesyncIssuesObject.SetActive(false);
 
 				var results = UI("VsResults", screens.transform, typeof(VsResultsManager)).GetComponent<VsResultsManager>();
 				game.m_VsResultsScreen = results.gameObject;
 				results.m_ScreenAnimationDirector = results.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
-				results.m_ResultText = Label("Result", results.transform, "");
+				results.m_ResultText = PageParts.Text("Result", results.transform, "");
 				foreach (bool local in new[] { true, false })
 				{
 					var side = UI(local ? "Player" : "Opponent", results.transform);
 					var win = UI("Winner", side.transform);
-					var name = Label("Name", side.transform, "");
+					var name = PageParts.Text("Name", side.transform, "");
 					var avatar = Avatar("Avatar", side.transform);
-					var points = Label("Score", side.transform, "");
+					var points = PageParts.Text("Score", side.transform, "");
 					if (local) { results.m_LocalPlayerWinObject = win; results.m_LocalPlayerName = name; results.m_LocalPlayerAvatar = avatar; results.m_LocalPlayerScore = points; }
 					else { results.m_RemotePlayerWinObject = win; results.m_RemotePlayerName = name; results.m_RemotePlayerAvatar = avatar; results.m_RemotePlayerScore = points; }
 				}
 				var reward = UI("Reward", results.transform);
 				results.m_MainRewardContainerObject = reward;
-				results.m_MainRewardNameText = Label("Name", reward.transform, "");
+				results.m_MainRewardNameText = PageParts.Text("Name", reward.transform, "");
 				results.m_MainRewardIcon = UI("Icon", reward.transform, typeof(Image)).GetComponent<Image>();
 				results.m_MainRewardIconLose = UI("LoseIcon", reward.transform, typeof(Image)).GetComponent<Image>();
 				results.m_RewardGlowObject = UI("Glow", reward.transform);
-				results.m_MainRewardLoseObject = Label("NoChest", results.transform, "No chest this time").gameObject;
+				results.m_MainRewardLoseObject = PageParts.Text("NoChest", results.transform, "No chest this time").gameObject;
 				results.m_MainRewardLoseObject.SetActive(false);
-				results.m_ChestSlotsFullObject = Label("ChestSlotsFull", results.transform, "Chest slots full").gameObject;
+				results.m_ChestSlotsFullObject = PageParts.Text("ChestSlotsFull", results.transform, "Chest slots full").gameObject;
 				results.m_ChestSlotsFullObject.SetActive(false);
-				results.m_CoinAwardText = Label("Coins", results.transform, "");
-				results.m_ArenaXPAwardedText = Label("ArenaXP", results.transform, "");
-				results.m_NormalBlocksAwardedText = Label("Bricks", results.transform, "");
-				results.m_SpecialBlocksAwardedText = Label("ManaBricks", results.transform, "");
+				results.m_CoinAwardText = PageParts.Text("Coins", results.transform, "");
+				results.m_ArenaXPAwardedText = PageParts.Text("ArenaXP", results.transform, "");
+				results.m_NormalBlocksAwardedText = PageParts.Text("Bricks", results.transform, "");
+				results.m_SpecialBlocksAwardedText = PageParts.Text("ManaBricks", results.transform, "");
 				Wire(UI("ContinueButton", results.transform, typeof(Button)), results, "OnDone");
 			}
 
@@ -398,14 +398,6 @@ namespace Host
 				var avatar = UI(name, parent, typeof(Image), typeof(AvatarImage)).GetComponent<AvatarImage>();
 				avatar.m_Image = avatar.GetComponent<Image>();
 				return avatar;
-			}
-
-			/// <summary>A UI text with its first content.</summary>
-			static TextMeshProUGUI Label(string name, Transform parent, string text)
-			{
-				var label = UI(name, parent, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-				label.text = text;
-				return label;
 			}
 
 			/// <summary>The button's onClick calls the method, as the scene's persistent call does.</summary>

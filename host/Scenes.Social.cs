@@ -35,17 +35,17 @@ namespace Host
 				list.m_SeperatorPrefab = Prefab("Separator", go =>
 				{
 					var separator = go.AddComponent<SocialListSeperatorItem>();
-					separator.m_Text = Label("Title", go.transform);
+					separator.m_Text = PageParts.Text("Title", go.transform);
 					return separator;
 				});
-				list.m_ChallengeListInfoPrefab = Prefab("ChallengesInfo", go => { Label("Text", go.transform, "No challenges: battle a friend!"); return go; });
-				list.m_FriendsListInfoPrefab = Prefab("FriendsInfo", go => { Label("Text", go.transform, "No friends yet: invite one!"); return go; });
+				list.m_ChallengeListInfoPrefab = Prefab("ChallengesInfo", go => { PageParts.Text("Text", go.transform, "No challenges: battle a friend!"); return go; });
+				list.m_FriendsListInfoPrefab = Prefab("FriendsInfo", go => { PageParts.Text("Text", go.transform, "No friends yet: invite one!"); return go; });
 				list.m_FriendListItemPrefab = Prefab("FriendRow", go =>
 				{
 					var row = go.AddComponent<FriendsListEntryItem>();
-					row.m_FriendName = Label("Name", go.transform);
+					row.m_FriendName = PageParts.Text("Name", go.transform);
 					row.m_Avatar = Picture("Avatar", go.transform);
-					row.m_OnlineStateText = Label("Status", go.transform);
+					row.m_OnlineStateText = PageParts.Text("Status", go.transform);
 					ButtonTo("RemoveButton", go.transform, row, "UI_Remove", "Remove");
 					ButtonTo("BattleButton", go.transform, row, "UI_Battle", "Battle");
 					return row;
@@ -53,7 +53,7 @@ namespace Host
 				list.m_PendingChallengeItemPrefab = Prefab("ChallengeRow", go =>
 				{
 					var row = go.AddComponent<PendingChallengeEntryItem>();
-					row.m_UserNameText = Label("Name", go.transform);
+					row.m_UserNameText = PageParts.Text("Name", go.transform);
 					row.m_UserAvatar = Picture("Avatar", go.transform);
 					ButtonTo("AcceptButton", go.transform, row, "UI_AcceptChallenge", "Accept");
 					ButtonTo("DeclineButton", go.transform, row, "UI_DeclineChallenge", "Decline");
@@ -80,12 +80,12 @@ namespace Host
 				news.m_ItemPrefab = Prefab("NewsItem", go =>
 				{
 					var item = go.AddComponent<NewsListItemComponent>();
-					item.m_CategoryText = Label("Category", go.transform);
-					item.m_TitleText = Label("Title", go.transform);
-					item.m_AgeText = Label("Age", go.transform);
+					item.m_CategoryText = PageParts.Text("Category", go.transform);
+					item.m_TitleText = PageParts.Text("Title", go.transform);
+					item.m_AgeText = PageParts.Text("Age", go.transform);
 					item.m_IconImage = Picture("Icon", go.transform);
 					item.m_ActionButton = Basic("ActionButton", go.transform, null, null, "");
-					item.m_NewIndicatorObject = Label("New", go.transform, "NEW").gameObject;
+					item.m_NewIndicatorObject = PageParts.Text("New", go.transform, "NEW").gameObject;
 					return item;
 				});
 				news.m_FooterPrefab = Prefab("Footer", go =>
@@ -98,10 +98,10 @@ namespace Host
 				news.m_DetailsPrefab = Prefab("NewsDetails", go =>
 				{
 					var details = go.AddComponent<NewsDetailsComponent>();
-					details.m_CategoryText = Label("Category", go.transform);
-					details.m_AgeText = Label("Age", go.transform);
+					details.m_CategoryText = PageParts.Text("Category", go.transform);
+					details.m_AgeText = PageParts.Text("Age", go.transform);
 					details.m_HeaderImage = Picture("Header", go.transform);
-					details.m_BodyText = Label("Body", go.transform);
+					details.m_BodyText = PageParts.Text("Body", go.transform);
 					details.m_BackButton = Basic("BackButton", go.transform, null, null, "Back");
 					details.m_ActionButton = Basic("ActionButton", go.transform, null, null, "Open");
 					return details;
@@ -123,7 +123,7 @@ namespace Host
 				var error = Popup("ErrorPopup", root.transform, null, typeof(ErrorMessagePopupController));
 				frame.m_ErrorPopup = error.GetComponent<ErrorMessagePopupController>();
 				frame.m_ErrorPopup.m_Popup = error;
-				frame.m_ErrorPopup.m_ErrorMessageText = Label("Message", error.transform);
+				frame.m_ErrorPopup.m_ErrorMessageText = PageParts.Text("Message", error.transform);
 				ButtonTo("OkButton", error.transform, error, "OnDismiss", "OK");
 
 				// Toasts: shown for a few seconds each; the hold tween's end calls the manager back.
@@ -131,7 +131,7 @@ namespace Host
 				var toasts = toast.GetComponent<ToastManager>();
 				toasts.m_ToastRootCanvas = toast.GetComponent<Canvas>();
 				toasts.m_ToastIcon = Picture("Icon", toast.transform);
-				toasts.m_ToastText = Label("Text", toast.transform);
+				toasts.m_ToastText = PageParts.Text("Text", toast.transform);
 				toasts.m_ToastActionButton = Basic("ActionButton", toast.transform, null, null, "");
 				var hold = toast.GetComponent<DOTweenAnimation>();
 				hold.animationType = DOTweenAnimationType.Scale;
@@ -166,9 +166,9 @@ namespace Host
 				{
 					var entry = go.AddComponent<LeaderboardEntry>();
 					entry.m_BackingImage = Picture("Backing", go.transform);
-					entry.m_RankText = Label("Rank", go.transform);
-					entry.m_NameText = Label("Name", go.transform);
-					entry.m_ScoreText = Label("Score", go.transform);
+					entry.m_RankText = PageParts.Text("Rank", go.transform);
+					entry.m_NameText = PageParts.Text("Name", go.transform);
+					entry.m_ScoreText = PageParts.Text("Score", go.transform);
 					entry.m_BackingColour1 = Color.white;
 					entry.m_BackingColour2 = new Color(0.9f, 0.9f, 0.9f, 1f);
 					entry.m_LocalPlayerColour = Color.yellow;
@@ -258,7 +258,7 @@ namespace Host
 					fade.autoPlay = fade.autoKill = false;
 					fade.onComplete.AddPersistentListener(popup, done);
 				}
-				if (text != null) Label("Text", go.transform, text);
+				if (text != null) PageParts.Text("Text", go.transform, text);
 				go.SetActive(false);
 				return popup;
 			}
@@ -267,13 +267,6 @@ namespace Host
 			static T Prefab<T>(string name, Func<GameObject, T> build) where T : UnityEngine.Object
 			{
 				return EngineLoop.Prefab(() => build(UI(name)));
-			}
-
-			static TextMeshProUGUI Label(string name, Transform parent, string text = "")
-			{
-				var label = UI(name, parent, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-				label.text = text;
-				return label;
 			}
 
 			static Image Picture(string name, Transform parent)
@@ -286,7 +279,7 @@ namespace Host
 			{
 				var button = UI(name, parent, typeof(Button)).GetComponent<Button>();
 				button.onClick.AddPersistentListener(target, method);
-				Label("Label", button.transform, label);
+				PageParts.Text("Label", button.transform, label);
 				return button;
 			}
 
@@ -300,14 +293,14 @@ namespace Host
 				basic.m_OnClicked = new Button.ButtonClickedEvent();
 				if (target != null) basic.m_OnClicked.AddPersistentListener(target, method);
 				basic.m_SubElements.m_Button = go.GetComponent<Button>();
-				basic.m_SubElements.m_Text = Label("Label", go.transform);
+				basic.m_SubElements.m_Text = PageParts.Text("Label", go.transform);
 				return basic;
 			}
 
 			/// <summary>Gives the button a notification badge (shown while its count is above zero).</summary>
 			static BasicButton Badged(BasicButton button)
 			{
-				var badge = Label("Badge", button.transform);
+				var badge = PageParts.Text("Badge", button.transform);
 				button.m_SubElements.m_NotificationComponent = badge.gameObject;
 				button.m_SubElements.m_NotificationText = badge;
 				return button;

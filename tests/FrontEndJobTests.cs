@@ -39,13 +39,6 @@ namespace Tests
 			return answer;
 		}
 
-		static int Index(string output, string part)
-		{
-			int at = output.IndexOf(part);
-			Assert.True(at >= 0, "missing: " + part + "\n" + output);
-			return at;
-		}
-
 		[Fact]
 		public void ShelfAndSwipesMoveBetweenPagesUnderTheTopPanel()
 		{

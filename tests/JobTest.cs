@@ -73,5 +73,13 @@ namespace Tests
 		}
 
 		protected string Do(HostProcess host, params string[] commands) { return Do(new[] { host }, commands)[0]; }
+
+		/// <summary>Where the part first shows in the output (from a place on); fails the test when it does not.</summary>
+		protected static int Index(string output, string part, int from = 0)
+		{
+			int at = output.IndexOf(part, from, StringComparison.Ordinal);
+			Xunit.Assert.True(at >= 0, "missing: " + part + "\n" + output);
+			return at;
+		}
 	}
 }

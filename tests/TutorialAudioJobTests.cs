@@ -18,13 +18,6 @@ namespace Tests
 		const string Tap = "touch 540 960";
 		const string Upload = "pause; resume; wait 2";
 
-		static int Index(string output, string part, int from = 0)
-		{
-			int at = output.IndexOf(part, from, StringComparison.Ordinal);
-			Assert.True(at >= 0, "missing: " + part + "\n" + output);
-			return at;
-		}
-
 		/// <summary>Asserts that the parts appear in this order.</summary>
 		static void InOrder(string output, params string[] parts)
 		{
