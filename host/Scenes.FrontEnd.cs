@@ -65,6 +65,14 @@ namespace Host
 			/// </summary>
 			internal static PopupBase Popup(string name, Transform parent, bool animateOut = true, params Type[] components)
 			{
+				var popup = ActivePopup(name, parent, animateOut, components);
+				popup.gameObject.SetActive(false);
+				return popup;
+			}
+
+			/// <summary>The same popup left active, as a scene holds those its screen hides in its own Start.</summary>
+			internal static PopupBase ActivePopup(string name, Transform parent, bool animateOut = true, params Type[] components)
+			{
 				var go = UI(name, parent, typeof(CanvasGroup));
 				foreach (var c in components) go.AddComponent(c);
 				var popup = go.GetComponent<PopupBase>() ?? go.AddComponent<PopupBase>();
@@ -72,7 +80,6 @@ namespace Host
 				popup.m_Body = UI("Body", go.transform);
 				Tween(popup.m_Body, "AnimateIn", Vector3.one, popup, "OnAnimateInComplete");
 				Tween(popup.m_Body, "AnimateOut", Vector3.zero, animateOut ? popup : null, "OnAnimateOutComplete");
-				go.SetActive(false);
 				return popup;
 			}
 

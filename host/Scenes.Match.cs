@@ -79,7 +79,7 @@ namespace Host
 				root.GetComponent<FrameContent>().m_BodyGameObject = body;
 				Wire(UI("BattleButton", body.transform, typeof(Button)), screen, "UI_ArenaSelect");
 
-				var select = MatchPopup("ArenaSelect", root.transform);
+				var select = PageParts.ActivePopup("ArenaSelect", root.transform);
 				var arenas = select.gameObject.AddComponent<ArenaSelectController>();
 				var swipie = UI("Arenas", select.m_Body.transform, typeof(SwipieController), typeof(Swipie)).GetComponent<Swipie>();
 				// The pages lie side by side, each a screen wide, the first covering the screen from its left edge
@@ -99,7 +99,7 @@ namespace Host
 				Wire(UI("CancelButton", select.m_Body.transform, typeof(Button)), arenas, "UI_Cancel");
 				screen.m_ArenaSelectPopup = select;
 
-				var finding = MatchPopup("FindingOpponent", root.transform);
+				var finding = PageParts.ActivePopup("FindingOpponent", root.transform);
 				var search = finding.gameObject.AddComponent<FindingOpponentScreen>();
 				search.m_SelfPopup = finding;
 				search.m_StatusText = PageParts.Text("Status", finding.m_Body.transform, "");
@@ -112,37 +112,10 @@ namespace Host
 			/// <summary>The frame's popup for an arena entry the player cannot pay.</summary>
 			internal static PopupBase NotEnoughCoinsPopup(Transform frame)
 			{
-				var popup = MatchPopup("NotEnoughCoins", frame);
+				var popup = PageParts.Popup("NotEnoughCoins", frame);
 				PageParts.Text("Message", popup.m_Body.transform, "Not enough coins!");
 				Wire(UI("OkButton", popup.m_Body.transform, typeof(Button)), popup, "OnDismiss");
-				popup.gameObject.SetActive(false);
 				return popup;
-			}
-
-			/// <summary>
-			/// A popup as the game's popups are made: the body scales in and out with the "AnimateIn"
-			/// and "AnimateOut" tweens, whose ends call back into the popup.
-			/// </summary>
-			static PopupBase MatchPopup(string name, Transform parent)
-			{
-				var popup = UI(name, parent, typeof(CanvasGroup), typeof(PopupBase)).GetComponent<PopupBase>();
-				popup.m_InitialAlpha = 1f;
-				popup.m_Body = UI("Body", popup.transform);
-				Tween(popup.m_Body, "AnimateIn", Vector3.one, popup, "OnAnimateInComplete");
-				Tween(popup.m_Body, "AnimateOut", Vector3.zero, popup, "OnAnimateOutComplete");
-				return popup;
-			}
-
-			static void Tween(GameObject target, string id, Vector3 scale, UnityEngine.Object callbackTarget, string callback)
-			{
-				var tween = target.AddComponent<DG.Tweening.DOTweenAnimation>();
-				tween.id = id;
-				tween.animationType = DG.Tweening.Core.DOTweenAnimationType.Scale;
-				tween.endValueV3 = scale;
-				tween.duration = 0.2f;
-				tween.autoPlay = false;
-				tween.autoKill = false;
-				tween.onComplete.AddPersistentListener(callbackTarget, callback);
 			}
 
 			/// <summary>The scene the match is played in.</summary>
