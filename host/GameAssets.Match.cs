@@ -17,8 +17,14 @@ namespace Host
 	internal static class MatchPrefabs
 	{
 		const int FireballCard = 1008, RowLaserCard = 1011, ArcherCard = 1002;
-		static readonly string[] s_BlockNames = { "WoodBlock", "FireBlock", "PoisonBlock", "ConfuseBlock", "StoneBlock", "EggBlock", "ManaBlock", "BombBlock" };
+		const int JumperCard = 1004, DodgerCard = 1006, EggLayerCard = 1009, RepairerCard = 1010;
+		const int UpgradeCard = 1012, BoulderCard = 1013, NoCastCard = 1014, FreezeCard = 1015;
+		static readonly string[] s_BlockNames = { "WoodBlock", "FireBlock", "PoisonBlock", "ConfuseBlock", "StoneBlock", "EggBlock", "ManaBlock", "BombBlock", "TrapBlock" };
+		/// <summary>What a wood block may turn into (the upgrade card, a sprung trap).</summary>
+		static readonly string[] s_UpgradeTypes = { "StoneBlock", "FireBlock", "PoisonBlock", "ConfuseBlock", "BombBlock" };
 		static readonly Dictionary<string, GameObject> s_Made = new Dictionary<string, GameObject>();
+
+		internal static bool IsMagic(int cardId) { return cardId == FireballCard || cardId == RowLaserCard || (cardId >= UpgradeCard && cardId <= FreezeCard); }
 
 		/// <summary>Fills in what GameAssets registered: card prefabs and placement, the debug switches, the default persona.</summary>
 		internal static void Register(GlobalConfig config)
@@ -41,13 +47,27 @@ namespace Host
 			{
 				var card = config.GetCardAssets(id);
 				if (card == null) continue;
-				bool magic = id == FireballCard || id == RowLaserCard;
-				card.m_PlacementOptions = new UnitControl.UnitPlacementOptions { m_CanPlaceOnEnemySide = magic, m_IgnoreUnitQueue = magic };
+				bool magic = IsMagic(id);
+				// Spells go anywhere but the upgrade and the boulder, which work on the caster's side (the upgrade only on a block).
+				card.m_PlacementOptions = new UnitControl.UnitPlacementOptions
+				{
+					m_CanPlaceOnEnemySide = magic && id != UpgradeCard && id != BoulderCard,
+					m_IgnoreUnitQueue = magic,
+					m_CanPlaceOnCellWithoutBlock = id != UpgradeCard,
+				};
 				card.m_CanBeTargeted = !magic;
 				card.m_HealthBarHeight = 1.2f;
 				if (Identifiers.IsBlockCardId(id)) continue;
-				card.m_Prefab = id == FireballCard ? Fireball() : id == RowLaserCard ? RowLaser() : Trooper(id);
-				card.m_AIScript = id == FireballCard ? ScriptableObject.CreateInstance<AI_Fireball>() : id == RowLaserCard ? (BaseAICardScript)ScriptableObject.CreateInstance<AI_RowLaser>() : null;
+				switch (id)
+				{
+					case FireballCard: card.m_Prefab = Fireball(); card.m_AIScript = ScriptableObject.CreateInstance<AI_Fireball>(); break;
+					case RowLaserCard: card.m_Prefab = RowLaser(); card.m_AIScript = ScriptableObject.CreateInstance<AI_RowLaser>(); break;
+					case UpgradeCard: card.m_Prefab = UpgradeSpell(); card.m_AIScript = ScriptableObject.CreateInstance<AI_UpgradeBlock>(); break;
+					case BoulderCard: card.m_Prefab = Boulder(); card.m_AIScript = ScriptableObject.CreateInstance<AI_Boulder>(); break;
+					case NoCastCard: card.m_Prefab = NoCastZone(); card.m_AIScript = ScriptableObject.CreateInstance<AI_NoCastArea>(); break;
+					case FreezeCard: card.m_Prefab = Frost(); break;
+					default: card.m_Prefab = Trooper(id); break;
+				}
 			}
 		}
 
@@ -77,23 +97,45 @@ namespace Host
 			return box;
 		}
 
-		/// <summary>A unit card: it marches, fights with its attack and scores on the enemy wall.</summary>
+		/// <summary>
+		/// A unit card: it marches, fights with its attack and scores on the enemy wall. The archer shoots,
+		/// the egg-layer sweeps the three lanes ahead and the jumper strikes on a timer (its model has no
+		/// animator); the jumper, dodger, egg-layer and repairer have their ability as a custom state.
+		/// </summary>
 		static GameObject Trooper(int cardId)
 		{
 			return Once("Unit" + cardId, () =>
 			{
-				bool ranged = cardId == ArcherCard;
-				var go = Make("Unit" + cardId, typeof(Unit), typeof(UnitBehaviour), typeof(FixedBoxCollider), typeof(AttackingSubBehaviour), ranged ? typeof(AttackMethodProjectile) : typeof(AttackMethodMelee), typeof(CardDetailsComponent));
+				bool ranged = cardId == ArcherCard, sweeps = cardId == EggLayerCard, timed = cardId == JumperCard;
+				var go = Make("Unit" + cardId, typeof(Unit), typeof(UnitBehaviour), typeof(FixedBoxCollider), timed ? typeof(AttackingSubBehaviourNoAnimator) : typeof(AttackingSubBehaviour),
+					ranged ? typeof(AttackMethodProjectile) : sweeps ? typeof(AttackAreaDamage) : typeof(AttackMethodMelee), typeof(CardDetailsComponent));
 				go.tag = "Unit";
 				Box<FixedBoxCollider>(go, 0.3f, 0.3f, 0.5f);
 				var behaviour = go.GetComponent<UnitBehaviour>();
-				behaviour.m_ModelGameObject = Child(go, "Model", typeof(Animator));
-				behaviour.m_CustomStates = new IUnitState[0];
+				behaviour.m_ModelGameObject = timed ? Child(go, "Model") : Child(go, "Model", typeof(Animator));
+				behaviour.m_CustomStates = Abilities(go, cardId);
 				behaviour.m_AttackingBehaviour = go.GetComponent<AttackingSubBehaviour>();
 				behaviour.m_AttackingBehaviour.m_AttackMethod = go.GetComponent<IUnitAttackMethod>();
 				if (ranged) go.GetComponent<AttackMethodProjectile>().m_ProjectilePrefab = Arrow();
+				if (sweeps) go.GetComponent<AttackAreaDamage>().m_WidthInCells = 3;
 				return go;
 			});
+		}
+
+		/// <summary>The custom states a unit card's prefab carries.</summary>
+		static IUnitState[] Abilities(GameObject unit, int cardId)
+		{
+			switch (cardId)
+			{
+				case JumperCard:
+					var jump = unit.AddComponent<UnitState_JumpBlocks>();
+					jump.m_JumpHeightCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1.5f), new Keyframe(1f, 0f));
+					return new IUnitState[] { jump };
+				case DodgerCard: return new IUnitState[] { unit.AddComponent<UnitState_DodgeBlocks>() };
+				case EggLayerCard: return new IUnitState[] { unit.AddComponent<UnitState_LayEgg>() };
+				case RepairerCard: return new IUnitState[] { unit.AddComponent<UnitState_RepairBlock>() };
+				default: return new IUnitState[0];
+			}
 		}
 
 		/// <summary>What a ranged unit shoots: it flies down the lane and hits the first enemy unit or block.</summary>
@@ -140,6 +182,111 @@ namespace Host
 				go.GetComponent<RowLaserBehaviour>().m_Sound = hum;
 				return go;
 			});
+		}
+
+		/// <summary>The upgrade card: the block in the cell it is cast on becomes one of the upgrade types.</summary>
+		static GameObject UpgradeSpell()
+		{
+			return Once("UpgradeBlock", () =>
+			{
+				var go = Make("UpgradeBlock", typeof(UpgradeBlock), typeof(CardDetailsComponent));
+				go.GetComponent<UpgradeBlock>().m_UpgradeTypes = s_UpgradeTypes;
+				return go;
+			});
+		}
+
+		/// <summary>The boulder card: it rolls up the lane it is cast in and hits each enemy unit and block it meets once.</summary>
+		static GameObject Boulder()
+		{
+			return Once("Boulder", () =>
+			{
+				var go = Make("Boulder", typeof(Unit), typeof(UnitBehaviour), typeof(FixedBoxCollider), typeof(DamageOnContact), typeof(CardDetailsComponent));
+				Box<FixedBoxCollider>(go, 0.4f, 0.4f, 0.5f);
+				go.GetComponent<Unit>().m_WantHealthbar = false;
+				var behaviour = go.GetComponent<UnitBehaviour>();
+				behaviour.m_ModelGameObject = Child(go, "Model");
+				behaviour.m_CustomStates = new IUnitState[0];
+				return go;
+			});
+		}
+
+		/// <summary>The no-cast card: for 10 s nothing can be placed in the 3x3 cells around the cell it is cast on.</summary>
+		static GameObject NoCastZone()
+		{
+			return Once("NoCastZone", () =>
+			{
+				var cell = Make("NoCastCell", typeof(DisableCastInCell), typeof(AutoDestroy));
+				cell.GetComponent<AutoDestroy>().m_Lifetime = 10f;
+				var go = Make("NoCastZone", typeof(GridSpawner), typeof(CardDetailsComponent));
+				var spawner = go.GetComponent<GridSpawner>();
+				spawner.m_Prefab = cell;
+				spawner.m_WidthInCells = 3;
+				spawner.m_DepthInCells = 3;
+				return go;
+			});
+		}
+
+		/// <summary>The freeze card: frost on the cell that freezes the first unit in it (for the card's second duration), or melts after the first.</summary>
+		static GameObject Frost()
+		{
+			return Once("Frost", () =>
+			{
+				var go = Make("Frost", typeof(FreezeUnit), typeof(FixedBoxCollider), typeof(CardDetailsComponent), typeof(AutoDestroy));
+				Box<FixedBoxCollider>(go, 0.45f, 0.45f, 0.5f);
+				go.GetComponent<AutoDestroy>().m_LifeTimeSource = AutoDestroy.LifetimeSource.CardDuration_1;
+				return go;
+			});
+		}
+
+		/// <summary>
+		/// What a special block leaves where it is destroyed, the block's card (attack, first duration) handed on to it:
+		/// burning ground (fire damage per second to the units in it and a block placed there), a poison cloud on the
+		/// 3x3 cells around (poison damage once to each enemy unit and block it touches, units in it at half speed),
+		/// a confusing patch (a unit walking in changes sides), a blast (two cells along its row and lane each way hit once) and a trap
+		/// (the first unit on it turns the cells around into upgraded blocks).
+		/// </summary>
+		static GameObject Residue(string blockName)
+		{
+			switch (blockName)
+			{
+				case "FireBlock": return Once("FireResidue", () => Lasting(Make("FireResidue", typeof(AreaDamagePerSecond)), r => r.GetComponent<AreaDamagePerSecond>().m_DamageType = DamageUtils.Type.Fire));
+				case "PoisonBlock":
+					return Once("PoisonCloud", () => Lasting(Make("PoisonCloud", typeof(DamageOnContact), typeof(AreaUnitSpeedModifier)), r =>
+					{
+						r.GetComponent<DamageOnContact>().m_DamageType = DamageUtils.Type.Poison;
+						r.GetComponent<AreaUnitSpeedModifier>().m_SpeedModifier = Fix64.One / (Fix64)2;
+					}));
+				case "ConfuseBlock": return Once("ConfuseResidue", () => Lasting(Make("ConfuseResidue", typeof(ConfuseOnContact)), r => { }));
+				case "BombBlock":
+					return Once("BombBlast", () => Lasting(Make("BombBlast", typeof(DamageAreaOfEffect)), r =>
+					{
+						var blast = r.GetComponent<DamageAreaOfEffect>();
+						blast.m_Shape = DamageAreaOfEffect.Shape.Cross;
+						blast.m_WidthInCells = 5;
+						blast.m_DepthInCells = 5;
+						r.GetComponent<AutoDestroy>().m_LifeTimeSource = AutoDestroy.LifetimeSource.Explicit;
+						r.GetComponent<AutoDestroy>().m_Lifetime = 0.5f;
+					}));
+				case "TrapBlock":
+					return Once("Trap", () =>
+					{
+						var go = Make("Trap", typeof(FixedTransform), typeof(TrapBlockBehaviour));
+						go.GetComponent<TrapBlockBehaviour>().m_UpgradeTypes = s_UpgradeTypes;
+						return go;
+					});
+				default: return null;
+			}
+		}
+
+		/// <summary>A residue lying in its cell for the card's first duration, then set up by setUp.</summary>
+		static GameObject Lasting(GameObject go, Action<GameObject> setUp)
+		{
+			go.AddComponent<FixedBoxCollider>();
+			go.AddComponent<CardDetailsComponent>();
+			go.AddComponent<AutoDestroy>().m_LifeTimeSource = AutoDestroy.LifetimeSource.CardDuration_1;
+			Box<FixedBoxCollider>(go, 0.45f, 0.45f, 0.1f);
+			setUp(go);
+			return go;
 		}
 
 		internal static GameObject Player { get { return Once("Player", () => Make("Player", typeof(Player))); } }
@@ -192,6 +339,8 @@ namespace Host
 					m_Prefab25 = visual,
 					m_PlacementPrefab = Marker(name + "Placement"),
 					m_AIDefenceFactor = name == "StoneBlock" ? 0.8f : 0.5f,
+					m_DeathResidual = Residue(name),
+					m_DeathResidualRadius = name == "PoisonBlock" ? 1 : 0,
 				};
 			}).ToList();
 		}

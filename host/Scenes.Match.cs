@@ -36,7 +36,9 @@ namespace Host
 
 		/// <summary>
 		/// The board as the player sees it, the opponent's wall on top: 'o' your unit, 'x' an enemy
-		/// unit, '#' your block, '=' an enemy block; then each unit with its health and what it does.
+		/// unit, '#' your block, '=' an enemy block (a special block by its initial, upper case yours,
+		/// lower case the enemy's), '~' a cell where nothing can be cast; then each unit with its health,
+		/// what it does and its speed, what else lies on the board (residues, spells) and each damaged block.
 		/// </summary>
 		internal static void PrintBoard()
 		{
@@ -49,8 +51,14 @@ namespace Host
 				{
 					var occupancy = board.GetCellOccupancy(x, z);
 					if (occupancy.m_Units.Count > 0) return occupancy.m_Units.Any(u => u.m_Owner == me) ? 'o' : 'x';
-					if (occupancy.m_Block != null) return occupancy.m_Block.m_Owner == me ? '#' : '=';
-					return '.';
+					if (occupancy.m_Block != null)
+					{
+						bool mine = occupancy.m_Block.m_Owner == me;
+						if (occupancy.m_Block.m_Type <= 0) return mine ? '#' : '=';
+						char initial = BlockControl.s_Instance.GetBlockData(occupancy.m_Block.m_Type).m_BlockName[0];
+						return mine ? char.ToUpperInvariant(initial) : char.ToLowerInvariant(initial);
+					}
+					return occupancy.m_Cell.m_CastDisablers.Count > 0 ? '~' : '.';
 				});
 				Console.WriteLine("[board] " + z.ToString().PadLeft(2) + " " + string.Join(" ", cells));
 			}
@@ -58,7 +66,15 @@ namespace Host
 			{
 				var card = GlobalConfig.Instance.GetCardDetails(unit.m_CardId);
 				Console.WriteLine("[board] " + (unit.m_Owner == me ? "your " : "enemy ") + card.DisplayName + " lane " + unit.m_CurrentLane + " row " + unit.m_CurrentRow
-					+ " health " + Math.Max(0, (int)unit.m_Health) + "/" + (int)unit.m_MaxHealth + " " + unit.GetUnitBehaviour().State);
+					+ " health " + Math.Max(0, (int)unit.m_Health) + "/" + (int)unit.m_MaxHealth + " " + unit.GetUnitBehaviour().State + " speed " + ((float)unit.GetUnitBehaviour().CurrentMoveSpeed).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
+			}
+			var effects = GameManager.s_Instance.m_DynamicObjectsRoot.GetComponentsInChildren<FixedTransform>().Where(t => t.transform.parent == GameManager.s_Instance.m_DynamicObjectsRoot && t.GetComponent<Unit>() == null)
+				.Select(t => t.name.Split('(')[0] + " at " + board.GetCellCoordForPosition(t.m_Position).m_CellX + "," + board.GetCellCoordForPosition(t.m_Position).m_CellZ).ToList();
+			if (effects.Count > 0) Console.WriteLine("[board] on the board: " + string.Join("; ", effects));
+			foreach (var block in UnityEngine.Object.FindObjectsOfType<Block>().Where(b => b.m_Cell != null && b.m_Health < b.m_MaxHealth).OrderBy(b => b.m_Cell.m_CellZ).ThenBy(b => b.m_Cell.m_CellX))
+			{
+				Console.WriteLine("[board] " + (block.m_Owner == me ? "your " : "enemy ") + BlockControl.s_Instance.GetBlockData(block.m_Type).m_BlockName + " lane " + block.m_Cell.m_CellX + " row " + block.m_Cell.m_CellZ
+					+ " health " + (int)block.m_Health + "/" + (int)block.m_MaxHealth);
 			}
 		}
 

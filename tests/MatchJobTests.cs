@@ -112,7 +112,7 @@ namespace Tests
 					Do(host, "touch cell 0 1");
 				}
 				var magic = Hand(host).First(c => Magic(c.Card));
-				var target = Regex.Match(Do(host, "board"), @"\[board\] +(\d+) ((?:[.=xo#] )*)=").Groups;
+				var target = Regex.Match(Do(host, "board"), @"\[board\] +(\d+) ((?:\S )*?)=").Groups;
 				int row = int.Parse(target[1].Value), lane = target[2].Value.Length / 2;
 				Do(host, "skip 3");
 				Do(host, "press " + magic.Button);

@@ -518,6 +518,7 @@ public class GameBoard : MonoBehaviour {
 							CardDetailsComponent card = residual.GetComponent<CardDetailsComponent>();
 							if (card != null) {
 								card.m_Card = block.m_Card;
+								card.m_PlayerId = block.m_Owner;
 							}
 						}
 					}
@@ -527,6 +528,7 @@ public class GameBoard : MonoBehaviour {
 				CardDetailsComponent card = residual.GetComponent<CardDetailsComponent>();
 				if (card != null) {
 					card.m_Card = block.m_Card;
+					card.m_PlayerId = block.m_Owner;
 				}
 			}
 		}
