@@ -18,6 +18,9 @@ namespace Host
 		/// <summary>Frames run after each touch, so the scripts see a press as "down" and react to it.</summary>
 		const int FramesAfter = 2;
 
+		/// <summary>How far the finger moves in a frame while it drags, in screen pixels.</summary>
+		const float DragStep = 40f;
+
 		static GameObject s_Pressed;
 		static bool s_Dragging;
 
@@ -25,7 +28,7 @@ namespace Host
 		{
 			Commands.Add("tap", "PATH - presses the button at that object path (the last names of the path are enough)", a => Tap(Find(a[0])));
 			Commands.Add("press", "POINT - puts a finger down at X Y (screen pixels), at cell X Z (the match board), at map X Z (the mining map) or at an object PATH", a => Press(a));
-			Commands.Add("drag", "POINT - moves the finger that is down to the point", a => Drag(a));
+			Commands.Add("drag", "POINT - moves the finger that is down to the point, in steps, a frame each", a => Drag(a));
 			Commands.Add("release", "[POINT] - lifts the finger, where it is or at the point", a => Release(a));
 			Commands.Add("touch", "POINT - a press and a release at the point", a => { Press(a); Release(new string[0]); });
 			Commands.Add("key", "KEY - presses and releases a key (Tab, Escape, ...)", a =>
@@ -127,11 +130,18 @@ namespace Host
 		{
 			GameObject uiObject;
 			var point = Point(a, out uiObject);
-			// The drag begins where the finger is down, then the finger moves.
+			// The drag begins where the finger is down, then the finger moves there in steps, a frame each,
+			// passing the points between as a real finger does.
 			if (!s_Dragging) Send<IBeginDragHandler>(h => h.OnBeginDrag(EventData()));
 			s_Dragging = true;
-			Input.mousePosition = point;
-			Send<IDragHandler>(h => h.OnDrag(EventData()));
+			Vector3 from = Input.mousePosition;
+			int steps = Mathf.Max(1, Mathf.CeilToInt(Vector3.Distance(from, point) / DragStep));
+			for (int i = 1; i <= steps; i++)
+			{
+				Input.mousePosition = Vector3.Lerp(from, point, (float)i / steps);
+				Send<IDragHandler>(h => h.OnDrag(EventData()));
+				Program.Skip(Program.FrameTime);
+			}
 			Program.Skip(FramesAfter * Program.FrameTime);
 		}
 

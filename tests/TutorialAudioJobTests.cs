@@ -34,8 +34,8 @@ namespace Tests
 		public void ANewPlayerIsWalkedFromTheFreeChestThroughATrainingBattleAndNotAgain()
 		{
 			string output = Run(FrontEnd, "wait 2", Tap, "wait 0.5", "tap FreeChest", "wait 2", "tap DoneButton", "wait 1", Tap, "wait-scene Gameplay", "wait 4",
-				Tap, "wait 0.5", "hand", "press UnitButton0", "drag cell 4 1", "release", "skip 20", "hand", "tap BlockButton", "touch cell 6 2", "skip 60", "wait 2",
-				"tap ContinueButton", "wait 2", Upload);
+				Tap, "wait 0.5", "hand", "press UnitButton0", "drag cell 5 1", "release", "press UnitButton0", "drag cell 4 1", "release", "skip 20", "hand",
+				"tap BlockButton", "touch cell 6 2", "skip 60", "wait 2", "tap ContinueButton", "wait 2", Upload);
 
 			InOrder(output, "Dialogue/Text: Welcome, commander!", "Dialogue/Text: A free chest is waiting", "[audio] Pop plays", "[audio] ChestOpen plays",
 				"Dialogue/Text: Your reward!", "Dialogue/Text: Now learn to fight", "[scene] Gameplay loaded", "OpponentName: Training Bot", "OpponentScore/Text: 3", "Dialogue/Text: Welcome to training!",
@@ -50,8 +50,13 @@ namespace Tests
 			Assert.Equal(new[] { "Free Chest Tutorial", "Battle Tutorial" }, names("tutorial_complete"));
 			Assert.Equal(5 + 7, names("tutorial_progress").Count());
 
-			string again = Run(FrontEnd, "wait 2", Tap, "wait 0.5");
+			// The next match is a normal one: a card dropped where it may not go (a lane's back cell, held by a unit just
+			// deployed) is refused, and dragged again onto a free cell it deploys.
+			string again = Run(FrontEnd, "wait 2", Tap, "wait 0.5", "tap BattleButton", "skip 1", "tap EnterArenaButton", "skip 1", "tap PlayAIButton",
+				"wait-scene Gameplay", "console ai_units", "console force_player_card 1001", "wait 1", "skip 2", "tap UnitButton0", "touch cell 4 0", "skip 1.2",
+				"press UnitButton1", "drag cell 4 0", "release", "press UnitButton1", "drag cell 2 1", "release", "skip 1.5", "board");
 			Assert.DoesNotContain("TutorialDialogue", again);
+			InOrder(again, "> drag cell 4 0", "CannotPlaceHere(Clone): Can't place here!", "> drag cell 2 1", "SpendMana(Clone)/Name: Card 1001", "[board] your Card 1001 lane 2 row ");
 		}
 
 		[Fact]
