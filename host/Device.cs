@@ -65,6 +65,7 @@ namespace Host
 				var field = t.GetComponent<TMP_InputField>();
 				if (field != null) parts.Add("field \"" + field.text + "\"");
 				var image = t.GetComponent<Image>();
+				if (image != null && !image.enabled) image = null;
 				if (image != null && image.sprite != null) parts.Add("image " + (image.sprite.name != "" ? image.sprite.name : image.sprite.rect.width + "x" + image.sprite.rect.height));
 				if (image != null && image.color != Color.white) parts.Add("colour " + image.color);
 				var button = t.GetComponent<Button>();

@@ -15,7 +15,7 @@ namespace Host
 	{
 		internal static AudioMixer Mixer;
 		internal static AudioMixerGroup MusicGroup, SoundGroup;
-		internal static SoundCue Click, PageSlide, ChestOpen, ChestReveal, Deploy, Hurt, Death, March, Fanfare, Pop;
+		internal static SoundCue Click, PageSlide, ChestOpen, ChestReveal, Deploy, Hurt, Death, March, Fanfare, Pop, Countdown;
 		internal static SoundClip WinSting, LoseSting;
 		internal static MusicPlaylist FrontEndMusic, BattleMusic;
 		internal static MusicCue ResultsTheme;
@@ -57,6 +57,7 @@ namespace Host
 			Fanfare = Cue("Fanfare", SoundCue.PlaybackType.Random, 1f, Element(Clip("Fanfare", 2f)));
 			Fanfare.m_soundProperties.m_fadeInTime = 0.5f;
 			Pop = Cue("Pop", SoundCue.PlaybackType.Random, 1f, Element(Clip("Pop", 0.2f)));
+			Countdown = Cue("Countdown", SoundCue.PlaybackType.Random, 1f, Element(Clip("Tick", 0.3f)));
 			WinSting = Clip("WinSting", 3f);
 			LoseSting = Clip("LoseSting", 3f);
 

@@ -50,8 +50,8 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The match: its shuffled playlist from the start, the units' default sounds, and the results screen's stings, its
-		/// theme, its timeline (waits for the reward, then a fanfare) and the Continue button's click and music stop.
+		/// The match: its shuffled playlist from the start, the units' default sounds, the final countdown's tick, and the results screen's
+		/// stings, its theme, its timeline (waits for the reward, then a fanfare) and the Continue button's click and music stop.
 		/// </summary>
 		static partial void BuildGameplayAudio()
 		{
@@ -65,6 +65,7 @@ namespace Host
 			units.m_DefaultHurtSound = GameAudio.Hurt;
 			units.m_DefaultDeathSound = GameAudio.Death;
 			units.m_DefaultRunSound = GameAudio.March;
+			foreach (var second in objects.Select(g => g.GetComponent<TimeCountdownBehaviour>()).Last(c => c != null).m_TimeSettings) second.m_Sound = GameAudio.Countdown;
 
 			var results = objects.Select(g => g.GetComponent<VsResultsManager>()).Last(c => c != null);
 			results.m_PlayerWinSting = GameAudio.WinSting;
@@ -90,7 +91,7 @@ namespace Host
 			next.GetComponent<Button>().onClick.AddPersistentListener(stop, "StopPlayback");
 		}
 
-		/// <summary>A settings toggle that mutes a mixer group: each press toggles it (kept in PlayerPrefs), and its "On" mark shows when on.</summary>
+		/// <summary>A settings toggle that mutes a mixer group: each press toggles it (kept in PlayerPrefs), and its label says "On" or "Off".</summary>
 		static void MuteToggle(BasicButton button, AudioMixerGroup group, string prefsKey)
 		{
 			var toggle = button.gameObject.AddComponent<ButtonToggle>();
@@ -100,9 +101,12 @@ namespace Host
 			var muter = button.gameObject.AddComponent<AudioMuter>();
 			muter.MixerGroup = group;
 			toggle.OnToggled.AddPersistentListener(muter, "SetAudioEnabled");
-			var on = UI("On", button.transform, typeof(TMPro.TextMeshProUGUI));
-			on.GetComponent<TMPro.TextMeshProUGUI>().text = "On";
-			toggle.OnToggled.AddPersistentListener(on, "SetActive");
+			var label = button.gameObject.AddComponent<ToggleButtonText>();
+			label.EnabledText = button.m_Text + ": On";
+			label.DisabledText = button.m_Text + ": Off";
+			label.TargetButton = button;
+			button.m_Text = label.EnabledText;
+			toggle.OnToggled.AddPersistentListener(label, "OnToggle");
 			button.m_OnClicked.AddPersistentListener(toggle, "Toggle");
 			button.m_ClickedSound = GameAudio.Click;
 		}

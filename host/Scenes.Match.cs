@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using DG.Tweening;
+using DG.Tweening.Core;
 using FixMath.NET;
 using TMPro;
 using UnityEngine;
@@ -162,6 +164,7 @@ namespace Host
 					var lanes = Object(side, flash.transform);
 					for (int lane = 0; lane < 10; lane++) Object("laneSquareSingle_" + lane, lanes.transform).SetActive(false);
 				}
+				BuildWalls();
 
 				// Built before the GameManager, whose Start hides the indicators: their own Start has
 				// then already registered them as the instances the buttons use.
@@ -175,8 +178,11 @@ namespace Host
 				plane.GetComponent<BoxCollider>().size = new Vector3(200f, 0.01f, 200f);
 				var unitIndicator = Object("UnitPlacementIndicator", input.transform, typeof(UnitPlaceIndictor)).GetComponent<UnitPlaceIndictor>();
 				unitIndicator.m_OffsetTransform = Object("Offset", unitIndicator.transform).transform;
+				// The labels above the indicators: "mana/cost" of a card not yet affordable, and the formation timer.
+				Object("Cost", unitIndicator.transform, typeof(TextMeshPro), typeof(CostIndicator));
 				var blockIndicator = Object("BlockPlacementIndicator", input.transform, typeof(BlockPlaceIndictor)).GetComponent<BlockPlaceIndictor>();
 				blockIndicator.m_Formation = Object("Formation", blockIndicator.transform, typeof(BlockFormation)).GetComponent<BlockFormation>();
+				Object("Timer", blockIndicator.transform, typeof(TextMeshPro), typeof(BlockTimeToCastIndicator));
 				var preview = Object("BlockCardScene", null, typeof(BlockCardScene)).GetComponent<BlockCardScene>();
 				preview.m_Scene = preview.gameObject;
 				preview.m_Camera = Object("PreviewCamera", preview.transform, typeof(Camera)).GetComponent<Camera>();
@@ -201,6 +207,22 @@ namespace Host
 				BuildMatchScreens(game);
 			}
 
+			/// <summary>Each side's wall: a visual for each range of its hit points (a hit tints the shown one's renderers).</summary>
+			static void BuildWalls()
+			{
+				foreach (bool local in new[] { true, false })
+				{
+					var wall = Object(local ? "PlayerWall" : "OpponentWall", null, typeof(WallController)).GetComponent<WallController>();
+					wall.m_LocalPlayer = local;
+					wall.m_DamageStates = new[] { ("Intact", 8, 10), ("Cracked", 5, 7), ("Crumbling", 1, 4), ("Fallen", 0, 0) }.Select(state =>
+					{
+						var visual = Object(state.Item1, wall.transform, typeof(MeshRenderer));
+						visual.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Wall" };
+						return new WallController.DamageState { m_VisualObject = visual, m_ScoreRange = new WallController.DamageState.ScoreRange { m_Min = state.Item2, m_Max = state.Item3 } };
+					}).ToArray();
+				}
+			}
+
 			/// <summary>The match HUD: the clock, scores and opponent on top, mana, hand and blocks at the bottom, the taunts.</summary>
 			static void BuildHud(GameManager game)
 			{
@@ -220,7 +242,24 @@ namespace Host
 					var indicator = UI(local ? "PlayerScore" : "OpponentScore", top.transform, typeof(ScoreIndicator)).GetComponent<ScoreIndicator>();
 					indicator.m_LocalPlayer = local;
 					indicator.m_ScoreTextTMPro = PageParts.Text("Text", indicator.transform, "");
+					// The side's hearts, two hit points a heart; the bar shakes on a loss.
+					var hearts = UI(local ? "PlayerHearts" : "OpponentHearts", top.transform, typeof(HeartBarController)).GetComponent<HeartBarController>();
+					hearts.m_LocalPlayer = local;
+					hearts.m_HeartsContainer = hearts.transform;
+					hearts.m_HeartPrefab = Heart();
+					hearts.m_ShakeAnim = Tween(hearts.gameObject, DOTweenAnimationType.ShakePosition, 0.3f, new Vector3(10f, 10f, 0f));
 				}
+				// Who takes the lead: a banner for each side that shows for a moment.
+				var status = UI("Status", top.transform, typeof(PlayerStatusText)).GetComponent<PlayerStatusText>();
+				status.m_PlayerInLeadObject = Banner("PlayerLeads", status.transform, "You lead!");
+				status.m_EnemyInLeadObject = Banner("OpponentLeads", status.transform, "Opponent leads!");
+				// The match clock's last seconds, 5 down to 1, each its own number.
+				var countdown = UI("Countdown", hud.transform, typeof(TimeCountdownBehaviour)).GetComponent<TimeCountdownBehaviour>();
+				countdown.m_TimeSettings = Enumerable.Range(1, 5).Reverse().Select(second => new TimeSetting { m_Time = second, m_Text = second.ToString(),
+					m_Object = Banner("Second" + second, countdown.transform, "") }).ToList();
+				var flash = UI("HurtFlash", hud.transform, typeof(Image), typeof(UIHurtFlash)).GetComponent<Image>();
+				flash.sprite = Art("HurtFlash");
+				flash.enabled = false;
 				game.m_ActivateRushUIElement = PageParts.Text("Rush", top.transform, "Rush! Mana charges faster").gameObject;
 				game.m_ActivateRushUIElement.SetActive(false);
 				game.m_ActivateTimeWarningUIElement = PageParts.Text("TimeWarning", top.transform, "30 seconds left!").gameObject;
@@ -233,6 +272,8 @@ namespace Host
 				mana.m_ManaValueText = PageParts.Text("Value", mana.transform, "");
 				mana.m_ProgressBar = UI("Bar", mana.transform, typeof(Image)).GetComponent<Image>();
 				mana.m_MaxManaDisplay = UI("Full", mana.transform);
+				var boost = PageParts.Text("Boost", mana.transform, "");
+				boost.gameObject.AddComponent<PlayerManaBoostDisplay>().m_Text = boost;
 				var cost = UI("CastCost", mana.transform, typeof(ManaCastIndicator)).GetComponent<ManaCastIndicator>();
 				cost.ManaCostFracIndicator = UI("Fill", cost.transform, typeof(Image)).GetComponent<Image>();
 				var line = At(UI("TransitionLine", bottom.transform), 540f, TransitionLineY).transform;
@@ -253,7 +294,59 @@ namespace Host
 					flight.m_AnimTime = 0.3f;
 					game.m_UnitButtons[slot] = button;
 				}
-				DeployButton<BlockButton>("BlockButton", bottom.transform, 950f, line);
+				var blocks = DeployButton<BlockButton>("BlockButton", bottom.transform, 950f, line);
+				// The formation on the block button: a 5 by 5 grid of cells (Cell_X_Z), each shown where the formation has a block.
+				var layout = UI("Layout", blocks.transform, typeof(UIFormationLayout)).GetComponent<UIFormationLayout>();
+				var block = Art("Block");
+				layout.m_LayoutBlocks = Enumerable.Range(0, 25).Select(i => UI("Cell_" + i % 5 + "_" + i / 5, layout.transform, typeof(Image)).GetComponent<Image>()).ToArray();
+				foreach (var cell in layout.m_LayoutBlocks) cell.sprite = block;
+				blocks.m_Layout = layout;
+				game.m_CurrentFormationLayout = layout;
+			}
+
+			static HeartBarHeart s_Heart;
+
+			/// <summary>The heart prefab of the heart bars: its image shows a full, half or empty heart.</summary>
+			static HeartBarHeart Heart()
+			{
+				return s_Heart = s_Heart ?? EngineLoop.Prefab(() =>
+				{
+					var heart = UI("Heart", null, typeof(Image), typeof(HeartBarHeart)).GetComponent<HeartBarHeart>();
+					heart.m_FillImage = heart.GetComponent<Image>();
+					heart.m_FullHeart = Art("HeartFull");
+					heart.m_HalfHeart = Art("HeartHalf");
+					heart.m_EmptyHeart = Art("HeartEmpty");
+					return heart;
+				});
+			}
+
+			/// <summary>A text hidden until shown, whose punch tween hides it again when done.</summary>
+			static GameObject Banner(string name, Transform parent, string text)
+			{
+				var banner = PageParts.Text(name, parent, text).gameObject;
+				Tween(banner, DOTweenAnimationType.PunchScale, 1.5f, new Vector3(0.2f, 0.2f, 0f)).onComplete.AddPersistentListener(banner, "SetActive", false);
+				banner.SetActive(false);
+				return banner;
+			}
+
+			/// <summary>A tween the code plays (not on its own), kept so that it can play again.</summary>
+			static DOTweenAnimation Tween(GameObject target, DOTweenAnimationType type, float duration, Vector3 strength)
+			{
+				var tween = target.AddComponent<DOTweenAnimation>();
+				tween.animationType = type;
+				tween.duration = duration;
+				tween.endValueV3 = strength;
+				tween.autoPlay = false;
+				tween.autoKill = false;
+				return tween;
+			}
+
+			/// <summary>A blank placeholder picture with its name.</summary>
+			static Sprite Art(string name)
+			{
+				var sprite = GameAssets.BlankSprite();
+				sprite.name = name;
+				return sprite;
 			}
 
 			/// <summary>A card in the dock: its touch handlers wired as the prefab's EventTrigger holds them.</summary>
@@ -315,6 +408,9 @@ namespace Host
 				intro.m_OpponentNameText.gameObject.AddComponent<OpponentNameText>();
 				intro.m_PlayerAvatar = Avatar("PlayerAvatar", intro.transform);
 				intro.m_OpponentAvatar = Avatar("OpponentAvatar", intro.transform);
+				var arena = UI("Arena", intro.transform, typeof(ArenaDetailsSetter)).GetComponent<ArenaDetailsSetter>();
+				arena.m_TitleText = PageParts.Text("Name", arena.transform, "");
+				arena.m_PreviewImage = UI("Picture", arena.transform, typeof(Image)).GetComponent<Image>();
 				game.m_VsIntroScreen = intro.gameObject;
 
 				game.m_OpponentTimedOutPopup = PageParts.Text("OpponentTimedOut", screens.transform, "Your opponent did not respond").gameObject;
@@ -339,6 +435,10 @@ namespace Host
 				game.m_VsResultsScreen = results.gameObject;
 				results.m_ScreenAnimationDirector = results.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
 				results.m_ResultText = PageParts.Text("Result", results.transform, "");
+				var picture = UI("ResultPicture", results.transform, typeof(LocalPlayerResultDisplay)).GetComponent<LocalPlayerResultDisplay>();
+				picture.m_WinnerImage = Art("Winner");
+				picture.m_LoserImage = Art("Loser");
+				picture.m_DrawImage = Art("Draw");
 				foreach (bool local in new[] { true, false })
 				{
 					var side = UI(local ? "Player" : "Opponent", results.transform);

@@ -108,6 +108,11 @@ namespace Host
 					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 					button.AddComponent<ForgeItemNotificationSetter>();
 				}
+				if (page == "scn_Cards")
+				{
+					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+					button.AddComponent<CardUpgradeNotificationSetter>();
+				}
 				if (page == "scn_News")
 				{
 					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();

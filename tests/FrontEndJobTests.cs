@@ -53,6 +53,8 @@ namespace Tests
 			Assert.Contains("[screen] MainFrame/TopPanel/XPButton/Level: 1", output);
 			Assert.Contains("[screen] MainFrame/TopPanel/CoinsButton/Coins: 100", output);
 			Assert.Contains("[screen] MainFrame/TopPanel/GemsButton/Gems: 20", output);
+			// The new player (100 coins, 15 bricks) can take nine level-1 cards to level 2 (20 coins, 10 bricks); card 1002 is at level 2.
+			Assert.Contains("[screen] MainFrame/Shelf/CardsButton/Badge: 9", output);
 			Assert.Equal(new[] { "deck" }, Interactions("shelf"));
 			Assert.Equal(new[] { "xp" }, Interactions("top_bar"));
 		}

@@ -154,6 +154,45 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheMatchScreensShowHeartsLeadBoostCostFormationTimerCountdownArenaAndResult()
+		{
+			// Every card is 1001 (cost 2, one wall hit point), with the clock, mana and formation timer running as in a match.
+			string output = Run(s_IntoAIMatch.Concat(new[] { "console ai_units", "console ai_blocks", "console force_player_card 1001", "console toggle_end_game",
+				"console instant_units", "console instant_blocks", "wait 3", "hand", "look HUD/Top", "look BlockButton",
+				"tap UnitButton0", "touch cell 4 1", "tap UnitButton1", "touch cell 6 4", "press UnitButton2", "drag 540 600", "drag cell 5 1", "release",
+				"console test_block ManaBlock", "tap BlockButton", "touch cell 2 2", "look BlockButton", "press BlockButton", "drag 540 600", "drag cell 7 3", "release",
+				"skip 7", "tap BlockButton", "touch cell 7 3", "skip 1", "look HUD/Top/OpponentHearts",
+				"console set_time 6", "skip 1", "skip 1", "skip 1", "console lose", "look HUD", "skip 2", "look VsResults" }).ToArray());
+			// What the Nth run of a command printed, up to the next command.
+			Func<string, int, string> seen = (command, n) =>
+			{
+				int at = -1;
+				for (int i = 0; i < n; i++) at = Index(output, "> " + command + Environment.NewLine, at + 1);
+				int end = output.IndexOf(Environment.NewLine + "> ", at + 1, StringComparison.Ordinal);
+				return output.Substring(at, (end < 0 ? output.Length : end) - at);
+			};
+			Func<string, string, int> hearts = (look, kind) => Count(look, "Heart(Clone): image " + kind);
+
+			Assert.Contains("[screen] Screens/VsIntro/Arena/Name: Arena 1", output);
+			Assert.Equal(10, hearts(seen("look HUD/Top", 1), "HeartFull"));
+			string formation = Regex.Match(output, @"\[hand\] BlockButton: ([.#A-Z/]+)").Groups[1].Value;
+			Assert.Equal(formation.Count(c => c != '.' && c != '/'), Count(seen("look BlockButton", 1), "/Layout/Cell_"));
+			Assert.Matches(@"\[screen\] GameInput/UnitPlacementIndicator/Cost: [01]/2", output);
+			Assert.Equal(new[] { "Cell_2_2: image Block" }, Regex.Matches(seen("look BlockButton", 2), @"Cell_\d_\d: [^\r\n]*").Select(m => m.Value));
+			Assert.Matches(@"\[screen\] GameInput/BlockPlacementIndicator/Timer: [56]sec", output);
+			Assert.Contains("[screen] HUD/Bottom/Mana/Boost: +5%", output);
+			string hit = seen("look HUD/Top/OpponentHearts", 1);
+			Assert.True(hearts(hit, "HeartFull") == 4 && hearts(hit, "HeartHalf") == 1, hit);
+			Assert.True(Index(output, "[screen] HUD/Top/Status/PlayerLeads: You lead!") < Index(output, "[screen] HUD/Top/Status/OpponentLeads: Opponent leads!"), output);
+			Assert.Equal(new[] { "5", "4", "3", "2" }, Regex.Matches(output, @"\[screen\] HUD/Countdown/Second(\d): \1").Select(m => m.Groups[1].Value));
+			Assert.Equal(4, Count(output, "[audio] Tick plays"));
+			string lost = seen("look HUD", 1);
+			Assert.Contains("HUD/HurtFlash: image HurtFlash", lost);
+			Assert.Equal(5, Count(lost, "PlayerHearts/Heart(Clone): image HeartEmpty"));
+			Assert.Contains("Screens/VsResults/ResultPicture: image Loser", seen("look VsResults", 1));
+		}
+
+		[Fact]
 		public void TheAIDeploysPlacesBlocksAndTauntsAndTheConsoleEndsItInADraw()
 		{
 			var persona = JsonNode.Parse(File.ReadAllText(Path.Combine(m_Backend.DataFolder, "events", "GetAIPersona.json"))).AsObject();

@@ -120,6 +120,8 @@ namespace Tests
 			Assert.Contains("FeedbackSentPopup/Text: Thank you for your feedback!", output);
 			Assert.Contains("TopPanel/SettingsButton/Badge: 1", output);
 			Assert.Contains("SettingsPopup/SupportButton/Badge: 1", output);
+			Assert.True(Index(output, "SettingsPopup/MusicButton/Label: Music: On") < Index(output, "SettingsPopup/MusicButton/Label: Music: Off"), output);
+			Assert.True(Index(output, "SettingsPopup/SoundButton/Label: Sound: On") < Index(output, "SettingsPopup/SoundButton/Label: Sound: Off"), output);
 			Assert.Contains("PostFeedback", BackendLog);
 			Assert.Equal(new[] { "avatar_id", "name" }, Events("player_details_changed").Select(e => e["type"].GetValue<string>()).OrderBy(t => t));
 			var settings = Events("ui_interact").Where(e => e["location"].GetValue<string>() == "settings_popup").Select(e => e["element"].GetValue<string>());

@@ -87,8 +87,8 @@ namespace Tests
 			string next = Run(FrontEnd, "wait 1", "audio", "tap SettingsButton", "wait 0.5", "look SettingsPopup");
 			Assert.Contains("(volume 0.80, Music muted)", next);
 			Assert.Contains("[audio] mixer AudioMixer: Music -80 dB, Sound 0 dB", next);
-			Assert.DoesNotContain("MusicButton/On", next);
-			Assert.Contains("SettingsPopup/SoundButton/On: \"On\"", next);
+			Assert.Contains("SettingsPopup/MusicButton/Label: \"Music: Off\"", next);
+			Assert.Contains("SettingsPopup/SoundButton/Label: \"Sound: On\"", next);
 		}
 	}
 }

@@ -46,6 +46,7 @@ public class BlockCardScene : MonoBehaviour
 	public void SetFormation(BlockLayout layout)
 	{
 		m_BlockFormation.Configure(layout.AsFlatArray(), flipFormation: false, haveCannotPlaceIndicators: false);
+		GameManager.s_Instance.m_CurrentFormationLayout.Configure(layout.AsFlatArray());
 
 		// The layer is applied to the whole hierarchy so that only the preview camera sees the
 		// formation.

@@ -19,8 +19,12 @@ public class UIFormationLayout : MonoBehaviour
 
     public void Configure(int[] data)
     {
-        // The layout is built from the data but the layout blocks are not touched here.
+        // Each image shows whether its cell of the layout (flat index z * 5 + x) holds a block.
         BlockLayout layout = new BlockLayout();
         layout.Configure(data, false);
+        for (int i = 0; i < m_LayoutBlocks.Length; ++i)
+        {
+            m_LayoutBlocks[i].enabled = layout.m_Blocks[i % 5, i / 5] >= 0;
+        }
     }
 }
