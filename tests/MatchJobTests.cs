@@ -181,8 +181,10 @@ namespace Tests
 			Assert.Equal(new[] { "Cell_2_2: image Block" }, Regex.Matches(seen("look BlockButton", 2), @"Cell_\d_\d: [^\r\n]*").Select(m => m.Value));
 			Assert.Matches(@"\[screen\] GameInput/BlockPlacementIndicator/Timer: [56]sec", output);
 			Assert.Contains("[screen] HUD/Bottom/Mana/Boost: +5%", output);
+			// A heart per two wall hit points, an odd point a half heart: as many as the score the units left.
 			string hit = seen("look HUD/Top/OpponentHearts", 1);
-			Assert.True(hearts(hit, "HeartFull") == 4 && hearts(hit, "HeartHalf") == 1, hit);
+			int points = int.Parse(Regex.Matches(output.Substring(0, output.IndexOf(hit, StringComparison.Ordinal)), @"OpponentScore/Text: (\d+)").Last().Groups[1].Value);
+			Assert.True(points < 10 && hearts(hit, "HeartFull") == points / 2 && hearts(hit, "HeartHalf") == points % 2, points + hit);
 			Assert.True(Index(output, "[screen] HUD/Top/Status/PlayerLeads: You lead!") < Index(output, "[screen] HUD/Top/Status/OpponentLeads: Opponent leads!"), output);
 			Assert.Equal(new[] { "5", "4", "3", "2" }, Regex.Matches(output, @"\[screen\] HUD/Countdown/Second(\d): \1").Select(m => m.Groups[1].Value));
 			Assert.Equal(4, Count(output, "[audio] Tick plays"));

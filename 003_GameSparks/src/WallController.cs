@@ -32,8 +32,8 @@ public class WallController : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Shows the full wall's state; Update then stores the hit points every frame, so the first drop
-	/// already changes the shown state and flashes the wall.
+	/// The first health drop is compared against 0, so decreases are only seen once health goes
+	/// negative, which the Max clamps away.
 	/// </summary>
 	void Start () {
 		SetForPoints(10);
