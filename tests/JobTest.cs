@@ -56,10 +56,10 @@ namespace Tests
 		protected string BackendLog { get { lock (m_BackendLog) return m_BackendLog.ToString(); } }
 		protected static int Count(string text, string part) { return text.Split(part).Length - 1; }
 
-		/// <summary>The data of each event of that type the collector received, in order.</summary>
+		/// <summary>The data of each event of that type the collector received, in order (an event line a restarted game sends again counts once).</summary>
 		protected List<JsonNode> Events(string type)
 		{
-			return m_Collector.Received.Select(l => JsonNode.Parse(l)).Where(e => e["event_type"].GetValue<string>() == type).Select(e => e["data"]).ToList();
+			return m_Collector.Received.Distinct().Select(l => JsonNode.Parse(l)).Where(e => e["event_type"].GetValue<string>() == type).Select(e => e["data"]).ToList();
 		}
 
 		/// <summary>Types the commands into each game (together, so no frame runs between them) and waits until all have run; returns what each printed meanwhile.</summary>

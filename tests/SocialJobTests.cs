@@ -39,8 +39,12 @@ namespace Tests
 		[Fact]
 		public void TwoPlayersBecomeFriendsThroughAnInviteLinkChallengeEachOtherAndPart()
 		{
-			using (var a = Start(HostProcess.NewDataDir()))
-			using (var b = Start(HostProcess.NewDataDir()))
+			// A friend's row on the social page (its name and, on the next line, its status); a game closed and started again on its data folder.
+			string Row(string name, string status) => Regex.Escape("FriendRow(Clone)/Name: " + name) + @"\s+.*FriendRow\(Clone\)/Status: " + status;
+			HostProcess Restart(HostProcess host, string data) { host.Finish(); host.Dispose(); return Start(data); }
+			string dataA = HostProcess.NewDataDir(), dataB = HostProcess.NewDataDir();
+			HostProcess a = Start(dataA), b = Start(dataB);
+			try
 			{
 				var both = new[] { a, b };
 				var start = Do(both, FrontEnd, "wait 2", NextPage, "wait 1");
@@ -53,6 +57,7 @@ namespace Tests
 				Assert.Contains("not enough paths", links);
 				Assert.Contains("incorrect paths", links);
 				Assert.Contains("Add Toast: Accepted friend request from " + nameA, links);
+				Assert.Matches(Row(nameA, "available"), links);
 				Assert.Equal(1, Count(BackendLog, "AcceptFriendRequest"));
 				Do(a, "wait 0.5");
 				Assert.Contains("Add Toast: " + nameB + " has accepted your friend request", a.Output);
@@ -77,6 +82,13 @@ namespace Tests
 				Do(b, "wait 0.5");
 				Assert.Contains("ChallengesInfo(Clone)/Text: No challenges: battle a friend!", b.Output.Substring(fromB));
 
+				// Friends kept over a restart of both games: the first one back lists the other offline, the other lists it available.
+				b.Finish();
+				a = Restart(a, dataA);
+				Assert.Matches(Row(nameB, "offline"), Do(a, FrontEnd, "skip 2", NextPage, "wait 0.5"));
+				b = Restart(b, dataB);
+				Assert.Matches(Row(nameA, "available"), Do(b, FrontEnd, "skip 2", NextPage, "wait 0.5"));
+
 				// Removed on one side, told on the other; a status pushed by the backend.
 				fromA = a.Output.Length;
 				fromB = b.Output.Length;
@@ -87,6 +99,15 @@ namespace Tests
 				Do(a, "wait 0.5");
 				Assert.Contains("FriendRow(Clone)/Status: busy", a.Output.Substring(fromA));
 
+				// Neither lists the other after another restart; the data file's friend stays.
+				a = Restart(a, dataA);
+				b = Restart(b, dataB);
+				both = new[] { a, b };
+				var again = Do(both, FrontEnd, "skip 2", NextPage, "wait 0.5");
+				Assert.All(again, o => Assert.Contains("FriendRow(Clone)/Name: Rook", o));
+				Assert.DoesNotContain("FriendRow(Clone)/Name: " + nameB, again[0]);
+				Assert.DoesNotContain("FriendRow(Clone)/Name: " + nameA, again[1]);
+
 				// Friends again through the link; the challenge accepted last, as it takes both into the online match.
 				Do(b, "url " + link, "wait 0.5");
 				Do(a, "wait 0.5", "tap FriendRow(Clone)/BattleButton#2", "wait 0.5");
@@ -94,6 +115,11 @@ namespace Tests
 				Assert.Equal(2, Count(BackendLog, ".ChallengeStartedMessage"));
 
 				Do(both, "pause", "resume", "wait 2");
+			}
+			finally
+			{
+				a.Dispose();
+				b.Dispose();
 			}
 			Assert.Equal("social_screen", Events("friend_request").Single()["location"].GetValue<string>());
 			Assert.Equal(new[] { "open_url", "open_url" }, Events("friend_accept").Select(e => e["location"].GetValue<string>()));

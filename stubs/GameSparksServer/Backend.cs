@@ -408,12 +408,14 @@ namespace GameSparksServer
 		/// <summary>
 		/// LogEventRequest / LogChallengeEventRequest: the event's answer (EventAnswers, else
 		/// data/events/&lt;key&gt;.json). Its "error" fails the request, as does an empty or missing
-		/// attribute it lists as "required"; its "forward" tells another player (Matches.cs); its
-		/// "store" map (request attribute to document path) keeps attributes the client sent; its "set"
-		/// map (document path to value) writes values the file gives; its sections that the document
-		/// has replace them; the rest goes into the answer. PlayerLogin adds updateDetails
-		/// when login.json's sendUpdateDetails or UpdateDetails is set. (ChangeUserDetailsRequest
-		/// comes here with its own answer: a store of displayName.)
+		/// attribute it lists as "required"; its "forward" tells another player and can write both
+		/// players' documents (Matches.cs); its "store" map (request attribute to document path) keeps
+		/// attributes the client sent; its "set" map (document path to value) writes values the file
+		/// gives; its "list" map (answer key to document section) lists the players kept in that
+		/// section with their connection status; its sections that the document has replace them;
+		/// the rest goes into the answer. PlayerLogin adds updateDetails when login.json's
+		/// sendUpdateDetails or UpdateDetails is set. (ChangeUserDetailsRequest comes here with its
+		/// own answer: a store of displayName.)
 		/// </summary>
 		JsonObject LogEvent(Connection client, string eventKey, JsonObject request, JsonObject answer = null)
 		{
@@ -433,14 +435,15 @@ namespace GameSparksServer
 					if (string.IsNullOrEmpty(request[required?.ToString() ?? ""]?.ToString()))
 						return Error("message", required + ": REQUIRED");
 				}
-				if (answer["forward"] is JsonObject forward)
-					Forward(player, forward, request, answer);
-				bool changed = answer["store"] is JsonObject store && Store(player.Document, store, request);
+				bool changed = answer["forward"] is JsonObject forward && Forward(player, forward, request, answer);
+				changed |= answer["store"] is JsonObject store && Store(player.Document, store, request);
 				changed |= answer["set"] is JsonObject set && Set(player.Document, set, request);
+				if (answer["list"] is JsonObject list)
+					List(player, list, answer);
 				var extra = new JsonObject();
 				foreach (KeyValuePair<string, JsonNode> kv in answer)
 				{
-					if (kv.Key == "store" || kv.Key == "set" || kv.Key == "required" || kv.Key == "forward")
+					if (kv.Key == "store" || kv.Key == "set" || kv.Key == "required" || kv.Key == "forward" || kv.Key == "list")
 						continue;
 					JsonObject into = player.Document.ContainsKey(kv.Key) ? player.Document : extra;
 					into[kv.Key] = kv.Value?.DeepClone();
@@ -506,6 +509,22 @@ namespace GameSparksServer
 					target[parts[parts.Length - 1]] = rule.Value.DeepClone();
 			}
 			return set.Count > 0;
+		}
+
+		/// <summary>
+		/// An event answer's "list": {"KEY": "SECTION"}: every registered player whose id is a key of
+		/// the document's SECTION joins the answer's KEY map as {name, icon, stat: 1 connected now,
+		/// else 0}. Called under m_Lock.
+		/// </summary>
+		void List(Player player, JsonObject list, JsonObject answer)
+		{
+			foreach (KeyValuePair<string, JsonNode> rule in list)
+			{
+				if (!(answer[rule.Key] is JsonObject into))
+					answer[rule.Key] = into = new JsonObject();
+				foreach (Player other in (player.Document[rule.Value?.ToString() ?? ""] as JsonObject ?? new JsonObject()).Select(kv => m_Players.ById(kv.Key)).Where(p => p != null))
+					into[other.UserId] = new JsonObject { ["name"] = other.DisplayName, ["icon"] = other.Document["playerDetails"]?["avatar_id"]?.DeepClone(), ["stat"] = m_Connections.Exists(c => c.UserId == other.UserId) ? 1 : 0 };
+			}
 		}
 
 		JsonObject Downloadable(string shortCode)

@@ -135,21 +135,24 @@ namespace GameSparksServer
 		}
 
 		/// <summary>
-		/// An event answer's "forward": {"to": ATTR, "extCode": CODE, "answer": KEY}: when the request
-		/// attribute ATTR names another registered player, it gets .ScriptMessage CODE about this one
-		/// (PlayerId, DisplayName, AvatarId, Status 1: online), and the answer gets that player's name
-		/// and avatarId under KEY. Called under m_Lock.
+		/// An event answer's "forward": {"to": ATTR, "extCode": CODE, "answer": KEY, "set": MAP}: when
+		/// the request attribute ATTR names another registered player, it gets .ScriptMessage CODE
+		/// about this one (PlayerId, DisplayName, AvatarId, Status 1: online), the answer gets that
+		/// player's name and avatarId under KEY, and MAP is written to both players' documents as a
+		/// "set" with {other} the other player's id ({"playerFriends.{other}": true} keeps them
+		/// friends, null drops them); true when it wrote. Called under m_Lock.
 		/// </summary>
-		void Forward(Player from, JsonObject forward, JsonObject request, JsonObject answer)
+		bool Forward(Player from, JsonObject forward, JsonObject request, JsonObject answer)
 		{
 			Player to = m_Players.ById(request[forward["to"]?.ToString() ?? ""]?.ToString());
 			if (to == null || to == from)
-				return;
+				return false;
 			var about = new JsonObject { ["PlayerId"] = from.UserId, ["DisplayName"] = from.DisplayName, ["AvatarId"] = from.Document["playerDetails"]?["avatar_id"]?.DeepClone(), ["Status"] = 1 };
 			var message = new JsonObject { ["@class"] = ".ScriptMessage", ["extCode"] = forward["extCode"]?.ToString(), ["data"] = about };
 			_ = Task.Run(() => Push(to.UserId, message));
 			if (forward["answer"] != null)
 				answer[forward["answer"].ToString()] = new JsonObject { ["name"] = to.DisplayName, ["avatarId"] = to.Document["playerDetails"]?["avatar_id"]?.DeepClone() };
+			return forward["set"] is JsonObject set && Set(from.Document, set, new JsonObject { ["other"] = to.UserId }) && Set(to.Document, set, new JsonObject { ["other"] = from.UserId });
 		}
 
 		/// <summary>Sends .Challenge&lt;kind&gt;Message {challenge: {challengeId, shortCode, challenger: {id, name}}}.</summary>
