@@ -57,7 +57,7 @@ namespace Tests
 				Assert.Contains("not enough paths", links);
 				Assert.Contains("incorrect paths", links);
 				Assert.Contains("Add Toast: Accepted friend request from " + nameA, links);
-				Assert.Matches(Row(nameA, "available"), links);
+				Assert.Matches(Row(nameA, "available"), Do(b, "tap Shelf/CardsButton", "wait 1", "tap Shelf/SocialButton", "wait 1"));
 				Assert.Equal(1, Count(BackendLog, "AcceptFriendRequest"));
 				Do(a, "wait 0.5");
 				Assert.Contains("Add Toast: " + nameB + " has accepted your friend request", a.Output);

@@ -94,7 +94,6 @@ public class DeepLinkHandler : MonoBehaviour
 						if (success)
 						{
 							new Events.friend_accept().Submit(Events.friend_accept.source_location.open_url);
-							FriendsList.Instance.Refresh();
 						}
 					});
 				}
