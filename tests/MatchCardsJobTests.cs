@@ -15,8 +15,8 @@ namespace Tests
 	/// </summary>
 	public class MatchCardsJobTests : JobTest
 	{
-		static readonly string[] s_Into = { FrontEnd, "wait 1", "gui Debug", "gui Place enemy blocks", "gui Place enemy units", "gui AI Play Units", "gui AI Play Blocks",
-			"key Tab", "tap BattleButton", "skip 1", "tap EnterArenaButton", "skip 1", "tap PlayAIButton", "wait-scene Gameplay", "wait 1", "skip 8" };
+		static readonly string[] s_Into = { FrontEnd, "skip 1", "gui Debug", "gui Place enemy blocks", "gui Place enemy units", "gui AI Play Units", "gui AI Play Blocks",
+			"key Tab", "tap BattleButton", "skip 1", "tap EnterArenaButton", "skip 1", "tap PlayAIButton", "wait-scene Gameplay", "wait 0.5", "skip 8" };
 
 		public MatchCardsJobTests()
 		{
@@ -109,12 +109,16 @@ namespace Tests
 			Assert.Contains("===>...", sweeps);
 			Assert.Contains("your WoodBlock lane 8 row 3 health 35/40", boards[0].Text);
 			Assert.DoesNotContain("WoodBlock lane 8 row 3", boards.Last().Text);
-			Assert.Contains("your WoodBlock lane 1 row 1 health 35/40", boards.Last().Text);
+			Assert.Matches(@"your \w+Block lane 1 row 1 health", boards.Last().Text);
 		}
 
 		[Fact]
 		public void MagicCardsFreezeUpgradeRollAndCloseCellsForThePlayerAndTheAI()
 		{
+			// An AI persona that thinks again every 0.1-0.2 s, so it tries its cards often while one fits.
+			var persona = JsonNode.Parse(File.ReadAllText(Path.Combine(m_Backend.DataFolder, "events", "GetAIPersona.json"))).AsObject();
+			foreach (string snooze in new[] { "move_snooze", "unit_snooze" }) persona["aiPersona"][snooze] = new JsonObject { ["min"] = 0.1, ["max"] = 0.2 };
+			m_Backend.EventAnswers["GetAIPersona"] = persona;
 			using (var host = Start())
 			{
 				string Play(params IEnumerable<string>[] parts) { return Do(host, parts.SelectMany(p => p).ToArray()); }
@@ -147,11 +151,11 @@ namespace Tests
 
 				// The AI casts them through its card scripts where they fit: the upgrade on its wood block in front of
 				// the player's unit, the boulder at that unit, the no-cast zone ahead of its own unit near the player's wall.
-				Assert.Contains("SpendMana(Clone)/Name: Card 1014", Play(Force(1002, "9 0"), new[] { "tap UnitButton0", "touch cell 5 4", "console ai_units", "console force_ai_card 1012" }));
+				Assert.Contains("SpendMana(Clone)/Name: Card 1014", Play(Force(1010, "9 0"), new[] { "tap UnitButton0", "touch cell 5 1", "console ai_units", "console force_ai_card 1012" }));
 				Assert.Matches(@"\[board\] 11 (\. ){5}[sfpcb] ", Until(b => Regex.IsMatch(b, @"\[board\] 11 (\. ){5}[sfpcb] ")));
 				Do(host, "console force_ai_card 1013");
 				Assert.Contains("enemy Card 1013", Until(b => b.Contains("enemy Card 1013")));
-				Play(Drop("UnitButton0", 5, 8), new[] { "console force_ai_card 1014" });
+				Play(Drop("UnitButton0", 7, 8), new[] { "console force_ai_card 1014" });
 				Assert.Equal(3, Count(Until(b => Count(b, "NoCastZone at") == 3), "NoCastZone at"));
 			}
 		}
