@@ -72,7 +72,7 @@ namespace Host
 		}
 
 		/// <summary>A prefab made once: a GameObject outside every scene, built by make.</summary>
-		static GameObject Once(string name, Func<GameObject> make)
+		internal static GameObject Once(string name, Func<GameObject> make)
 		{
 			GameObject made;
 			if (!s_Made.TryGetValue(name, out made)) s_Made[name] = made = EngineLoop.Prefab(make);

@@ -85,14 +85,21 @@ namespace Host
 
 			static void Tween(GameObject body, string id, Vector3 scale, UnityEngine.Object target, string onComplete)
 			{
-				var tween = body.AddComponent<DOTweenAnimation>();
-				tween.animationType = DOTweenAnimationType.Scale;
+				var tween = Tween(body, DOTweenAnimationType.Scale, 0.2f, scale);
 				tween.id = id;
-				tween.duration = 0.2f;
-				tween.endValueV3 = scale;
+				if (target != null) tween.onComplete.AddPersistentListener(target, onComplete);
+			}
+
+			/// <summary>A tween the code plays (not on its own), kept so that it can play again.</summary>
+			internal static DOTweenAnimation Tween(GameObject target, DOTweenAnimationType type, float duration, Vector3 end)
+			{
+				var tween = target.AddComponent<DOTweenAnimation>();
+				tween.animationType = type;
+				tween.duration = duration;
+				tween.endValueV3 = end;
 				tween.autoPlay = false;
 				tween.autoKill = false;
-				if (target != null) tween.onComplete.AddPersistentListener(target, onComplete);
+				return tween;
 			}
 
 			/// <summary>Makes the pointer events of a UI object call the target's handlers (EventTrigger entries).</summary>

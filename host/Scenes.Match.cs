@@ -71,7 +71,7 @@ namespace Host
 					+ " health " + Math.Max(0, (int)unit.m_Health) + "/" + (int)unit.m_MaxHealth + " " + unit.GetUnitBehaviour().State + " speed " + ((float)unit.GetUnitBehaviour().CurrentMoveSpeed).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
 			}
 			var effects = GameManager.s_Instance.m_DynamicObjectsRoot.GetComponentsInChildren<FixedTransform>().Where(t => t.transform.parent == GameManager.s_Instance.m_DynamicObjectsRoot && t.GetComponent<Unit>() == null)
-				.Select(t => t.name.Split('(')[0] + " at " + board.GetCellCoordForPosition(t.m_Position).m_CellX + "," + board.GetCellCoordForPosition(t.m_Position).m_CellZ).ToList();
+				.Select(t => (t.name.Split('(')[0], board.GetCellCoordForPosition(t.m_Position))).Select(e => e.Item1 + " at " + e.Item2.m_CellX + "," + e.Item2.m_CellZ).ToList();
 			if (effects.Count > 0) Console.WriteLine("[board] on the board: " + string.Join("; ", effects));
 			foreach (var block in UnityEngine.Object.FindObjectsOfType<Block>().Where(b => b.m_Cell != null && b.m_Health < b.m_MaxHealth).OrderBy(b => b.m_Cell.m_CellZ).ThenBy(b => b.m_Cell.m_CellX))
 			{
@@ -263,7 +263,7 @@ namespace Host
 					hearts.m_LocalPlayer = local;
 					hearts.m_HeartsContainer = hearts.transform;
 					hearts.m_HeartPrefab = Heart();
-					hearts.m_ShakeAnim = Tween(hearts.gameObject, DOTweenAnimationType.ShakePosition, 0.3f, new Vector3(10f, 10f, 0f));
+					hearts.m_ShakeAnim = PageParts.Tween(hearts.gameObject, DOTweenAnimationType.ShakePosition, 0.3f, new Vector3(10f, 10f, 0f));
 				}
 				// Who takes the lead: a banner for each side that shows for a moment.
 				var status = UI("Status", top.transform, typeof(PlayerStatusText)).GetComponent<PlayerStatusText>();
@@ -274,7 +274,7 @@ namespace Host
 				countdown.m_TimeSettings = Enumerable.Range(1, 5).Reverse().Select(second => new TimeSetting { m_Time = second, m_Text = second.ToString(),
 					m_Object = Banner("Second" + second, countdown.transform, "") }).ToList();
 				var flash = UI("HurtFlash", hud.transform, typeof(Image), typeof(UIHurtFlash)).GetComponent<Image>();
-				flash.sprite = Art("HurtFlash");
+				flash.sprite = GameAssets.BlankSprite("HurtFlash");
 				flash.enabled = false;
 				game.m_ActivateRushUIElement = PageParts.Text("Rush", top.transform, "Rush! Mana charges faster").gameObject;
 				game.m_ActivateRushUIElement.SetActive(false);
@@ -313,57 +313,36 @@ namespace Host
 				var blocks = DeployButton<BlockButton>("BlockButton", bottom.transform, 950f, line);
 				// The formation on the block button: a 5 by 5 grid of cells (Cell_X_Z), each shown where the formation has a block.
 				var layout = UI("Layout", blocks.transform, typeof(UIFormationLayout)).GetComponent<UIFormationLayout>();
-				var block = Art("Block");
+				var block = GameAssets.BlankSprite("Block");
 				layout.m_LayoutBlocks = Enumerable.Range(0, 25).Select(i => UI("Cell_" + i % 5 + "_" + i / 5, layout.transform, typeof(Image)).GetComponent<Image>()).ToArray();
 				foreach (var cell in layout.m_LayoutBlocks) cell.sprite = block;
 				blocks.m_Layout = layout;
 				game.m_CurrentFormationLayout = layout;
 			}
 
-			static HeartBarHeart s_Heart;
-
 			/// <summary>The heart prefab of the heart bars: its image shows a full, half or empty heart.</summary>
 			static HeartBarHeart Heart()
 			{
-				return s_Heart = s_Heart ?? EngineLoop.Prefab(() =>
+				return MatchPrefabs.Once("Heart", () =>
 				{
 					var heart = UI("Heart", null, typeof(Image), typeof(HeartBarHeart)).GetComponent<HeartBarHeart>();
 					heart.m_FillImage = heart.GetComponent<Image>();
-					heart.m_FullHeart = Art("HeartFull");
-					heart.m_HalfHeart = Art("HeartHalf");
-					heart.m_EmptyHeart = Art("HeartEmpty");
-					return heart;
-				});
+					heart.m_FullHeart = GameAssets.BlankSprite("HeartFull");
+					heart.m_HalfHeart = GameAssets.BlankSprite("HeartHalf");
+					heart.m_EmptyHeart = GameAssets.BlankSprite("HeartEmpty");
+					return heart.gameObject;
+				}).GetComponent<HeartBarHeart>();
 			}
 
 			/// <summary>A text hidden until shown, whose punch tween hides it again when done.</summary>
 			static GameObject Banner(string name, Transform parent, string text)
 			{
 				var banner = PageParts.Text(name, parent, text).gameObject;
-				Tween(banner, DOTweenAnimationType.PunchScale, 1.5f, new Vector3(0.2f, 0.2f, 0f)).onComplete.AddPersistentListener(banner, "SetActive", false);
+				PageParts.Tween(banner, DOTweenAnimationType.PunchScale, 1.5f, new Vector3(0.2f, 0.2f, 0f)).onComplete.AddPersistentListener(banner, "SetActive", false);
 				banner.SetActive(false);
 				return banner;
 			}
 
-			/// <summary>A tween the code plays (not on its own), kept so that it can play again.</summary>
-			static DOTweenAnimation Tween(GameObject target, DOTweenAnimationType type, float duration, Vector3 strength)
-			{
-				var tween = target.AddComponent<DOTweenAnimation>();
-				tween.animationType = type;
-				tween.duration = duration;
-				tween.endValueV3 = strength;
-				tween.autoPlay = false;
-				tween.autoKill = false;
-				return tween;
-			}
-
-			/// <summary>A blank placeholder picture with its name.</summary>
-			static Sprite Art(string name)
-			{
-				var sprite = GameAssets.BlankSprite();
-				sprite.name = name;
-				return sprite;
-			}
 
 			/// <summary>A card in the dock: its touch handlers wired as the prefab's EventTrigger holds them.</summary>
 			static T DeployButton<T>(string name, Transform parent, float x, Transform transitionLine) where T : BaseDeployButton
@@ -452,9 +431,9 @@ namespace Host
 				results.m_ScreenAnimationDirector = results.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
 				results.m_ResultText = PageParts.Text("Result", results.transform, "");
 				var picture = UI("ResultPicture", results.transform, typeof(LocalPlayerResultDisplay)).GetComponent<LocalPlayerResultDisplay>();
-				picture.m_WinnerImage = Art("Winner");
-				picture.m_LoserImage = Art("Loser");
-				picture.m_DrawImage = Art("Draw");
+				picture.m_WinnerImage = GameAssets.BlankSprite("Winner");
+				picture.m_LoserImage = GameAssets.BlankSprite("Loser");
+				picture.m_DrawImage = GameAssets.BlankSprite("Draw");
 				foreach (bool local in new[] { true, false })
 				{
 					var side = UI(local ? "Player" : "Opponent", results.transform);
