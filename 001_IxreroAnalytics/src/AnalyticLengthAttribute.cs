@@ -46,9 +46,9 @@ namespace Ixrero.Analytics
         public override Dictionary<string, object> GenerateAttributeSchema(Type type)
         {
             Dictionary<string, object> schema = new Dictionary<string, object>();
-            // Strings implement IEnumerable, so this branch takes them too and emits maxItems; the
-            // string branch below is never reached.
-            if (type.GetInterface("IEnumerable") != null || type.IsArray)
+            // Strings implement IEnumerable, so they are excluded here and handled by the string
+            // branch below.
+            if ((type.GetInterface("IEnumerable") != null || type.IsArray) && type != typeof(string))
             {
                 schema["maxItems"] = m_maxLength;
             }
