@@ -429,7 +429,7 @@ namespace Ixrero.Analytics
 			{
 				device_model 		= SystemInfo.deviceModel,
 				operating_system 	= SystemInfo.operatingSystem,
-				game_sku 			= AnalyticsLoadedSettings.Settings.SkuName,
+				game_sku 			= AnalyticsLoadedSettings.Settings?.SkuName,
 				game_version 		= Application.version,
 				system_memory 		= SystemInfo.systemMemorySize,
 				graphics_memory 	= SystemInfo.graphicsMemorySize,
