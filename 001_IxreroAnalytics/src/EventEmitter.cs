@@ -56,6 +56,7 @@ namespace Ixrero.Analytics
 			catch ( Exception e )
 			{
 				Debug.LogException( e );
+				m_currentFile = string.Empty;
 				yield break;
 			}
 
@@ -220,8 +221,8 @@ namespace Ixrero.Analytics
         }
 
         /// <summary>
-        /// Names that do not parse as integers are skipped and left in the list. With a tie, the
-        /// later index wins.
+        /// Names that do not parse as integers are skipped; the list is cleared once only those
+        /// remain. With a tie, the later index wins.
         /// </summary>
         private string GetOldestFile()
         {
@@ -251,6 +252,7 @@ namespace Ixrero.Analytics
 			// no file found; return nothing
 			if ( lowestIndex == -1 )
 			{
+				m_pendingFiles.Clear();
 				return string.Empty;
 			}
 
