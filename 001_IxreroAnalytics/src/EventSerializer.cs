@@ -34,8 +34,17 @@ namespace Ixrero.Analytics
 			var encoded = br.ReadString();
 
 			// A type outside the calling assembly and mscorlib needs its assembly-qualified name
-			// here; otherwise GetType returns null.
+			// here; otherwise GetType returns null and the loaded assemblies are searched.
 			Type type = System.Type.GetType(typeString);
+			if (type == null)
+			{
+				foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					type = assembly.GetType(typeString);
+					if (type != null)
+						break;
+				}
+			}
 
 			var jsonValue = JsonParser.ParseValue(encoded);
 			var decoder = JsonMapper.GetDecoder(type);
