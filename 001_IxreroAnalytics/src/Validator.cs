@@ -117,7 +117,10 @@ namespace Ixrero.Analytics
                     object value = elemType.GetProperty("Value").GetValue(elem, null);
                     try
                     {
-                        ValidateObject(value, validatedSet);
+                        if (value != null)
+                        {
+                            ValidateObject(value, validatedSet);
+                        }
                     }
                     catch (Exception fmtException)
                     {
