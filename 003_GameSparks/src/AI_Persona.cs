@@ -112,10 +112,9 @@ public class AI_Persona : ScriptableObject
         // priority, first being highest.
         m_LanePlayChance = data.GetIntList("lane_chance").ToArray();
         m_MaxLiveUnits = data.GetInt("max_live_units") ?? 0;
-        // The cast from int? has no default, so a missing "block_strategy" throws here and stops
-        // the remaining fields from loading. Values 0 and 1 map to Random and BasedOnThreat in
-        // declaration order.
-        m_BlockStrategy = (BlockStrategy)data.GetInt("block_strategy");
+        // A missing "block_strategy" keeps the current value. Values 0 and 1 map to Random and
+        // BasedOnThreat in declaration order.
+        m_BlockStrategy = (BlockStrategy)(data.GetInt("block_strategy") ?? (int)m_BlockStrategy);
 
         // Deck
         m_CardLevelRange = GetRangedInt(data, "card_level");
