@@ -21,8 +21,8 @@ public class AttackMethodMelee : IUnitAttackMethod
             Unit targetUnit = attackingTarget.GetComponent<Unit>();
             if (targetUnit.GetUnitBehaviour())
             {
-                // Always deals Generic damage; m_DamageType is not used here.
-                targetUnit.GetUnitBehaviour().Damage(gameObject, ParentBehaviour.GetUnit().m_Attack, DamageUtils.Type.Generic);
+                // Deals the configured m_DamageType.
+                targetUnit.GetUnitBehaviour().Damage(gameObject, ParentBehaviour.GetUnit().m_Attack, m_DamageType);
                 performedAttack = true;
             }
         }
