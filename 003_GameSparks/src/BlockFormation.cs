@@ -118,7 +118,8 @@ public class BlockFormation : MonoBehaviour
 
                     // These indicators exist only if Configure was called with
                     // haveCannotPlaceIndicators, otherwise this entry is null.
-                    m_CellCannotPlaceIndicators[a].SetActive(false);
+                    if (m_CellCannotPlaceIndicators[a] != null)
+                        m_CellCannotPlaceIndicators[a].SetActive(false);
                 }
                 ++a;
             }
