@@ -217,7 +217,7 @@ namespace BrickWars.Analytics.Events
     }
 
     /// <summary>
-    /// Does not override Submit, so it goes through earn.Submit, where the call is typed as earn.
+    /// Overrides Submit so the call is typed as earn_mining.
     /// </summary>
     [System.Serializable][Ixrero.Analytics.AnalyticEventType("earn_mining", 1)]
     public class earn_mining : earn
@@ -225,6 +225,11 @@ namespace BrickWars.Analytics.Events
         public earn_mining(string type, int quantity)
             : base(type, quantity)
         {
+        }
+
+        public override void Submit()
+        {
+            Service.Submit(this);
         }
     }
 
