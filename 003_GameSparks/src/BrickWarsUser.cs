@@ -367,8 +367,8 @@ public class BrickWarsUser
             // Get the unlock time datetime
             DateTime unlockTimeDiff = TimeUtil.FromUnixTimeSeconds(m_SlotChests[slotIndex].TotalOpeningTime);
 
-            // Calculate the TimeSpan from the date time directly
-            return new TimeSpan(unlockTimeDiff.Hour, unlockTimeDiff.Minute, unlockTimeDiff.Second);
+            // Calculate the TimeSpan from the date time's offset from the epoch
+            return unlockTimeDiff - TimeUtil.FromUnixTimeSeconds(0);
         }
 
         // If none of the conditions are hit above, then the time to unlock is current time - unlock time
@@ -554,9 +554,8 @@ public class BrickWarsUser
     public void SetDeckCards(int deckSlot, int[] cardIds)
     {
         m_Decks[deckSlot] = cardIds;
-        // The deck is written to the slot given here, but the backend is told about
-        // m_CurrentDeckIndex, so both match only when deckSlot is the current slot.
-        Backend.Instance.ChangeDeck(m_CurrentDeckIndex, m_Decks[deckSlot], null);
+        // The deck is written to the slot given here, and the backend is told about the same slot.
+        Backend.Instance.ChangeDeck(deckSlot, m_Decks[deckSlot], null);
     }
 
     // Get the current deck slot and set the current deck slot
