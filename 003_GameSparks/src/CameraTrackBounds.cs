@@ -47,7 +47,7 @@ public class CameraTrackBounds : MonoBehaviour
         projectionMatrix.m21 = 0;
         // Depth maps near..far using the camera's own clip planes; equal planes would divide by
         // zero.
-        projectionMatrix.m22 = 2.0f / (far - near);
+        projectionMatrix.m22 = -2.0f / (far - near);
         projectionMatrix.m23 = -((far + near) / (far - near));
         projectionMatrix.m30 = 0;
         projectionMatrix.m31 = 0;
