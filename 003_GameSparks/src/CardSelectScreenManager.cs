@@ -350,8 +350,8 @@ public class CardSelectScreenManager : MonoBehaviour
         return availableCards;
     }
     /// <summary>
-    /// The final sort moves unowned (level 0) cards to the end. List.Sort is not stable, so the
-    /// order from the chosen mode is not guaranteed to hold within each group.
+    /// The final step moves unowned (level 0) cards to the end, keeping the order from the chosen
+    /// mode within each group.
     /// </summary>
     void SortCardList(ref List<Deck.Card> list, SortMode sortMode)
     {
@@ -388,10 +388,9 @@ public class CardSelectScreenManager : MonoBehaviour
             break;
         }
 
-        list.Sort((Deck.Card a, Deck.Card b)=>
-        {
-            return (a.Level == 0).CompareTo(b.Level == 0);
-        });
+        var owned = list.FindAll((Deck.Card c) => c.Level != 0);
+        owned.AddRange(list.FindAll((Deck.Card c) => c.Level == 0));
+        list = owned;
     }
     void FilterCardList(ref List<Deck.Card> list, int showCardType)
     {
@@ -448,8 +447,8 @@ public class CardSelectScreenManager : MonoBehaviour
             }
         }
 
-        // Children are put back in name order ("CardSlot_N"). The comparison is by string, so
-        // "CardSlot_10" comes before "CardSlot_2".
+        // Children are put back in name order ("CardSlot_N"). Shorter names come first, so
+        // "CardSlot_2" comes before "CardSlot_10".
         SortChildrenByName(m_AvailableCardsArea.gameObject);
 
         RadioButton.SelectButton("DeckSlot", user.GetCurrentDeckSlot());
@@ -492,7 +491,8 @@ public class CardSelectScreenManager : MonoBehaviour
         children.Sort(
             (Transform t1, Transform t2)=>
             {
-                return t1.name.CompareTo(t2.name);
+                int byLength = t1.name.Length.CompareTo(t2.name.Length);
+                return byLength != 0 ? byLength : t1.name.CompareTo(t2.name);
             });
 
         foreach(var c in children)
