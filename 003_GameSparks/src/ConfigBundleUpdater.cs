@@ -125,53 +125,61 @@ public class ConfigBundleUpdater
 
     /// <summary>
     /// Unzips the bundle over the same folder each time and loads every table into GlobalConfig.
-    /// Missing required files throw instead of returning false; only the mining table is optional.
+    /// Missing or unreadable required files return false; only the mining table is optional.
     /// </summary>
     private bool LoadConfigBundle(string filename)
     {
         ConnectionLog.Msg("LoadConfigBundle(" + filename + ")");
 
-        var unzipDir = Path.Combine(Application.persistentDataPath, "configBundle");
-        ZipUtil.Unzip(filename, unzipDir);
-
-        string arenaData = File.ReadAllText(Path.Combine(unzipDir, "Arena_Table.json"));
-        GlobalConfig.Instance.m_ArenaTable.Load(arenaData);
-
-        string cardData = File.ReadAllText(Path.Combine(unzipDir, "Card_Table.json"));
-        GlobalConfig.Instance.m_CardTable.Load(cardData);
-
-        string upgradeData = File.ReadAllText(Path.Combine(unzipDir, "Card_Upgrade_Table.json"));
-        GlobalConfig.Instance.m_CardUpgradeTable.Load(upgradeData);
-
-        string recipeData = File.ReadAllText(Path.Combine(unzipDir, "Recipe_Table.json"));
-        GlobalConfig.Instance.m_RecipeTable.Load(recipeData);
-
-        string itemData = File.ReadAllText(Path.Combine(unzipDir, "Item_Table.json"));
-        GlobalConfig.Instance.m_ItemTable.Load(itemData);
-        
-        string gameData = File.ReadAllText(Path.Combine(unzipDir, "Game_Table.json"));
-        GlobalConfig.Instance.m_GameTable.Load(gameData);
-        
-        string chestData = File.ReadAllText(Path.Combine(unzipDir, "Chest_Table.json"));
-        GlobalConfig.Instance.m_ChestTable.Load(chestData);
-
-        string miningPath = Path.Combine(unzipDir, "Mining_Table.json");
-        if (File.Exists(miningPath))
+        try
         {
-            var miningTableData = File.ReadAllText(miningPath);
-            GlobalConfig.Instance.m_MiningTable.Load(miningTableData);            
+            var unzipDir = Path.Combine(Application.persistentDataPath, "configBundle");
+            ZipUtil.Unzip(filename, unzipDir);
+
+            string arenaData = File.ReadAllText(Path.Combine(unzipDir, "Arena_Table.json"));
+            GlobalConfig.Instance.m_ArenaTable.Load(arenaData);
+
+            string cardData = File.ReadAllText(Path.Combine(unzipDir, "Card_Table.json"));
+            GlobalConfig.Instance.m_CardTable.Load(cardData);
+
+            string upgradeData = File.ReadAllText(Path.Combine(unzipDir, "Card_Upgrade_Table.json"));
+            GlobalConfig.Instance.m_CardUpgradeTable.Load(upgradeData);
+
+            string recipeData = File.ReadAllText(Path.Combine(unzipDir, "Recipe_Table.json"));
+            GlobalConfig.Instance.m_RecipeTable.Load(recipeData);
+
+            string itemData = File.ReadAllText(Path.Combine(unzipDir, "Item_Table.json"));
+            GlobalConfig.Instance.m_ItemTable.Load(itemData);
+        
+            string gameData = File.ReadAllText(Path.Combine(unzipDir, "Game_Table.json"));
+            GlobalConfig.Instance.m_GameTable.Load(gameData);
+        
+            string chestData = File.ReadAllText(Path.Combine(unzipDir, "Chest_Table.json"));
+            GlobalConfig.Instance.m_ChestTable.Load(chestData);
+
+            string miningPath = Path.Combine(unzipDir, "Mining_Table.json");
+            if (File.Exists(miningPath))
+            {
+                var miningTableData = File.ReadAllText(miningPath);
+                GlobalConfig.Instance.m_MiningTable.Load(miningTableData);            
+            }
+
+            // The data version is the MD5 of the zip, so it equals the server hash when the download
+            // succeeded.
+            var dataVers = CalculateMD5(filename);
+            GlobalConfig.Instance.Version.DataVersion = dataVers;
+
+            ConnectionLog.Msg("Finished loading config bundle.");
+
+            Fabric.Crashlytics.Crashlytics.SetKeyValue("data", dataVers);
+
+            return true;
         }
-
-        // The data version is the MD5 of the zip, so it equals the server hash when the download
-        // succeeded.
-        var dataVers = CalculateMD5(filename);
-        GlobalConfig.Instance.Version.DataVersion = dataVers;
-
-        ConnectionLog.Msg("Finished loading config bundle.");
-
-        Fabric.Crashlytics.Crashlytics.SetKeyValue("data", dataVers);
-
-        return true;
+        catch (Exception e)
+        {
+            ConnectionLog.Msg("Failed to load config bundle: " + e.Message);
+            return false;
+        }
     }
 
     /// <summary>
