@@ -24,9 +24,18 @@ public class FileDownloader : MonoBehaviour
     {
         if (onComplete != null)
         {
-            // Callbacks pile up and are never removed, so every later download also invokes
-            // earlier callers' handlers.
-            m_OnDownloadComplete += onComplete;
+            // Each handler only answers for its own file and removes itself once it has run.
+            OnDownloadComplete handler = null;
+            handler = (name, success) =>
+            {
+                if (name != filename)
+                {
+                    return;
+                }
+                m_OnDownloadComplete -= handler;
+                onComplete(name, success);
+            };
+            m_OnDownloadComplete += handler;
         }
         StartCoroutine(DownloadFile(url, filename));
     }
