@@ -89,7 +89,10 @@ public class GameBoard : MonoBehaviour {
 		if (VsMatch.Instance != null && VsMatch.Instance.m_CurrentArena != null) {
 			arenaId = VsMatch.Instance.m_CurrentArena.ArenaId;
 		}
-		CreateBoardLayout(arenaId);
+		if (m_Cells == null)
+			CreateBoardLayout(arenaId);
+		else
+			m_Theme.ApplyTheme(arenaId, ref m_Cells);
 	}
 	public BoardCell GetCell(int x, int z) {
 		if (x < 0 || x >= m_NumLanes)
