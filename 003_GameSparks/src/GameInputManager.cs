@@ -345,6 +345,8 @@ public class GameInputManager : MonoBehaviour
         {
             var inst = Instantiate(GameManager.s_Instance.m_CannotPlaceHere, GameManager.s_Instance.m_DynamicObjectsRoot);
             inst.Spawn(cell.transform.position + new Vector3(0f, 1.5f, 0f));
+
+            return false;
         }
 
         return true;
