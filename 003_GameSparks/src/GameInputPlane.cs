@@ -121,10 +121,6 @@ public class GameInputPlane : MonoBehaviour
             var pos = GameBoard.s_Instance.GetClampPositionCell(FixVector3.FromVector3(hit.point), true, constructForOpponent, 
                 -leftRange, rightRange, -backRange, frontRange);
 
-            if (pos)
-            {
-                transform.position = pos.transform.position;
-            }
             cell = pos;
         }
         else
