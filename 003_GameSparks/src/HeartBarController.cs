@@ -30,8 +30,9 @@ public class HeartBarController : MonoBehaviour
 
 	int GetMaxHearts()
 	{
-		// E.g. 20 starting hit points gives 10 hearts; an odd starting value loses its last point.
-		return GlobalConfig.Instance.GetGameConfig().StartingPlayerHitPoints / 2;
+		// E.g. 20 starting hit points gives 10 hearts; an odd starting value gets one more heart
+		// for its last point.
+		return (GlobalConfig.Instance.GetGameConfig().StartingPlayerHitPoints + 1) / 2;
 	}
 
 	int GetDisplayHearts()
