@@ -86,6 +86,11 @@ public abstract class ISound : ScriptableObject
             m_spatialBlend = props.m_spatialBlend;
             m_stereoPan = props.m_stereoPan;
             m_audioMixerGroup = props.m_audioMixerGroup;
+            m_fadeInTime = props.m_fadeInTime;
+            m_fadeOutTime = props.m_fadeOutTime;
+            m_throttle = props.m_throttle;
+            m_throttleType = props.m_throttleType;
+            m_minRepeatTime = props.m_minRepeatTime;
 
             m_dopplerLevel = props.m_dopplerLevel;
             m_spread = props.m_spread;
