@@ -38,6 +38,7 @@ public class InputBlocker : MonoBehaviour {
         // Backing image goes last first, then the target after it, so the target draws above the
         // dimming layer.
         BackingImage.SetParent(TargetRoot, true);
+        BackingImage.gameObject.SetActive(true);
         BackingImage.SetAsLastSibling();
 
         HighlightTarget.SetParent(TargetRoot, true);
