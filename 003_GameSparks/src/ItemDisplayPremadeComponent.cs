@@ -26,6 +26,8 @@ public class ItemDisplayPremadeComponent : MonoBehaviour
         {
             ItemDetails ad = GlobalConfig.Instance.GetItemDetails(a.m_ItemId);
             ItemDetails bd = GlobalConfig.Instance.GetItemDetails(b.m_ItemId);
+            if (ad == null || bd == null)
+                return (ad == null).CompareTo(bd == null);
             return ad.Rarity.CompareTo(bd.Rarity);
         });
 
