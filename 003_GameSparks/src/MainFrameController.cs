@@ -289,6 +289,9 @@ public class MainFrameController : MonoBehaviour
             int numScenes = SceneManager.sceneCount;
             for (int i = 0; i < numScenes; ++i) {
                 var loadedScene = SceneManager.GetSceneAt(i);
+                if (!loadedScene.isLoaded || loadedScene == SceneManager.GetActiveScene()) {
+                    continue;
+                }
                 foreach (var rootGO in loadedScene.GetRootGameObjects()) {
                     var content = rootGO.GetComponentInChildren<FrameContent>();
                     if (content == null) {
