@@ -45,6 +45,7 @@ public class MatchMaking
     private MatchFound m_OnMatchFound;
     private MatchMakingFailure m_OnMatchMakingFailure;
     private int m_ArenaId;
+    private string m_MatchShortCode = "OneVsOne";
     private timed_event_matchmaking m_MatchMakingAnalytic;
 
     /// <summary>
@@ -72,6 +73,7 @@ public class MatchMaking
     {
         // Kept so the cancel request and later analytics use the same arena.
         m_ArenaId = arena_id;
+        m_MatchShortCode = matchShortCode;
         new matchmaking().Submit(matchmaking.event_type.start, m_ArenaId);
         m_MatchMakingAnalytic = BrickWars.Analytics.Service.BeginTimedEvent<timed_event_matchmaking>();
         BrickWarsUser user = BrickWarsUser.GetLocalUser();
@@ -103,8 +105,8 @@ public class MatchMaking
     public void CancelMatchMaking()
     {
         var request = new MatchmakingRequest();
-        // Always cancels the "OneVsOne" code, whatever short code was passed to FindMatch.
-        request.SetMatchShortCode("OneVsOne").SetMatchGroup(GetMatchGroup(m_ArenaId)).SetAction("cancel")
+        // Cancels the short code that was last passed to FindMatch.
+        request.SetMatchShortCode(m_MatchShortCode).SetMatchGroup(GetMatchGroup(m_ArenaId)).SetAction("cancel")
             .Send(resp => { });
     }
 
