@@ -73,9 +73,9 @@ public class MusicPlaylist : ScriptableObject
             return;
         }
 
-        // The order list is rebuilt if it is empty, so tracks added after OnEnable are still
-        // included.
-        if (m_order.Count == 0)
+        // The order list is rebuilt if its size differs from the track list, so tracks added
+        // after OnEnable are still included.
+        if (m_order.Count != m_tracks.Count)
         {
             CreateTrackOrder();
         }
