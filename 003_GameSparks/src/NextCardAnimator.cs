@@ -75,9 +75,8 @@ public class NextCardAnimator : MonoBehaviour {
 		{
 			return;
 		}
-		// The timer is clamped to 1, so an m_AnimTime above 1 second is never reached and the
-		// animation never finishes.
-		m_Timer = Mathf.Clamp01(m_Timer + Time.deltaTime);
+		// The timer is clamped to m_AnimTime, so the animation ends exactly when that time is reached.
+		m_Timer = Mathf.Min(m_Timer + Time.deltaTime, m_AnimTime);
 
 		float	ratio = easeIn(m_Timer, 0, 1, m_AnimTime);
 
