@@ -809,8 +809,8 @@ public class PlayerAI : MonoBehaviour
         int totalRows = GameBoard.s_Instance.TotalRows;
         int currRow = unit.m_CurrentRow + unit.GetDirection();
         // Stops on reaching row 0 or TotalRows, so row 0 itself is never visited when walking
-        // downward, and a start row already past either end never meets a stop row.
-        while (currRow != 0 && currRow != totalRows)
+        // downward, and a start row already past either end visits nothing.
+        while (currRow > 0 && currRow < totalRows)
         {
             func(currRow);
             currRow += delta;
@@ -1041,7 +1041,9 @@ public class PlayerAI : MonoBehaviour
             for (int i = 0; i < 3; i++)
             {
                 // GetCard removes the picked card, so the deck holds no duplicates; an
-                // already-empty list would fail on indexing before the Count check.
+                // already-empty list stops the loop before any pick.
+                if (defenceCards.Count == 0)
+                    break;
                 int toPick = UnityEngine.Random.Range(0, defenceCards.Count);
                 resultCards.Add(GetCard(defenceCards, toPick));
                 if (defenceCards.Count == 0)
@@ -1051,6 +1053,8 @@ public class PlayerAI : MonoBehaviour
             // m_max-1.
             for (int i = UnityEngine.Random.Range(m_Persona.m_MagicCardsCount.m_min, m_Persona.m_MagicCardsCount.m_max); i > 0; i--)
             {
+                if (magicCards.Count == 0)
+                    break;
                 int toPick = UnityEngine.Random.Range(0, magicCards.Count);
                 resultCards.Add(GetCard(magicCards, toPick));
                 if (magicCards.Count == 0)
