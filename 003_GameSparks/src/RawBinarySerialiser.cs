@@ -30,8 +30,10 @@ public class RawBinarySerialiser : IBinarySerialiser
             return;
         }
 
-        // Length is stored in one byte; arrays longer than 255 bytes get a wrapped length while
-        // all bytes are still appended.
+        // Length is stored in one byte, so arrays longer than 255 bytes cannot be written.
+        if (value.Length > byte.MaxValue)
+            throw new ArgumentOutOfRangeException("value", "Byte array length must not exceed 255.");
+
         Serialise((byte)value.Length);
 
         m_buffer.AddRange(value);
