@@ -38,6 +38,10 @@ public class SceneLoader : MonoBehaviour
 
     private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
     {
+        if (m_RootObject != null || (scene.name != m_SceneName && scene.path != m_SceneName))
+        {
+            return;
+        }
         foreach(var obj in scene.GetRootGameObjects())
         {
             var rootObj = obj.GetComponent<SceneRoot>();
