@@ -146,7 +146,10 @@ public class SoundCue : ISound
                     PlayNextElement(audioSourceProvider, position, ref context, parentSoundProperties, m_playbackType == PlaybackType.SequentialRepeatLast, delay);
                     break;
             }
-            m_playingInstances.AddLast(context);
+            if (m_soundProperties.m_throttle > 0)
+            {
+                m_playingInstances.AddLast(context);
+            }
             if (parentContext == null)
             {
                 parentContext = context;
