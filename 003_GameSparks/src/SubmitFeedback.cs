@@ -13,10 +13,10 @@ public class SubmitFeedback : MonoBehaviour
             .Set_Body(m_FeedbackBody.text)
             .Send((response) =>
             {
-                // Only a feedback form inside a popup clears its text and switches popups;
-                // otherwise the response is ignored.
+                // Only a successful response for a feedback form inside a popup clears its text and
+                // switches popups; otherwise the response is ignored.
                 PopupBase popupBase = GetComponentInParent<PopupBase>();
-                if (popupBase != null)
+                if (popupBase != null && !response.HasErrors)
                 {
                     m_FeedbackBody.text = string.Empty;
                     popupBase.OnDismiss();
