@@ -66,9 +66,9 @@ public class Swipie : MonoBehaviour
     {
         get
         {
-            // The upper clamp is Count, not Count - 1, so a position dragged past the last page
-            // can report an index with no page.
-            int pageIndex = Mathf.Clamp((int)System.Math.Round(m_CurrentPage), 0, m_Pages.Count);
+            // The upper clamp is the last page index, so a position dragged past the last page
+            // still reports an existing page.
+            int pageIndex = Mathf.Clamp((int)System.Math.Round(m_CurrentPage), 0, Mathf.Max(m_Pages.Count - 1, 0));
             return pageIndex;
         }
     }
