@@ -383,7 +383,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 				}
 				else
 				{
-					GameObject bestEnemy = m_AttackingBehaviour.GetBestEnemy(m_Unit.m_AttackRange);
+					GameObject bestEnemy = m_AttackingBehaviour != null ? m_AttackingBehaviour.GetBestEnemy(m_Unit.m_AttackRange) : null;
 					if ((bool)bestEnemy)
 					{
 						ChangeState(UnitState.Combat);
@@ -440,19 +440,19 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 			return;
 		}
 		// Area effects are collected fresh each tick from every cell the collider overlaps. An
-		// effect that spans two of those cells is added once per cell.
+		// effect that spans two of those cells is added only once.
 		List<BoardCell> currentCells = m_Collider.CurrentCells;
 		foreach (BoardCell item in currentCells)
 		{
 			foreach (IFixedCollider @object in item.m_Objects)
 			{
 				AreaDamagePerSecond component = @object.GetComponent<AreaDamagePerSecond>();
-				if ((bool)component)
+				if ((bool)component && !m_DamageBlocks.Contains(component))
 				{
 					m_DamageBlocks.Add(component);
 				}
 				AreaUnitSpeedModifier component2 = @object.GetComponent<AreaUnitSpeedModifier>();
-				if ((bool)component2)
+				if ((bool)component2 && !m_SpeedModifiers.Contains(component2))
 				{
 					m_SpeedModifiers.Add(component2);
 				}
