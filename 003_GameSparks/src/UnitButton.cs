@@ -129,9 +129,9 @@ public class UnitButton : BaseDeployButton
         if (m_WallDamageDisplay != null)
             m_WallDamageDisplay.text = m_DeckCard.Details.WallDamage.ToString();
 
-        // The wall damage section is always hidden here, whatever the card's WallDamage value.
+        // The wall damage section is shown only when the card's WallDamage value is nonzero.
         if (m_WallDamageRoot != null)
-            m_WallDamageRoot.SetActive(false);
+            m_WallDamageRoot.SetActive(m_DeckCard.Details.WallDamage != 0);
         
         if (m_UnitImage)
             m_UnitImage.overrideSprite = m_DeckCard.Details.Card;
