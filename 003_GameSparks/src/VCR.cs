@@ -49,12 +49,13 @@ public class VCR
 	}
 
 	/// <summary>
-	/// Playback starts from whatever turns the load appended, even if the version check rejected
-	/// the file.
+	/// Playback starts from the first turn the load left, which are the turns held before when the
+	/// version check rejected the file.
 	/// </summary>
 	public void BeginPlayback ( string fileName )
 	{
 		LoadRecording( fileName );
+		m_PlaybackTurnIndex = 0;
 		m_State = State.Playing;
 	}
 
@@ -147,6 +148,7 @@ public class VCR
 
 			int numTurns = 0;
 			m_Serialiser.Deserialise( out numTurns );
+			m_Turns.Clear();
 			for (int i = 0; i < numTurns; i++)
 			{
 				Simulation.ReadyTurn turn = new Simulation.ReadyTurn();
@@ -162,7 +164,7 @@ public class VCR
 					turn.m_UserCommands.Add( userCommand );
 				}
 				
-				// Appends to m_Turns without clearing, so loading twice doubles the turn list.
+				// m_Turns was cleared above, so only this file's turns are kept.
 				m_Turns.Add( turn );
 			}
 
