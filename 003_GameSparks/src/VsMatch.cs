@@ -88,7 +88,9 @@ public class VsMatch : MonoBehaviour
         Unit.OnUnitPlaced += OnCardUsed;
         Unit.OnUnitScored += OnCardScore;
 
-        // With no arena set, the backend is never told the game began and onReady is never called.
+        // Falls back to the lowest arena id when none was entered.
+        if (m_CurrentArena == null)
+            m_CurrentArena = GlobalConfig.Instance.GetArenaDetails(5000);
         if (m_CurrentArena != null)
         {
 			Backend.Instance.GameBegin(m_CurrentArena.ArenaId, () => 
