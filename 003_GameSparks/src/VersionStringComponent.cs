@@ -18,7 +18,7 @@ public class VersionStringComponent : MonoBehaviour {
 		var environment = GameSparksManager.Instance.CurrentEnvironment.DisplayName;
 
 		// Empty outside test mode, which leaves a trailing space in the label.
-		var analyticsTest = AnalyticsLoadedSettings.Settings.TestMode ? "analytics test mode" : string.Empty;
+		var analyticsTest = AnalyticsLoadedSettings.Settings?.TestMode == true ? "analytics test mode" : string.Empty;
 
 		if (m_Text != null) {
 			m_Text.text = string.Format("{0}.{1}/{2} ({3}) {4}", version, build, dataVersion, environment, analyticsTest);
