@@ -63,6 +63,10 @@ namespace Tests
 			Update("{'playerChests':{'freeChests':{}}}");
 			Assert.Null(User.NextFreeChestUnlockTime());
 			Assert.Equal(BrickWarsUser.ChestSlotState.Locked, User.GetChestSlotState(0));
+
+			// A locked chest that takes 25 hours to open costs all 25 of them.
+			Update("{'playerChests':{'slotChests':{'0':{'chest_id':4002,'opening_time':0,'total_opening_time':90000}}}}");
+			Assert.Equal(150, User.GetChestSlotCostToOpenNow(0));
 		}
 
 		[Fact]

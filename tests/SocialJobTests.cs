@@ -129,9 +129,10 @@ namespace Tests
 		[Fact]
 		public void TopPanelOpensTheLeaderboardPlayerDetailsAndSettings()
 		{
+			m_Backend.EventAnswers["PostFeedback"] = new JsonObject { ["required"] = new JsonArray("Body") };
 			string output = Run(FrontEnd, "wait 2", "tap LeaderboardButton", "wait 1", "look Entries", "tap LeaderboardPopup/CloseButton",
 				"tap PlayerButton", "type NameField", "tap SaveButton", "wait 1", "tap ErrorPopup/OkButton", "type NameField Lane Queen", "tap AvatarButton(Clone)#4", "tap SaveButton", "wait 1", "look PlayerButton",
-				"tap SettingsButton", "tap MusicButton", "tap SoundButton", "tap SupportButton", "tap FeedbackButton", "type FeedbackPopup/Body Great lanes", "tap SendButton", "wait 1",
+				"tap SettingsButton", "tap MusicButton", "tap SoundButton", "tap SupportButton", "tap FeedbackButton", "tap SendButton", "wait 1", "type FeedbackPopup/Body Great lanes", "tap SendButton", "wait 1",
 				"tap FeedbackSentPopup/OkButton", "support-reply", "skip 61", "tap SettingsPopup/CloseButton", "wait 1", "pause", "resume", "wait 2");
 
 			var rows = Regex.Matches(output, @"Entry\(Clone\)/(?:Rank|Name|Score): ""([^""]+)""").Select(m => m.Groups[1].Value).ToList();
@@ -143,7 +144,8 @@ namespace Tests
 			Assert.Contains("TopPanel/PlayerButton/Name: Lane Queen", output);
 			Assert.Contains("TopPanel/PlayerButton: image Avatar 7003", output);
 			Assert.Contains("[Helpshift] showFAQs", output);
-			Assert.Contains("FeedbackSentPopup/Text: Thank you for your feedback!", output);
+			// Feedback the backend refuses (an empty one) brings no thanks and leaves the form open; the one it takes is thanked for.
+			Assert.True(Index(output, "> type FeedbackPopup/Body") < Index(output, "FeedbackSentPopup/Text: Thank you for your feedback!"), output);
 			Assert.Contains("TopPanel/SettingsButton/Badge: 1", output);
 			Assert.Contains("SettingsPopup/SupportButton/Badge: 1", output);
 			Assert.True(Index(output, "SettingsPopup/MusicButton/Label: Music: On") < Index(output, "SettingsPopup/MusicButton/Label: Music: Off"), output);
