@@ -11,9 +11,9 @@ namespace Ixrero.Analytics
     /// </summary>
     public class Validator
     {
-        public void Execute(object eventType)
+        public void Execute(object eventObject)
         {
-            if (System.Attribute.GetCustomAttributes(eventType.GetType(), typeof(AnalyticEventTypeAttribute), false).Length == 0)
+            if (System.Attribute.GetCustomAttributes(eventObject.GetType(), typeof(AnalyticEventTypeAttribute), false).Length == 0)
             {
                 throw new ArgumentException("The event object is not attributed with AnalyticEventTypeAttribute");
             }
@@ -23,7 +23,7 @@ namespace Ixrero.Analytics
             HashSet<object> validatedSet = new HashSet<object>();
             try
             {
-                ValidateObject(eventType, validatedSet);
+                ValidateObject(eventObject, validatedSet);
             }
             catch (Exception fmtException)
             {
