@@ -81,11 +81,11 @@ namespace Ixrero.Analytics
             m_triggerEvent.Set();
         }
 
-        public void Enqueue( IEventData serialisedEvent )
+        public void Enqueue( IEventData eventData )
         {
             lock ( m_queueLock )
             {
-                m_queue.Add( serialisedEvent );
+                m_queue.Add( eventData );
             }
         }
 
