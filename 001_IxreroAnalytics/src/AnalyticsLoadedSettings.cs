@@ -38,7 +38,7 @@ namespace Ixrero.Analytics
         {
             try
             {
-                System.Type serialisedType = null;
+                System.Type settingsType = null;
 
                 System.Reflection.Assembly[] assemblies = System.AppDomain.CurrentDomain.GetAssemblies();
 
@@ -51,7 +51,7 @@ namespace Ixrero.Analytics
                         if ( type.Name != "SettingsValuesAsset" )
                             continue;
 
-                        serialisedType = type;
+                        settingsType = type;
                         foundType = true;
                         break;
                     }
@@ -60,7 +60,7 @@ namespace Ixrero.Analytics
                         break;
                 }
                 
-                var settingsValues = System.Activator.CreateInstance( serialisedType );
+                var settingsValues = System.Activator.CreateInstance( settingsType );
 
                 return (ISettingsValuesAsset) settingsValues;
             } 
