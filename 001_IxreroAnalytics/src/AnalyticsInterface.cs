@@ -89,11 +89,11 @@ namespace Ixrero.Analytics
                     var match = rgx.Match(f);
                     if(match.Success)
                     {
-                        var outputFilename = match.Groups[1].Captures[0].Value;
-                        int outputFileCount;
-                        if(int.TryParse(outputFilename, out outputFileCount))
+                        var fileNumberText = match.Groups[1].Captures[0].Value;
+                        int fileNumber;
+                        if(int.TryParse(fileNumberText, out fileNumber))
                         {
-                            m_outputFileCounter = Math.Max(m_outputFileCounter, outputFileCount);
+                            m_outputFileCounter = Math.Max(m_outputFileCounter, fileNumber);
                         }
                     }
                 }
