@@ -60,9 +60,7 @@ namespace Ixrero.Analytics
                         break;
                 }
                 
-                var settingsValues = System.Activator.CreateInstance( settingsType );
-
-                return (ISettingsValuesAsset) settingsValues;
+                return (ISettingsValuesAsset) System.Activator.CreateInstance( settingsType );
             } 
             catch( System.Exception e )
             {
