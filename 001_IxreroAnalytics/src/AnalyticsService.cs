@@ -448,13 +448,11 @@ namespace Ixrero.Analytics
 		/// </summary>
 		public static T BeginTimedEvent< T >() where T : TimedEvent, new()
 		{
-			var evt = new T()
+			return new T()
 			{
 				m_startTime = Time.time,
 				sequence_id_start = SequenceCounter++
 			};
-
-			return evt;
 		}
 
 		public static void EndTimedEvent< T >( T evt ) where T : TimedEvent, new()
