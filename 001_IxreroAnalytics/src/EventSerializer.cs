@@ -48,9 +48,7 @@ namespace Ixrero.Analytics
 
 			var jsonValue = JsonParser.ParseValue(encoded);
 			var decoder = JsonMapper.GetDecoder(type);
-			var obj = decoder(type, jsonValue);
-
-			return obj;
+			return decoder(type, jsonValue);
 		}
 	}
 }
