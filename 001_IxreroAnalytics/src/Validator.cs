@@ -87,10 +87,8 @@ namespace Ixrero.Analytics
                 return;
             }
 
-            var isValueType = objectType.IsValueType;
-            var isClass = objectType.IsClass;
             // Almost every remaining type, including enums and structs, is walked field by field.
-            if (isValueType || isClass)
+            if (objectType.IsValueType || objectType.IsClass)
             {
                 ValidateObject(obj, validatedSet);
                 return;
