@@ -172,9 +172,7 @@ namespace Ixrero.Analytics
                 }
             }
 
-            bool isValid = ValidateEventNames(types);
-
-            if (!isValid)
+            if (!ValidateEventNames(types))
             {
                 throw new Exception("Duplicate event names exist. See errors in log.");
             }
