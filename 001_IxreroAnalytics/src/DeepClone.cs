@@ -13,9 +13,8 @@ namespace Ixrero.Analytics
 
         static MethodInfo GetMemberwiseCloneMethod()
         {
-            var type = typeof( Object );
             var flags = BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-            return type.GetMethod( "MemberwiseClone", flags );
+            return typeof( Object ).GetMethod( "MemberwiseClone", flags );
         }
 
         public static T Clone< T >( T obj )
