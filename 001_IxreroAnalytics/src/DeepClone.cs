@@ -58,7 +58,7 @@ namespace Ixrero.Analytics
                     continue;
                 }
 
-                fields[i].SetValue( clone, Clone( fields[i].GetValue( clone ) ) );
+                fields[i].SetValue( clone, CloneObject( fields[i].GetValue( clone ) ) );
             }
 
             return clone;
