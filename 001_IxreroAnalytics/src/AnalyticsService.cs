@@ -377,8 +377,7 @@ namespace Ixrero.Analytics
 			{
 				if ( System.IO.File.Exists( filename ) )
 				{
-					var id = System.IO.File.ReadAllText( filename );
-					installId = new Guid( id );
+					installId = new Guid( System.IO.File.ReadAllText( filename ) );
 					Debug.Log( "Using existing install id: " + installId );
 				}
 				else
