@@ -70,7 +70,7 @@ public class BlockFormation : MonoBehaviour
     public bool UpdatePlacement(BoardCell pivotcell)
     {
         int a = 0; //Hacks
-        bool canBePlacedHere = false; //Hacks
+        bool anyCellBlocked = false; //Hacks
 
         bool hasActiveCells = true;
 
@@ -94,9 +94,7 @@ public class BlockFormation : MonoBehaviour
                         }
                         else
                         {
-                            // Despite its name, this flag is set when at least one cell cannot
-                            // take a block.
-                            canBePlacedHere = true;
+                            anyCellBlocked = true;
                         }
                     }
 
@@ -128,7 +126,7 @@ public class BlockFormation : MonoBehaviour
         // While the formation timer is above zero, every cell shows as unplaceable.
         bool allowPlacementDueToIndicatorTimeout = Player.GetLocalPlayer().FormationTimer > Fix64.Zero;
 
-        if (canBePlacedHere && !GameManager.s_Instance.m_AllowBlockOverlap)
+        if (anyCellBlocked && !GameManager.s_Instance.m_AllowBlockOverlap)
         {
             allowPlacementDueToIndicatorTimeout = true;
         }
