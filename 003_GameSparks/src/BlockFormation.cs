@@ -124,14 +124,14 @@ public class BlockFormation : MonoBehaviour
         }
 
         // While the formation timer is above zero, every cell shows as unplaceable.
-        bool allowPlacementDueToIndicatorTimeout = Player.GetLocalPlayer().FormationTimer > Fix64.Zero;
+        bool placementBlocked = Player.GetLocalPlayer().FormationTimer > Fix64.Zero;
 
         if (anyCellBlocked && !GameManager.s_Instance.m_AllowBlockOverlap)
         {
-            allowPlacementDueToIndicatorTimeout = true;
+            placementBlocked = true;
         }
 
-        if (allowPlacementDueToIndicatorTimeout)
+        if (placementBlocked)
         {
             hasActiveCells = false;
 
