@@ -27,9 +27,9 @@ public class BlockFormation : MonoBehaviour
         {
             for (int i = 0; i < 5; ++i)
             {
-                int m_blockType = m_Layout.m_Blocks[i, j];
+                int blockType = m_Layout.m_Blocks[i, j];
 
-                if (m_blockType < 0)
+                if (blockType < 0)
                 {
                     m_CellIndicators[a] = null;
                     m_CellCannotPlaceIndicators[a] = null;
@@ -38,7 +38,7 @@ public class BlockFormation : MonoBehaviour
                 {
                     // Indicators are placed relative to the centre cell, so grid column 0 sits at
                     // local x -2.
-                    m_CellIndicators[a] = (GameObject)Instantiate(BlockControl.s_Instance.GetBlockData(m_blockType).m_PlacementPrefab, GameManager.s_Instance.m_DynamicObjectsRoot);
+                    m_CellIndicators[a] = (GameObject)Instantiate(BlockControl.s_Instance.GetBlockData(blockType).m_PlacementPrefab, GameManager.s_Instance.m_DynamicObjectsRoot);
                     m_CellIndicators[a].transform.SetParent(transform);
 
                     m_CellIndicators[a].transform.localPosition = new Vector3(i - 2, 0, j - 2);
@@ -78,8 +78,8 @@ public class BlockFormation : MonoBehaviour
         {
             for (int i = 0; i < 5; ++i)
             {
-                int m_blockType = m_Layout.m_Blocks[i, j];
-                if (m_blockType >= 0)
+                int blockType = m_Layout.m_Blocks[i, j];
+                if (blockType >= 0)
                 {
                     bool active = false;
                     if (pivotcell != null)
