@@ -27,9 +27,9 @@ public class FindingOpponentScreen : MonoBehaviour
         // match.
         ConnectionManager.Instance.Reset();
         {
-            // Widest skill gap matchmaking is asked to accept.
-            int cMaxSkillDelta = 5000;
-            MatchMaking.Instance.FindMatch("OneVsOne", cMaxSkillDelta, OnFoundMatch, OnMatchmakingFailed);
+            // Arena to search in: 5000 is the first arena.
+            int arenaId = 5000;
+            MatchMaking.Instance.FindMatch("OneVsOne", arenaId, OnFoundMatch, OnMatchmakingFailed);
             m_SearchingTime = 0.0f;
         }
     }
