@@ -661,15 +661,14 @@ public class GameManager : MonoBehaviour
 
             case GameState.WARMUP:
             {
-                // 5000 is used when no arena is set. Otherwise the arena id is sent in the
-                // analytics slot named for the elo rating.
-                int eloRating = 5000;
+                // 5000 is used when no arena is set.
+                int arenaId = 5000;
                 if (VsMatch.Instance.m_CurrentArena != null)
                 {
-                     eloRating = VsMatch.Instance.m_CurrentArena.ArenaId;
+                     arenaId = VsMatch.Instance.m_CurrentArena.ArenaId;
                 }
 
-                new BrickWars.Analytics.Events.matchmaking().Submit(BrickWars.Analytics.Events.matchmaking.event_type.game_start, eloRating);
+                new BrickWars.Analytics.Events.matchmaking().Submit(BrickWars.Analytics.Events.matchmaking.event_type.game_start, arenaId);
 
                 m_VsIntroScreen.SetActive(true);
                 m_VsWaitingOpponentScreen.SetActive(false);
