@@ -301,7 +301,7 @@ public class ChallengeManager : MonoBehaviour
         // The challenge instance id doubles as the match code, so both players reach the same
         // match without another exchange.
         var matchShortCode = message.Challenge.ChallengeId;
-        var randomLobby = false;
+        var vsAI = false;
 
         ConnectionLog.Msg("JoinChallenge as " + (!hostPlayer ? "client" : "host"));
 
@@ -310,7 +310,7 @@ public class ChallengeManager : MonoBehaviour
 
         if (hostPlayer)
         {
-            ConnectionManager.Instance.CreateMatch(matchShortCode, randomLobby, OnJoinMatchSuccess, OnJoinMatchFailed);
+            ConnectionManager.Instance.CreateMatch(matchShortCode, vsAI, OnJoinMatchSuccess, OnJoinMatchFailed);
         }
         else
         {
