@@ -45,7 +45,7 @@ public class ChallengeManager : MonoBehaviour
         return m_PendingIncommingChallenges[index];
     }
 
-    public void CreateChallenge(string challengeId, string challengePlayerId, OnChallengeCreated onCreated = null)
+    public void CreateChallenge(string challengeShortCode, string challengePlayerId, OnChallengeCreated onCreated = null)
     {
         // A second challenge cannot be issued until the first is withdrawn, declined or otherwise
         // removed by a server message.
@@ -53,14 +53,14 @@ public class ChallengeManager : MonoBehaviour
             return;
 
         m_PendingOutgoingChallenge = new Challenge();
-        m_PendingOutgoingChallenge.m_ChallengeShortCode = challengeId;
+        m_PendingOutgoingChallenge.m_ChallengeShortCode = challengeShortCode;
 
         var usersToChallenge = new List<string>();
         usersToChallenge.Add(challengePlayerId);
 
         // The challenge lapses on the server one hour after it is created, measured in UTC.
         new CreateChallengeRequest()
-            .SetChallengeShortCode(challengeId)
+            .SetChallengeShortCode(challengeShortCode)
             .SetUsersToChallenge(usersToChallenge)
             .SetEndTime(DateTime.UtcNow + new TimeSpan(1 /*hours*/, 0, 0))
             .Send(response =>
