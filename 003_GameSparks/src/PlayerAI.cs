@@ -1176,13 +1176,13 @@ public class PlayerAI : MonoBehaviour
     private int GetAveragePlayerCardLevel()
     {
         Deck playerDeck = BrickWarsUser.GetLocalUser().CreateDeck(BrickWarsUser.GetLocalUser().GetCurrentDeckSlot());
-        int avgLevel = 0;
+        int totalLevel = 0;
         foreach (var card in playerDeck.m_Cards)
         {
-            avgLevel += card.Level;
+            totalLevel += card.Level;
         }
         // Integer truncation: levels summing to 23 over 9 cards give 2.
-        return (int)((float)avgLevel / (float)playerDeck.m_Cards.Count);
+        return (int)((float)totalLevel / (float)playerDeck.m_Cards.Count);
     }
 
     public void SetPersona(AI_Persona persona)
