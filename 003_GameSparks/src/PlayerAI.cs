@@ -172,13 +172,13 @@ public class PlayerAI : MonoBehaviour
 
         // The die roll is used as an index into the sorted arrays, so the persona lane weights
         // pick a threat rank, not a board lane.
-        int laneToConsider   = GetLaneToConsider();
+        int laneRank         = GetLaneToConsider();
         // Attack and defence use the same rank index but may point at different lanes, since the
         // two arrays are sorted independently.
-        float attackWeight   = m_LaneAttackPriority[laneToConsider].m_Weight;
-        float defenceWeight  = m_LaneThreat[laneToConsider].m_Weight;
-        int attackLane       = m_LaneAttackPriority[laneToConsider].m_Lane;
-        int defenceLane      = m_LaneThreat[laneToConsider].m_Lane;
+        float attackWeight   = m_LaneAttackPriority[laneRank].m_Weight;
+        float defenceWeight  = m_LaneThreat[laneRank].m_Weight;
+        int attackLane       = m_LaneAttackPriority[laneRank].m_Lane;
+        int defenceLane      = m_LaneThreat[laneRank].m_Lane;
 
         // m_UnitAggression is a probability from 0 to 1; 1 makes every play an attack and 0 every
         // play a defence.
