@@ -172,7 +172,7 @@ public class PlayerAI : MonoBehaviour
 
         // The die roll is used as an index into the sorted arrays, so the persona lane weights
         // pick a threat rank, not a board lane.
-        int laneRank         = GetLaneToConsider();
+        int laneRank         = GetLaneRankToConsider();
         // Attack and defence use the same rank index but may point at different lanes, since the
         // two arrays are sorted independently.
         float attackWeight   = m_LaneAttackPriority[laneRank].m_Weight;
@@ -284,7 +284,7 @@ public class PlayerAI : MonoBehaviour
 
         PostMove();
     }
-    private int GetLaneToConsider()
+    private int GetLaneRankToConsider()
     {
         int laneIndex = m_LanePickWeightDie.Roll();
         return laneIndex;
