@@ -772,14 +772,14 @@ public class BrickWarsUser
 
     public int GetItemCount(int itemId)
     {
-        var itemBitmask = GetInventoryItemById(itemId);
+        var item = GetInventoryItemById(itemId);
 
-        if(itemBitmask == null)
+        if(item == null)
         {
             return 0;
         }
 
-        return itemBitmask.m_ItemCount;
+        return item.m_ItemCount;
     }
 
     public int GetInventorySize()
