@@ -126,8 +126,8 @@ public class ArenaInfo : MonoBehaviour
         {
             // Fill fraction as horizontal scale, e.g. 150 XP of 600 gives 0.25; not clamped, so XP
             // above the requirement stretches the bar past full.
-            float velocity = (float)user.GetArenaXP(m_ArenaDetails.ArenaId) / (float)arenaDetails.RequiredArenaXPToComplete;
-            m_UnloadPercentBar.transform.localScale = new Vector2(velocity, 1f);
+            float progress = (float)user.GetArenaXP(m_ArenaDetails.ArenaId) / (float)arenaDetails.RequiredArenaXPToComplete;
+            m_UnloadPercentBar.transform.localScale = new Vector2(progress, 1f);
         }
 
         if (m_WinArenaXPText != null)
