@@ -556,14 +556,14 @@ public class Player : MonoBehaviour
 
     public static void ForcePlayerCard(string parameters)
     {
-        Player aiPlayer = GetLocalPlayer();
-        if (aiPlayer == null)
+        Player localPlayer = GetLocalPlayer();
+        if (localPlayer == null)
         {
             Debug.Log("Error: No local player?");
             return;
         }
 
-        ForceDeckForPlayer(aiPlayer, parameters);
+        ForceDeckForPlayer(localPlayer, parameters);
     }
 
 
