@@ -238,10 +238,8 @@ public class CardInfoPopup : MonoBehaviour
         // Update card rarity
         if(m_CardRarityText != null)
         {
-            string raritySuffix;
             GlobalConfig.Rarity rarityConfig = GlobalConfig.Instance.GetRaritySettings(card.Details.Rarity);
-            raritySuffix = rarityConfig.m_DisplayName;
-            m_CardRarityText.text = raritySuffix;
+            m_CardRarityText.text = rarityConfig.m_DisplayName;
         }
 
         bool showAttackData = ShowAttackData(card);
