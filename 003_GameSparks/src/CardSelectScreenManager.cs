@@ -132,10 +132,10 @@ public class CardSelectScreenManager : MonoBehaviour
             MakeAvailableCard(m_CurrentDeckSlots[deckSlotsUsed]);
             deckSlotsUsed++;
         }
-        int cardsInHand = 6;
+        int cardsInDeck = 6;
         // One slot per configured card minus the six in a deck, e.g. 40 configured cards gives 34
         // available slots. Boss cards still count here, so some slots stay hidden.
-        int numAvailableCardSlots = GlobalConfig.Instance.GetCardDetails().Count - cardsInHand;
+        int numAvailableCardSlots = GlobalConfig.Instance.GetCardDetails().Count - cardsInDeck;
         for(int i = 0, c = numAvailableCardSlots; i < c; i++)
         {
             var slotObj = GameObject.Instantiate(m_CardSlotPrefab, m_AvailableCardsArea.transform);
