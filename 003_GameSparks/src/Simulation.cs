@@ -210,8 +210,8 @@ public class Simulation
             //////////////////////////////////////////////////////////////////////////////////
             // TURN PLANNING
             // If we have spare buffer space for our turns
-            int simFrameForNextTurn = m_CurrentTurn + 1;
-            int turnDueFrame = simFrameForNextTurn * framesBetweenTurns;
+            int nextTurn = m_CurrentTurn + 1;
+            int turnDueFrame = nextTurn * framesBetweenTurns;
 
             int turnToSend = m_CurrentTurn + m_TurnBufferSize;
             if ( localPeer.GetTurn( turnToSend ) == null )
