@@ -15,7 +15,7 @@ public class BlockControl : MonoBehaviour
         public int m_NumBlocks;
         public int m_NumSpecials;
         public string m_FormationName = "Block";
-        public int m_Weight = 10;
+        public int m_ChanceOfSpecials = 10;
         /// <summary>
         /// Always 25 entries; BlockLayout.Configure and the placement indicators read exactly 25
         /// cells.
@@ -76,9 +76,8 @@ public class BlockControl : MonoBehaviour
             FormationData data = new FormationData();
             data.m_FormationName = block.Obj.GetString("name");
             data.m_NumSpecials = (int)block.Obj.GetNumber("numSpecials");
-            // The "chanceOfSpecials" value is stored as the weight, and GenerateRandomFormation
-            // compares it against a roll of 0-99.
-            data.m_Weight = (int)block.Obj.GetNumber("chanceOfSpecials");
+            // GenerateRandomFormation compares this chance against a roll of 0-99.
+            data.m_ChanceOfSpecials = (int)block.Obj.GetNumber("chanceOfSpecials");
             String blockstring = block.Obj.GetString("layout");
 
             // Line breaks and tabs become spaces so a layout written over several lines splits and
@@ -129,7 +128,7 @@ public class BlockControl : MonoBehaviour
             data.m_Blocks[13] = 0;
             data.m_NumBlocks = 3;
             data.m_NumSpecials = 1;
-            data.m_Weight = 10;
+            data.m_ChanceOfSpecials = 10;
 
             m_Formations.Add(data);
 
@@ -146,7 +145,7 @@ public class BlockControl : MonoBehaviour
             data.m_Blocks[8] = 0;
             data.m_NumBlocks = 3;
             data.m_NumSpecials = 1;
-            data.m_Weight = 10;
+            data.m_ChanceOfSpecials = 10;
             m_Formations.Add(data);
         }
     }
@@ -213,7 +212,7 @@ public class BlockControl : MonoBehaviour
         blocks = (int[])selectedFormation.m_Blocks.Clone();
 
         //determine which blocks replace it in special formations        
-        if (randomSource.NextInt(0, 100) <= selectedFormation.m_Weight)
+        if (randomSource.NextInt(0, 100) <= selectedFormation.m_ChanceOfSpecials)
         {
             // chosenBlock counts down over occupied cells so exactly one block cell, the
             // chosenBlock-th in row order, is replaced.
