@@ -96,8 +96,8 @@ public class BlockControl : MonoBehaviour
                 string str = specialString[a].Trim();
 				// Any entry other than "0", including an empty one, counts as a block cell and
 				// gets type 0.
-				bool isSpecial = (str != "0");
-                if (isSpecial)
+				bool isBlockCell = (str != "0");
+                if (isBlockCell)
                 {
                     data.m_Blocks[a] = 0;
                     data.m_NumBlocks++;
