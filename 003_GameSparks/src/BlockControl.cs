@@ -86,14 +86,14 @@ public class BlockControl : MonoBehaviour
             blockstring = blockstring.Replace('\n', ' ');
             blockstring = blockstring.Replace('\t', ' ');
 
-            String[] specialString = blockstring.Split(',');
+            String[] layoutCells = blockstring.Split(',');
 
             data.m_NumBlocks = 0;
             // The layout must hold at least 25 comma separated entries or this indexing throws;
             // extra entries are ignored.
             for (int a = 0; a < 25; a++)
             {
-                string str = specialString[a].Trim();
+                string str = layoutCells[a].Trim();
 				// Any entry other than "0", including an empty one, counts as a block cell and
 				// gets type 0.
 				bool isBlockCell = (str != "0");
