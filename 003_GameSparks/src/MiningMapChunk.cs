@@ -37,14 +37,13 @@ public class MiningMapChunk : PooledObject
 		int cellOriginX = chunkX * widthCells;
 		int cellOriginZ = chunkZ * heightCells;
 
-		// Cells are indexed [local x, local z]; the loops below name the first index z, and both
-		// sizes are equal when built by the view.
+		// Cells are indexed [local x, local z].
 		m_Cells = new MiningMapCell[m_WidthCells, m_DepthCells];
-		for (int z = 0; z < m_WidthCells; z++)
+		for (int x = 0; x < m_WidthCells; x++)
 		{
-			for (int x = 0; x < m_DepthCells; x++)
+			for (int z = 0; z < m_DepthCells; z++)
 			{
-				PopulateCell(map, view, cellOriginX, cellOriginZ, z, x);
+				PopulateCell(map, view, cellOriginX, cellOriginZ, x, z);
 			}
 		}
 	}
@@ -59,13 +58,13 @@ public class MiningMapChunk : PooledObject
 			return;
 		}
 
-		for (int z = 0; z < m_WidthCells; ++z)
+		for (int x = 0; x < m_WidthCells; ++x)
 		{
-			for (int x = 0; x < m_DepthCells; ++x)
+			for (int z = 0; z < m_DepthCells; ++z)
 			{
-				if (m_Cells[z, x] != null)
+				if (m_Cells[x, z] != null)
 				{
-					m_Cells[z, x].Recycle();
+					m_Cells[x, z].Recycle();
 				}
 			}
 		}
