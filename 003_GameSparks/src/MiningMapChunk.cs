@@ -22,12 +22,12 @@ public class MiningMapChunk : PooledObject
 
 	MiningMapCell[,] m_Cells;
 
-	public void Init(MiningMap map, MiningMapView view, int chunkX, int chunkZ, int widthCells, int heightCells, float cellSize)
+	public void Init(MiningMap map, MiningMapView view, int chunkX, int chunkZ, int widthCells, int depthCells, float cellSize)
 	{
 		ChunkX = chunkX;
 		ChunkZ = chunkZ;
 		m_WidthCells = widthCells;
-		m_DepthCells = heightCells;
+		m_DepthCells = depthCells;
 		m_CellSize = cellSize;
 
 		// Chunk origin in world units, e.g. chunk (2,1) with 8 cells of size 1.5 sits at (24, 0,
@@ -35,7 +35,7 @@ public class MiningMapChunk : PooledObject
 		transform.localPosition = new Vector3(ChunkX * m_WidthCells * m_CellSize, 0.0f, ChunkZ * m_DepthCells * m_CellSize);
 
 		int cellOriginX = chunkX * widthCells;
-		int cellOriginZ = chunkZ * heightCells;
+		int cellOriginZ = chunkZ * depthCells;
 
 		// Cells are indexed [local x, local z].
 		m_Cells = new MiningMapCell[m_WidthCells, m_DepthCells];
