@@ -853,18 +853,18 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 
 	public void ApplyConfusion(SimulationTick simTick)
 	{
-		int currentPlayer = -1;
+		int newOwner = -1;
 		// Ownership swaps between 0 and 1, and any owner other than 1 becomes 1. The cleared lists
 		// and reset targets stop the unit from chasing its new friends.
 		if (m_Unit.m_Owner == 1)
 		{
-			currentPlayer = 0;
+			newOwner = 0;
 		}
 		else
 		{
-			currentPlayer = 1;
+			newOwner = 1;
 		}
-		m_Unit.ChangeOwner(currentPlayer);
+		m_Unit.ChangeOwner(newOwner);
 		m_Blocks.Clear();
 		m_Enemies.Clear();
 		m_Unit.m_TargetRow = m_Unit.m_CurrentRow;
