@@ -35,7 +35,7 @@ public class HeartBarController : MonoBehaviour
 		return (GlobalConfig.Instance.GetGameConfig().StartingPlayerHitPoints + 1) / 2;
 	}
 
-	int GetDisplayHearts()
+	int GetHitPoints()
 	{
 		if(m_LocalPlayer)
 		{
@@ -47,7 +47,7 @@ public class HeartBarController : MonoBehaviour
 	
 	void Update()
 	{
-		int displayHearts = GetDisplayHearts();
+		int displayHearts = GetHitPoints();
 		// Starts at -1 so the first frame always draws.
 		if(displayHearts == m_LastHealth)
 			return;
