@@ -47,14 +47,14 @@ public class HeartBarController : MonoBehaviour
 	
 	void Update()
 	{
-		int displayHearts = GetHitPoints();
+		int hitPoints = GetHitPoints();
 		// Starts at -1 so the first frame always draws.
-		if(displayHearts == m_LastHealth)
+		if(hitPoints == m_LastHealth)
 			return;
 
 		// E.g. 7 hit points gives 3 full hearts and one half.
-		int fullHearts = Mathf.FloorToInt(displayHearts / 2.0f);
-		bool halfHeart = (displayHearts & 1) != 0;
+		int fullHearts = Mathf.FloorToInt(hitPoints / 2.0f);
+		bool halfHeart = (hitPoints & 1) != 0;
 
 		int heartIndex = 0;
 		int maxHearts = GetMaxHearts();
@@ -75,13 +75,13 @@ public class HeartBarController : MonoBehaviour
 		}
 
 		// Shakes only on loss, not on healing or the first draw.
-		if(displayHearts < m_LastHealth)
+		if(hitPoints < m_LastHealth)
 		{
 			m_ShakeAnim.DORestart();
 			m_ShakeAnim.DOPlay();
 		}
 
-		m_LastHealth = displayHearts;
+		m_LastHealth = hitPoints;
 
 	}
 }
