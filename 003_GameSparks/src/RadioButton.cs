@@ -28,11 +28,11 @@ public class RadioButton : MonoBehaviour
     [Tooltip("TargetImage will be swapped to this sprite when button is disabled")]
     public Sprite m_DeselectedSprite;
 
-    Button m_BasicButton;
+    Button m_Button;
 
     private void Awake()
     {
-        m_BasicButton = GetComponentInChildren<Button>();
+        m_Button = GetComponentInChildren<Button>();
     }
 
     public void Select()
@@ -52,9 +52,9 @@ public class RadioButton : MonoBehaviour
         }
 
         // ColorBlock is a struct, so it is edited as a copy and then assigned back.
-        ColorBlock colorBlock = m_BasicButton.colors;
+        ColorBlock colorBlock = m_Button.colors;
         colorBlock.normalColor = m_SelectedColour;
-        m_BasicButton.colors = colorBlock;
+        m_Button.colors = colorBlock;
 
         if (m_UseSelectColour)
         {
@@ -71,9 +71,9 @@ public class RadioButton : MonoBehaviour
 
     public void Deselect()
     {
-        ColorBlock colorBlock = m_BasicButton.colors;
+        ColorBlock colorBlock = m_Button.colors;
         colorBlock.normalColor = m_DeselectedColour;
-        m_BasicButton.colors = colorBlock;
+        m_Button.colors = colorBlock;
 
         if (m_UseSelectColour)
         {
