@@ -16,7 +16,7 @@ public class ConfuseOnContact : MonoBehaviour, ISimulatedObject
     /// Every unit touched is kept here for the object's lifetime, so each unit is confused at most
     /// once.
     /// </summary>
-    private List<GameObject> m_HasDamaged = new List<GameObject>();
+    private List<GameObject> m_HasConfused = new List<GameObject>();
 
     void ISimulatedObject.SimOnAdded()
     {
@@ -62,10 +62,10 @@ public class ConfuseOnContact : MonoBehaviour, ISimulatedObject
             UnitBehaviour unit = other.GetComponent<UnitBehaviour>();
 
             // only confuse each unit once
-            if (!m_HasDamaged.Contains(unit.gameObject))
+            if (!m_HasConfused.Contains(unit.gameObject))
             {
                 unit.ApplyConfusion(simTick);
-                m_HasDamaged.Add(unit.gameObject);
+                m_HasConfused.Add(unit.gameObject);
                 if (m_sound != null)
                     m_sound.Play(AudioManager.Instance, unit.transform.position);
             }
