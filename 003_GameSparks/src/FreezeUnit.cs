@@ -15,7 +15,7 @@ public class FreezeUnit : MonoBehaviour, ISimulatedObject
     /// </summary>
     protected Fix64 m_FreezeTime;
     private IFixedCollider m_Collider;
-    private List<GameObject> m_HasDamaged = new List<GameObject>();
+    private List<GameObject> m_HasFrozen = new List<GameObject>();
 
     string ISimulatedObject.Name()
     {
@@ -55,7 +55,7 @@ public class FreezeUnit : MonoBehaviour, ISimulatedObject
 
     void ISimulatedObject.SerialiseState(IBinarySerialiser serialiser)
     {
-        serialiser.Serialise(m_HasDamaged.Count);
+        serialiser.Serialise(m_HasFrozen.Count);
     }
 
     private void OnTouch(GameObject other, SimulationTick tick)
@@ -66,14 +66,14 @@ public class FreezeUnit : MonoBehaviour, ISimulatedObject
 
             // only damage the first unit we touch
             if (unit &&
-                !m_HasDamaged.Contains(unit.gameObject))
+                !m_HasFrozen.Contains(unit.gameObject))
             {
                 // Destroy is only requested here, so the freeze on the next line still applies.
                 tick.m_Simulation.Destroy(gameObject);
 
                 unit.Freeze(unit, m_FreezeTime);
 
-                m_HasDamaged.Add(unit.gameObject);
+                m_HasFrozen.Add(unit.gameObject);
             }
         }
     }
