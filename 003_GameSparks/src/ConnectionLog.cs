@@ -9,7 +9,7 @@ public class ConnectionLog : MonoBehaviour
 	/// </summary>
 	static MonoBehaviourSingleton<ConnectionLog> s_Instance = new MonoBehaviourSingleton<ConnectionLog> ();
 
-	StreamWriter s_FileStream;
+	StreamWriter m_FileStream;
 
 	void Awake()
 	{
@@ -18,33 +18,33 @@ public class ConnectionLog : MonoBehaviour
 
 		try
 		{
-			s_FileStream = File.CreateText( filename );
+			m_FileStream = File.CreateText( filename );
 
-			if( s_FileStream != null )
+			if( m_FileStream != null )
 			{
 				// AutoFlush keeps each line on disk even if the app is killed without OnDestroy
 				// running.
-				s_FileStream.AutoFlush = true;
-				s_FileStream.WriteLine( "Version: " + GlobalConfig.Instance.Version.BuildNumber );
-				s_FileStream.WriteLine( "Data: " + GlobalConfig.Instance.Version.DataVersion );
+				m_FileStream.AutoFlush = true;
+				m_FileStream.WriteLine( "Version: " + GlobalConfig.Instance.Version.BuildNumber );
+				m_FileStream.WriteLine( "Data: " + GlobalConfig.Instance.Version.DataVersion );
 			}
 		}
 		catch( Exception )
 		{
-			if( s_FileStream != null )
+			if( m_FileStream != null )
 			{
-				s_FileStream.Close();
-				s_FileStream = null;
+				m_FileStream.Close();
+				m_FileStream = null;
 			}
 		}
 	}
 
 	void OnDestroy()
 	{
-		if( s_FileStream != null )
+		if( m_FileStream != null )
 		{
-			s_FileStream.Close();
-			s_FileStream = null;
+			m_FileStream.Close();
+			m_FileStream = null;
 		}
 	}
 
@@ -57,7 +57,7 @@ public class ConnectionLog : MonoBehaviour
 
 		ConnectionLog log = s_Instance.GetSingletonInstance();
 
-		if( log == null || log.s_FileStream == null )
+		if( log == null || log.m_FileStream == null )
 		{
 			return;
 		}
@@ -76,7 +76,7 @@ public class ConnectionLog : MonoBehaviour
 			Debug.Log( "[Connection] " + message );
 		}
 
-		log.s_FileStream.WriteLine( message );
+		log.m_FileStream.WriteLine( message );
 	}
 
 }
