@@ -22,27 +22,27 @@ public class SimLog : MonoBehaviour
             File.Delete( path );
         }
 
-        s_FileStream = File.CreateText( path );
+        m_FileStream = File.CreateText( path );
 
-        if ( s_FileStream != null )
+        if ( m_FileStream != null )
         {
-            s_FileStream.AutoFlush = true;
+            m_FileStream.AutoFlush = true;
         }
     }
 
     void OnDestroy()
     {
-        if ( s_FileStream != null )
+        if ( m_FileStream != null )
         {
-            s_FileStream.Close( );
-            s_FileStream = null;
+            m_FileStream.Close( );
+            m_FileStream = null;
         }
     }
 
     [ConditionalAttribute("SIM_LOG_ENABLED")]
     public static void Msg( string text )
     {
-        var fileStream = s_Instance.GetSingletonInstance( ).s_FileStream;
+        var fileStream = s_Instance.GetSingletonInstance( ).m_FileStream;
 
         if ( fileStream == null )
         {
@@ -66,5 +66,5 @@ public class SimLog : MonoBehaviour
     }
 
     static MonoBehaviourSingleton<SimLog> s_Instance = new MonoBehaviourSingleton<SimLog>( );
-    StreamWriter s_FileStream;
+    StreamWriter m_FileStream;
 }
