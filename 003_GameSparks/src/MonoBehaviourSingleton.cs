@@ -6,13 +6,13 @@ using UnityEngine;
 /// </summary>
 public class MonoBehaviourSingleton<T> where T : MonoBehaviour
 {
-    private T s_Instance;
+    private T m_Instance;
 
     public T GetSingletonInstance()
     {
-        if (s_Instance != null)
+        if (m_Instance != null)
         {
-            return s_Instance;
+            return m_Instance;
         }
 
         // Search existing scene for instance
@@ -28,7 +28,7 @@ public class MonoBehaviourSingleton<T> where T : MonoBehaviour
         instance.transform.SetParent(null);
 
         GameObject.DontDestroyOnLoad(instance.gameObject);
-        s_Instance = instance;
-        return s_Instance;
+        m_Instance = instance;
+        return m_Instance;
     }
 }
