@@ -266,7 +266,7 @@ public class NewsManager : MonoBehaviour
 
     public List<NewsItemData> NewsItems
     {
-        get { return m_NewsItems; }
+        get { return s_NewsItems; }
     }
 
     public static int UnreadNewsCount
@@ -276,7 +276,7 @@ public class NewsManager : MonoBehaviour
 
     static MonoBehaviourSingleton<NewsManager> s_Instance = new MonoBehaviourSingleton<NewsManager>();
 
-    static List<NewsItemData> m_NewsItems;
+    static List<NewsItemData> s_NewsItems;
     static int m_UnreadNewsCount = 0;
 
     public void Refresh(System.Action onComplete = null)
@@ -306,15 +306,15 @@ public class NewsManager : MonoBehaviour
     {
         // Items that should not be shown are dropped before sorting, and the stored list is
         // replaced rather than merged.
-        m_NewsItems = FilterItemList(newsItems);
-        SortItemList(ref m_NewsItems);
+        s_NewsItems = FilterItemList(newsItems);
+        SortItemList(ref s_NewsItems);
     }
 
     private void OnNewsStateUpdated(List<NewsStateData> newsStateItems)
     {
         // Uses the last item list received, so item data must arrive before state data for the
         // count to be computed.
-        UpdateNotificationCounts(m_NewsItems, newsStateItems);
+        UpdateNotificationCounts(s_NewsItems, newsStateItems);
     }
 
     private List<NewsItemData> FilterItemList(List<NewsItemData> source)
