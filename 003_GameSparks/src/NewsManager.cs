@@ -271,13 +271,13 @@ public class NewsManager : MonoBehaviour
 
     public static int UnreadNewsCount
     {
-        get => m_UnreadNewsCount;
+        get => s_UnreadNewsCount;
     }
 
     static MonoBehaviourSingleton<NewsManager> s_Instance = new MonoBehaviourSingleton<NewsManager>();
 
     static List<NewsItemData> s_NewsItems;
-    static int m_UnreadNewsCount = 0;
+    static int s_UnreadNewsCount = 0;
 
     public void Refresh(System.Action onComplete = null)
     {
@@ -412,8 +412,8 @@ public class NewsManager : MonoBehaviour
             }
         }
 
-        m_UnreadNewsCount = unreadCount;
-        UnreadNewsCountChanged(m_UnreadNewsCount);
+        s_UnreadNewsCount = unreadCount;
+        UnreadNewsCountChanged(s_UnreadNewsCount);
     }
 
     private bool IsDebug()
