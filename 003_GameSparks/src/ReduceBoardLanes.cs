@@ -49,12 +49,12 @@ public class ReduceBoardLanes : TutorialStep {
         // The slight drop below zero keeps the blocker just under the board surface.
         m_leftBlocker.transform.localPosition = new Vector3(-positionOffset, -0.49f, 0f);  //Move to offset position
         m_leftBlocker.transform.localScale = localScale;                                //Scale the object to prevent 'stretching' the texture itself
-        Material m_leftBlockerSource = m_leftBlocker.GetComponent<MeshRenderer>().material;
+        Material leftBlockerMaterial = m_leftBlocker.GetComponent<MeshRenderer>().material;
         // Texture tiles once per lane and row, e.g. 2 by 10 for the sizes above.
-        m_leftBlockerSource.mainTextureScale = new Vector2(1f * numConcealedLanes, 1f * concealedLanesMaxCoord);     //This option conceals the object well, and doesn't appear to have any affect on texture
+        leftBlockerMaterial.mainTextureScale = new Vector2(1f * numConcealedLanes, 1f * concealedLanesMaxCoord);     //This option conceals the object well, and doesn't appear to have any affect on texture
 
         //Repeat the texture rather than clamping it
-        m_leftBlockerSource.mainTexture.wrapMode = TextureWrapMode.Repeat;
+        leftBlockerMaterial.mainTexture.wrapMode = TextureWrapMode.Repeat;
 
         //Repeat on right
         m_rightBlocker = Instantiate(m_leftBlocker, board.transform);                                      //Cninstance left blocker as template
