@@ -124,9 +124,9 @@ public class ToastManager : MonoBehaviour
         {
             m_Test = false;
 
-            string m_text = string.Format("Test toast message {0}", UnityEngine.Random.Range(0, 100));
-            Sprite m_icon = GlobalConfig.Instance.GetAvatarAssets(7002).m_Image;
-            string m_actionText = "Test!";
+            string text = string.Format("Test toast message {0}", UnityEngine.Random.Range(0, 100));
+            Sprite icon = GlobalConfig.Instance.GetAvatarAssets(7002).m_Image;
+            string actionText = "Test!";
             // Cached so that repeated tests reuse one handler.
             if(s_TestOnActioned == null)
             {
@@ -135,7 +135,7 @@ public class ToastManager : MonoBehaviour
                 };
             }
 
-            AddToast(m_text, m_icon, m_actionText, s_TestOnActioned);
+            AddToast(text, icon, actionText, s_TestOnActioned);
 
         }
     }
