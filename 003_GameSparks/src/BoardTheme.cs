@@ -4,7 +4,7 @@ public class BoardTheme : MonoBehaviour {
     /// <summary>
     /// Base version does nothing; subclasses dress the board after the cells exist.
     /// </summary>
-    virtual public void ApplyTheme(int arenaId, ref BoardCell[,] m_Cells) {
+    virtual public void ApplyTheme(int arenaId, ref BoardCell[,] cells) {
 
     }
 }

@@ -6,7 +6,7 @@ public class SetBoardTheme : BoardTheme
 	/// <summary>
 	/// Spawns the arena background under this object; the cells are not changed.
 	/// </summary>
-	override public void ApplyTheme(int arenaId, ref BoardCell[,] m_Cells) 
+	override public void ApplyTheme(int arenaId, ref BoardCell[,] cells) 
 	{
         ArenaDetails ad = GlobalConfig.Instance.GetArenaDetails(arenaId);
 		ConnectionLog.Msg("Load Board Prefab...", false);
