@@ -10,7 +10,7 @@ public class CanLevelUpCardCondition : TutorialCondition
 
     private BrickWarsUser m_user;
 
-    protected override bool m_isSatisfied
+    protected override bool IsSatisfied
     {
         get
         {

@@ -11,7 +11,7 @@ public class ChestInSlotCondition : TutorialCondition
 
     private BrickWarsUser m_user;
 
-    protected override bool m_isSatisfied
+    protected override bool IsSatisfied
     {
         get
         {

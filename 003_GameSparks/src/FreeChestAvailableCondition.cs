@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class FreeChestAvailableCondition : TutorialCondition
 {
-    protected override bool m_isSatisfied
+    protected override bool IsSatisfied
     {
         get
         {

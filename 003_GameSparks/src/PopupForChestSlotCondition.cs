@@ -9,7 +9,7 @@ public class PopupForChestSlotCondition : TutorialCondition
     public ChestPopup Popup;
     public int ChestSlot;
 
-    protected override bool m_isSatisfied
+    protected override bool IsSatisfied
     {
         get
         {

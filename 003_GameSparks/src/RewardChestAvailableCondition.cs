@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class RewardChestAvailableCondition : TutorialCondition
 {
-    protected override bool m_isSatisfied
+    protected override bool IsSatisfied
     {
         get
         {

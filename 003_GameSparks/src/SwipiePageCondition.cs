@@ -5,7 +5,7 @@ public class SwipiePageCondition : TutorialCondition
 {
     public int PageIndex;
 
-    protected override bool m_isSatisfied
+    protected override bool IsSatisfied
     {
         get
         {

@@ -9,7 +9,7 @@ public class TutorialCompleteCondition : TutorialCondition
     /// </summary>
     public List<string> PriorTutorials = new List<string>();
 
-    protected override bool m_isSatisfied
+    protected override bool IsSatisfied
     {
         get
         {

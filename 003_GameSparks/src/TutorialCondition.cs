@@ -2,20 +2,20 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Base for tutorial conditions. Negate inverts the result of m_isSatisfied.
+/// Base for tutorial conditions. Negate inverts the result of IsSatisfied.
 /// </summary>
 public class TutorialCondition : MonoBehaviour
 {
 	public bool Negate;
 
-    protected virtual bool m_isSatisfied { get; set; }
+    protected virtual bool IsSatisfied { get; set; }
 
     public bool Satisfied
     {
         get
         {
-            // Equal to m_isSatisfied XOR Negate.
-            return !(m_isSatisfied == Negate);
+            // Equal to IsSatisfied XOR Negate.
+            return !(IsSatisfied == Negate);
         }
     }
 }

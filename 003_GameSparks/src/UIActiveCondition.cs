@@ -10,7 +10,7 @@ public class UIActiveCondition : TutorialCondition
 {
 	public List<GameObject> ActiveObjects = new List<GameObject>();
 
-    protected override bool m_isSatisfied
+    protected override bool IsSatisfied
     {
         get
         {
