@@ -18,10 +18,10 @@ public class DisableCastInCell : MonoBehaviour, ISimulatedObject
 
     void ISimulatedObject.SimOnAdded()
     {
-        FixedTransform transform = GetComponent<FixedTransform>();
+        FixedTransform fixedTransform = GetComponent<FixedTransform>();
         // The cell is fixed when the object is added; moving the object later does not change
         // which cell is blocked.
-        m_Cell = GameBoard.s_Instance.GetCellForPosition(transform.m_Position);
+        m_Cell = GameBoard.s_Instance.GetCellForPosition(fixedTransform.m_Position);
         if (m_Cell)
         {
             // Registration lasts until SimOnRemoved; the remove there must stay paired with this
