@@ -47,8 +47,8 @@ public class GridSpawner : MonoBehaviour, ISimulatedObject
         // spawn the prefab in cells around this one, only once
         if (enabled)
         {
-            FixedTransform transform = GetComponent<FixedTransform>();
-            Spawn(transform.m_Position, tick);
+            FixedTransform fixedTransform = GetComponent<FixedTransform>();
+            Spawn(fixedTransform.m_Position, tick);
 
             enabled = false; // only do this once
         }
