@@ -331,7 +331,7 @@ public class NewsManager : MonoBehaviour
         return filtered;
     }
 
-    static Comparison<NewsItemData> asi;
+    static Comparison<NewsItemData> s_NewestFirst;
 
     /// <summary>
     /// Sorts newest start time first. Items whose start time does not parse compare as equal to
@@ -341,9 +341,9 @@ public class NewsManager : MonoBehaviour
     {
         var l = list;
 
-        if (asi == null)
+        if (s_NewestFirst == null)
         {
-            asi = (a, b) =>
+            s_NewestFirst = (a, b) =>
             {
                 bool convertOk = DateTime.TryParse(a.m_StartTime, out DateTime time);
                 if (convertOk == false)
@@ -355,7 +355,7 @@ public class NewsManager : MonoBehaviour
             };
         }
 
-        l.Sort(asi);
+        l.Sort(s_NewestFirst);
     }
 
     /// <summary>
