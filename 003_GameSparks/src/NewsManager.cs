@@ -339,8 +339,6 @@ public class NewsManager : MonoBehaviour
     /// </summary>
     private void SortItemList(ref List<NewsItemData> list)
     {
-        var l = list;
-
         if (s_NewestFirst == null)
         {
             s_NewestFirst = (a, b) =>
@@ -355,7 +353,7 @@ public class NewsManager : MonoBehaviour
             };
         }
 
-        l.Sort(s_NewestFirst);
+        list.Sort(s_NewestFirst);
     }
 
     /// <summary>
