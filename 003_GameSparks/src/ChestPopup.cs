@@ -73,8 +73,6 @@ public class ChestPopup : MonoBehaviour
 
     private void RefreshUI()
     {
-        const bool TRY = true;
-
         BrickWarsUser user = BrickWarsUser.GetLocalUser();
         int id = user.GetChestIdInSlot(SlotIndex);
         // A zero chest id is treated as an empty slot, and the popup keeps whatever it last
@@ -116,7 +114,7 @@ public class ChestPopup : MonoBehaviour
         m_LockedContent.SetActive(state == BrickWarsUser.ChestSlotState.Locked && !IsAnythingUnlocking);
         m_UnlockingContent.SetActive(state == BrickWarsUser.ChestSlotState.Unlocking);
         m_OpenNowContent.SetActive(state == BrickWarsUser.ChestSlotState.ReadyToOpen);
-        m_CannotUnlockContent.SetActive(state == BrickWarsUser.ChestSlotState.Locked && IsAnythingUnlocking == TRY);
+        m_CannotUnlockContent.SetActive(state == BrickWarsUser.ChestSlotState.Locked && IsAnythingUnlocking);
 
         // Unlock time
         TimeSpan time = user.GetChestSlotTimeToUnlock(SlotIndex);
