@@ -35,8 +35,6 @@ public class FreeGiftChestButton : MonoBehaviour
 
     void RefreshUI()
     {
-        bool isReady = true;
-
         var user = BrickWarsUser.GetLocalUser();
 
         DateTime? unlockTime = user.NextFreeChestUnlockTime();
@@ -50,7 +48,7 @@ public class FreeGiftChestButton : MonoBehaviour
             TimeSpan timeRemaining = unlockTime.Value - DateTime.UtcNow;
 
             m_LockedStateObject.gameObject.SetActive(!b_IsComplete);
-            m_UnlockedStateObject.gameObject.SetActive(b_IsComplete == isReady);
+            m_UnlockedStateObject.gameObject.SetActive(b_IsComplete);
             m_UnlockInTimeText.text = TimeUtil.FormatRemainingTime(timeRemaining);
         }
         else
