@@ -494,9 +494,9 @@ public class Simulation
                 OnObjectAdded(objects[i]);
             }
 
-            IBinarySerialiser rse = new RawBinarySerialiser();
-            objects[i].SerialiseState(rse);
-            uint crc = m_Crc.ComputeChecksum(rse.GetData());
+            IBinarySerialiser stateSerialiser = new RawBinarySerialiser();
+            objects[i].SerialiseState(stateSerialiser);
+            uint crc = m_Crc.ComputeChecksum(stateSerialiser.GetData());
         }
 
         var fixedColliders = root.GetComponents<IFixedCollider>();
