@@ -1260,9 +1260,9 @@ public class Backend
 
         // The queued callbacks run in section order: details, decks, chests, inventory, bank,
         // mining map, then mining state.
-        foreach( BrickWarsUser.InvokeChangedCallback kvp in invokeList )
+        foreach( BrickWarsUser.InvokeChangedCallback invokeChanged in invokeList )
         {
-            kvp();
+            invokeChanged();
         }
     }
 
