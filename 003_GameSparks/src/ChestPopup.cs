@@ -222,13 +222,13 @@ public class ChestPopup : MonoBehaviour
             m_ChestRewardPopup.OnGetReward(reward);
 
             // Collects the item codes so the open_chest event lists every item that was granted.
-            int[] code = new int[reward.m_Items.Count];
+            int[] rewardItemIds = new int[reward.m_Items.Count];
             for(int i = 0; i < reward.m_Items.Count; i++)
             {
-                code[i] = reward.m_Items[i].Code;
+                rewardItemIds[i] = reward.m_Items[i].Code;
             }
 
-            new Events.open_chest().Submit(Events.open_chest.chest_type.slot_chest, chestId,code, secondsToUnlock);
+            new Events.open_chest().Submit(Events.open_chest.chest_type.slot_chest, chestId,rewardItemIds, secondsToUnlock);
 
             int coins = reward.GetCurrencyCount("coins");
             int gems = reward.GetCurrencyCount("gems");
