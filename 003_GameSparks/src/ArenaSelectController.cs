@@ -80,10 +80,10 @@ public class ArenaSelectController : MonoBehaviour
         }
         else
         {
-            MainFrameController t = MainFrameController.Instance;
-            if (t != null)
+            MainFrameController mainFrame = MainFrameController.Instance;
+            if (mainFrame != null)
             {
-                t.ShowNotEnoughCoins();
+                mainFrame.ShowNotEnoughCoins();
             }
         }
     }
