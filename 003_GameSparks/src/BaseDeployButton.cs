@@ -170,8 +170,8 @@ public abstract class BaseDeployButton : MonoBehaviour
         distToTransition = Mathf.Abs(pos.y - m_CardToUnitTransitionLine.transform.position.y);
 
         // Scale falls with distance to the line, clamped to 0.1..1; e.g. halfway there gives 0.5.
-        float distSettings = Mathf.Clamp(distToTransition / m_StartDistanceToTransitionLine, 0.1f, 1f);
-        transform.localScale = new Vector3(distSettings, distSettings, distSettings);
+        float scale = Mathf.Clamp(distToTransition / m_StartDistanceToTransitionLine, 0.1f, 1f);
+        transform.localScale = new Vector3(scale, scale, scale);
 
         if (IsOverTransitionLine)
         {
