@@ -118,10 +118,8 @@ public class GameInputPlane : MonoBehaviour
 
             // Clamped using the layout extents, in the same way the drag indicator does it, so
             // both paths pick the same anchor cell.
-            var pos = GameBoard.s_Instance.GetClampPositionCell(FixVector3.FromVector3(hit.point), true, constructForOpponent, 
+            cell = GameBoard.s_Instance.GetClampPositionCell(FixVector3.FromVector3(hit.point), true, constructForOpponent, 
                 -leftRange, rightRange, -backRange, frontRange);
-
-            cell = pos;
         }
         else
         {
