@@ -257,7 +257,7 @@ public class GlobalConfig : ScriptableObject
 
 	public List<ArenaDetails> GetAllArenaDetails()
 	{
-		var d = new List<ArenaDetails>();
+		var arenaDetails = new List<ArenaDetails>();
 
 		int[] arenas = m_ArenaTable.ArenaIds();
 		foreach (int arenaId in arenas)
@@ -269,10 +269,10 @@ public class GlobalConfig : ScriptableObject
 			if (assets == null)
 				continue;
 
-			d.Add(new ArenaDetails(data, assets));
+			arenaDetails.Add(new ArenaDetails(data, assets));
 		}
 
-		return d;
+		return arenaDetails;
 	}
 
 	private ArenaAssetLinks.Item GetArenaAssets(int withId)
