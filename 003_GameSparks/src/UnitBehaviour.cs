@@ -229,7 +229,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 
 	public void SetRotationForPlayerId(int playerId)
 	{
-		float num = UnitControl.s_Instance.m_TiltUnitsAmount;
+		float tiltAmount = UnitControl.s_Instance.m_TiltUnitsAmount;
 		// Player 0 faces forward and any other id is turned 180 degrees. The model tilts one way
 		// for the local player and the opposite way for remote units.
 		if (playerId == 0)
@@ -244,12 +244,12 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		{
 			if (m_ModelGameObject != null)
 			{
-				m_ModelGameObject.transform.localRotation = Quaternion.Euler(0f - num, 0f, 0f);
+				m_ModelGameObject.transform.localRotation = Quaternion.Euler(0f - tiltAmount, 0f, 0f);
 			}
 		}
 		else if (m_ModelGameObject != null)
 		{
-			m_ModelGameObject.transform.localRotation = Quaternion.Euler(num, 0f, 0f);
+			m_ModelGameObject.transform.localRotation = Quaternion.Euler(tiltAmount, 0f, 0f);
 		}
 	}
 
