@@ -293,10 +293,10 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 			UpdateHurtFlash(simTick);
 			if ((bool)m_RunningParticle)
 			{
-				bool flag = m_State == UnitState.March;
-				if (flag != m_RunningParticle.isPlaying)
+				bool isMarching = m_State == UnitState.March;
+				if (isMarching != m_RunningParticle.isPlaying)
 				{
-					if (flag)
+					if (isMarching)
 					{
 						m_RunningParticle.Play();
 					}
