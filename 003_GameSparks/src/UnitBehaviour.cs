@@ -313,11 +313,11 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 			m_Unit.m_Health -= m_Unit.m_HealthDecayPerSecond * simTick.m_FixedDeltaTime;
 		}
 		// Iterating backwards keeps the indices valid while RemoveAt shifts later entries down.
-		for (int num = m_Blocks.Count - 1; num >= 0; num--)
+		for (int i = m_Blocks.Count - 1; i >= 0; i--)
 		{
-			if (m_Blocks[num] == null || !m_Blocks[num].isActiveAndEnabled)
+			if (m_Blocks[i] == null || !m_Blocks[i].isActiveAndEnabled)
 			{
-				m_Blocks.RemoveAt(num);
+				m_Blocks.RemoveAt(i);
 			}
 		}
 		for (int num2 = m_Enemies.Count - 1; num2 >= 0; num2--)
