@@ -320,12 +320,12 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 				m_Blocks.RemoveAt(i);
 			}
 		}
-		for (int num2 = m_Enemies.Count - 1; num2 >= 0; num2--)
+		for (int i = m_Enemies.Count - 1; i >= 0; i--)
 		{
-			Unit unit2 = m_Enemies[num2];
+			Unit unit2 = m_Enemies[i];
 			if (unit2 == null || (unit2.GetUnitBehaviour() != null && !unit2.GetUnitBehaviour().IsAlive()))
 			{
-				m_Enemies.RemoveAt(num2);
+				m_Enemies.RemoveAt(i);
 			}
 		}
 		Block block;
