@@ -322,8 +322,8 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		}
 		for (int i = m_Enemies.Count - 1; i >= 0; i--)
 		{
-			Unit unit2 = m_Enemies[i];
-			if (unit2 == null || (unit2.GetUnitBehaviour() != null && !unit2.GetUnitBehaviour().IsAlive()))
+			Unit enemy = m_Enemies[i];
+			if (enemy == null || (enemy.GetUnitBehaviour() != null && !enemy.GetUnitBehaviour().IsAlive()))
 			{
 				m_Enemies.RemoveAt(i);
 			}
