@@ -344,8 +344,8 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		}
 		// A unit in the middle of an attack swing is not killed, even at zero health. It dies on
 		// the first tick after the swing ends.
-		bool flag2 = m_AttackingBehaviour != null && m_State == UnitState.Combat && m_AttackingBehaviour.InAttackPhase;
-		if (m_Unit.m_Health <= Fix64.Zero && !flag2 && m_State != UnitState.Death)
+		bool isMidAttack = m_AttackingBehaviour != null && m_State == UnitState.Combat && m_AttackingBehaviour.InAttackPhase;
+		if (m_Unit.m_Health <= Fix64.Zero && !isMidAttack && m_State != UnitState.Death)
 		{
 			ChangeState(UnitState.Death);
 		}
