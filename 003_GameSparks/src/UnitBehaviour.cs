@@ -442,9 +442,9 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		// Area effects are collected fresh each tick from every cell the collider overlaps. An
 		// effect that spans two of those cells is added only once.
 		List<BoardCell> currentCells = m_Collider.CurrentCells;
-		foreach (BoardCell item in currentCells)
+		foreach (BoardCell cell in currentCells)
 		{
-			foreach (IFixedCollider @object in item.m_Objects)
+			foreach (IFixedCollider @object in cell.m_Objects)
 			{
 				AreaDamagePerSecond component = @object.GetComponent<AreaDamagePerSecond>();
 				if ((bool)component && !m_DamageBlocks.Contains(component))
