@@ -444,14 +444,14 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		List<BoardCell> currentCells = m_Collider.CurrentCells;
 		foreach (BoardCell cell in currentCells)
 		{
-			foreach (IFixedCollider @object in cell.m_Objects)
+			foreach (IFixedCollider fixedCollider in cell.m_Objects)
 			{
-				AreaDamagePerSecond component = @object.GetComponent<AreaDamagePerSecond>();
+				AreaDamagePerSecond component = fixedCollider.GetComponent<AreaDamagePerSecond>();
 				if ((bool)component && !m_DamageBlocks.Contains(component))
 				{
 					m_DamageBlocks.Add(component);
 				}
-				AreaUnitSpeedModifier component2 = @object.GetComponent<AreaUnitSpeedModifier>();
+				AreaUnitSpeedModifier component2 = fixedCollider.GetComponent<AreaUnitSpeedModifier>();
 				if ((bool)component2 && !m_SpeedModifiers.Contains(component2))
 				{
 					m_SpeedModifiers.Add(component2);
