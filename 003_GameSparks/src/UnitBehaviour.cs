@@ -446,10 +446,10 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		{
 			foreach (IFixedCollider fixedCollider in cell.m_Objects)
 			{
-				AreaDamagePerSecond component = fixedCollider.GetComponent<AreaDamagePerSecond>();
-				if ((bool)component && !m_DamageBlocks.Contains(component))
+				AreaDamagePerSecond damageArea = fixedCollider.GetComponent<AreaDamagePerSecond>();
+				if ((bool)damageArea && !m_DamageBlocks.Contains(damageArea))
 				{
-					m_DamageBlocks.Add(component);
+					m_DamageBlocks.Add(damageArea);
 				}
 				AreaUnitSpeedModifier component2 = fixedCollider.GetComponent<AreaUnitSpeedModifier>();
 				if ((bool)component2 && !m_SpeedModifiers.Contains(component2))
