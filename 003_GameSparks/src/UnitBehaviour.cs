@@ -451,10 +451,10 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 				{
 					m_DamageBlocks.Add(damageArea);
 				}
-				AreaUnitSpeedModifier component2 = fixedCollider.GetComponent<AreaUnitSpeedModifier>();
-				if ((bool)component2 && !m_SpeedModifiers.Contains(component2))
+				AreaUnitSpeedModifier speedModifier = fixedCollider.GetComponent<AreaUnitSpeedModifier>();
+				if ((bool)speedModifier && !m_SpeedModifiers.Contains(speedModifier))
 				{
-					m_SpeedModifiers.Add(component2);
+					m_SpeedModifiers.Add(speedModifier);
 				}
 			}
 		}
