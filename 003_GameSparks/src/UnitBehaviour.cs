@@ -469,22 +469,22 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 			}
 		}
 		m_DamageBlocks.Clear();
-		Fix64 fix = Fix64.Zero;
+		Fix64 moveSpeed = Fix64.Zero;
 		if (m_State == UnitState.March || (m_State == UnitState.CustomState && (bool)m_CurrentCustomState && m_CurrentCustomState.AllowMovement()))
 		{
-			fix = m_Unit.m_MoveSpeed;
+			moveSpeed = m_Unit.m_MoveSpeed;
 			foreach (AreaUnitSpeedModifier speedModifier in m_SpeedModifiers)
 			{
 				// Modifiers multiply together. For example, a base speed of 2 through two 0.5
 				// zones gives 2 × 0.5 × 0.5 = 0.5.
-				fix *= speedModifier.m_SpeedModifier;
+				moveSpeed *= speedModifier.m_SpeedModifier;
 			}
 		}
-		m_CurrentMoveSpeed = fix;
+		m_CurrentMoveSpeed = moveSpeed;
 		m_SpeedModifiers.Clear();
 		// Any state other than a moving one leaves the speed at zero, so the unit stays put.
 		// MoveTowards never overshoots the target position.
-		m_FixedTransform.m_Position = FixVector3.MoveTowards(m_FixedTransform.m_Position, unit.m_TargetPosition, simTick.m_FixedDeltaTime * fix);
+		m_FixedTransform.m_Position = FixVector3.MoveTowards(m_FixedTransform.m_Position, unit.m_TargetPosition, simTick.m_FixedDeltaTime * moveSpeed);
 	}
 
 	void ISimulatedObject.SimLateUpdate(SimulationTick tick)
