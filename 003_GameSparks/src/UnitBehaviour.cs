@@ -496,10 +496,10 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		GameObject bestEnemy = m_AttackingBehaviour.GetBestEnemy(m_Unit.m_AttackRange);
 		if ((bool)bestEnemy)
 		{
-			Unit component = bestEnemy.GetComponent<Unit>();
-			if ((bool)component && !m_Enemies.Contains(component) && !m_Enemies.Contains(component))
+			Unit enemyUnit = bestEnemy.GetComponent<Unit>();
+			if ((bool)enemyUnit && !m_Enemies.Contains(enemyUnit) && !m_Enemies.Contains(enemyUnit))
 			{
-				m_Enemies.Add(component);
+				m_Enemies.Add(enemyUnit);
 			}
 		}
 	}
