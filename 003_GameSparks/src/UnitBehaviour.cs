@@ -588,17 +588,17 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		}
 		// Queuing applies only to a friend less than 1 unit away along z and ahead in the
 		// direction of travel. A friend at exactly the same z never causes queuing.
-		FixMath.NET.Fix64 num = other.GetComponent<FixedTransform>().m_Position.z - m_FixedTransform.m_Position.z;
-		if (num == FixMath.NET.Fix64.Zero)
+		FixMath.NET.Fix64 zOffset = other.GetComponent<FixedTransform>().m_Position.z - m_FixedTransform.m_Position.z;
+		if (zOffset == FixMath.NET.Fix64.Zero)
 		{
 			return false;
 		}
-		if (FixMath.NET.Fix64.Abs(num) > (FixMath.NET.Fix64)1f)
+		if (FixMath.NET.Fix64.Abs(zOffset) > (FixMath.NET.Fix64)1f)
 		{
 			return false;
 		}
 		FixMath.NET.Fix64 num2 = (FixMath.NET.Fix64)(long)m_Unit.GetDirection();
-		return FixMath.NET.Fix64.Sign(num) == FixMath.NET.Fix64.Sign(num2);
+		return FixMath.NET.Fix64.Sign(zOffset) == FixMath.NET.Fix64.Sign(num2);
 	}
 
 	public virtual void UpdateMarchState()
