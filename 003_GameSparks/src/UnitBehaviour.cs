@@ -597,8 +597,8 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		{
 			return false;
 		}
-		FixMath.NET.Fix64 num2 = (FixMath.NET.Fix64)(long)m_Unit.GetDirection();
-		return FixMath.NET.Fix64.Sign(zOffset) == FixMath.NET.Fix64.Sign(num2);
+		FixMath.NET.Fix64 direction = (FixMath.NET.Fix64)(long)m_Unit.GetDirection();
+		return FixMath.NET.Fix64.Sign(zOffset) == FixMath.NET.Fix64.Sign(direction);
 	}
 
 	public virtual void UpdateMarchState()
