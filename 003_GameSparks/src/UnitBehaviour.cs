@@ -597,7 +597,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		{
 			return false;
 		}
-		FixMath.NET.Fix64 direction = (FixMath.NET.Fix64)(long)m_Unit.GetDirection();
+		FixMath.NET.Fix64 direction = (FixMath.NET.Fix64)m_Unit.GetDirection();
 		return FixMath.NET.Fix64.Sign(zOffset) == FixMath.NET.Fix64.Sign(direction);
 	}
 
