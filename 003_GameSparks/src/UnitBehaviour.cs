@@ -603,7 +603,6 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 
 	public virtual void UpdateMarchState()
 	{
-		Unit u = m_Unit;
 		// A unit with zero move speed never retargets, advances cells or scores.
 		if (m_Unit.m_MoveSpeed == Fix64.Zero)
 		{
@@ -617,19 +616,19 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 			{
 				// Pinning the target to the current position keeps the unit from drifting into the
 				// friend it is queuing behind.
-				u.m_TargetPosition = m_FixedTransform.m_Position;
+				m_Unit.m_TargetPosition = m_FixedTransform.m_Position;
 				ChangeState(UnitState.Queuing);
 			}
 			else
 			{
-				u.m_TargetPosition = u.GetTargetCell().m_FixedTransform.m_Position;
+				m_Unit.m_TargetPosition = m_Unit.GetTargetCell().m_FixedTransform.m_Position;
 			}
 		}
 		else
 		{
-			u.m_TargetPosition = u.GetTargetCell().m_FixedTransform.m_Position;
+			m_Unit.m_TargetPosition = m_Unit.GetTargetCell().m_FixedTransform.m_Position;
 		}
-		BoardCell targetCell = u.GetTargetCell();
+		BoardCell targetCell = m_Unit.GetTargetCell();
 		// The unit advances to the next cell only once its position lies inside the target cell.
 		if (!targetCell.Contains(m_FixedTransform.m_Position))
 		{
