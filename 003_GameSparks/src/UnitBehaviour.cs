@@ -668,13 +668,13 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 	{
 		if (!(m_Unit == null) && m_State != UnitState.Spawning && !GlobalConfig.Instance.m_DebugParams.m_GodUnits)
 		{
-			FixMath.NET.Fix64 fix64 = DamageUtils.AdjustDamageAmount(baseDamage, damageType, m_Unit.m_DamageResistance);
-			m_Unit.m_Health -= fix64;
-			if (m_TakeDamageSound != null && !isDPS && fix64 > Fix64.Zero)
+			FixMath.NET.Fix64 damage = DamageUtils.AdjustDamageAmount(baseDamage, damageType, m_Unit.m_DamageResistance);
+			m_Unit.m_Health -= damage;
+			if (m_TakeDamageSound != null && !isDPS && damage > Fix64.Zero)
 			{
 				m_TakeDamageSound.Play(AudioManager.Instance, base.transform.position);
 			}
-			if (fix64 > Fix64.Zero)
+			if (damage > Fix64.Zero)
 			{
 				HurtFlash();
 			}
