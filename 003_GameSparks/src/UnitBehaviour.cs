@@ -720,8 +720,8 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 	public virtual void BeginScoreState()
 	{
 		m_ScoreStateTimer = Fix64.One;
-		bool flag = GetUnit().m_Owner == Player.GetLocalPlayer().PlayerID;
-		GameObject gameObject = UnityEngine.Object.Instantiate(flag ? UnitControl.s_Instance.m_FriendlyUnitScoreEffect : UnitControl.s_Instance.m_EnemyUnitScoreEffect, GameManager.s_Instance.m_DynamicObjectsRoot);
+		bool isOwnScore = GetUnit().m_Owner == Player.GetLocalPlayer().PlayerID;
+		GameObject gameObject = UnityEngine.Object.Instantiate(isOwnScore ? UnitControl.s_Instance.m_FriendlyUnitScoreEffect : UnitControl.s_Instance.m_EnemyUnitScoreEffect, GameManager.s_Instance.m_DynamicObjectsRoot);
 		// The score effect is a visual only. It is positioned and scaled by hand and destroyed
 		// after 3 real seconds.
 		if (gameObject != null)
