@@ -721,15 +721,15 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 	{
 		m_ScoreStateTimer = Fix64.One;
 		bool isOwnScore = GetUnit().m_Owner == Player.GetLocalPlayer().PlayerID;
-		GameObject gameObject = UnityEngine.Object.Instantiate(isOwnScore ? UnitControl.s_Instance.m_FriendlyUnitScoreEffect : UnitControl.s_Instance.m_EnemyUnitScoreEffect, GameManager.s_Instance.m_DynamicObjectsRoot);
+		GameObject scoreEffect = UnityEngine.Object.Instantiate(isOwnScore ? UnitControl.s_Instance.m_FriendlyUnitScoreEffect : UnitControl.s_Instance.m_EnemyUnitScoreEffect, GameManager.s_Instance.m_DynamicObjectsRoot);
 		// The score effect is a visual only. It is positioned and scaled by hand and destroyed
 		// after 3 real seconds.
-		if (gameObject != null)
+		if (scoreEffect != null)
 		{
-			gameObject.transform.position = base.transform.position;
-			gameObject.transform.localScale = Vector3.one * 0.5f;
-			gameObject.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-			UnityEngine.Object.Destroy(gameObject, 3f);
+			scoreEffect.transform.position = base.transform.position;
+			scoreEffect.transform.localScale = Vector3.one * 0.5f;
+			scoreEffect.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+			UnityEngine.Object.Destroy(scoreEffect, 3f);
 		}
 		TriggerAnimation("ScoreAttack");
 		if (m_Unit.m_WallDamage > 0)
