@@ -761,10 +761,10 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		simulationTick.m_DeltaTime = 0f;
 		simulationTick.m_FixedDeltaTime = Fix64.Zero;
 		UpdateSpawningState(simulationTick);
-		GameObject gameObject = UnityEngine.Object.Instantiate(UnitControl.s_Instance.m_UnitSpawnParticleEffect, GameManager.s_Instance.m_DynamicObjectsRoot);
-		gameObject.transform.position = base.transform.position + new Vector3(0f, 0.1f, 0f);
-		gameObject.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-		UnityEngine.Object.Destroy(gameObject, 3f);
+		GameObject spawnEffect = UnityEngine.Object.Instantiate(UnitControl.s_Instance.m_UnitSpawnParticleEffect, GameManager.s_Instance.m_DynamicObjectsRoot);
+		spawnEffect.transform.position = base.transform.position + new Vector3(0f, 0.1f, 0f);
+		spawnEffect.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+		UnityEngine.Object.Destroy(spawnEffect, 3f);
 	}
 
 	private void SetMeshColour(UnityEngine.Color colour)
