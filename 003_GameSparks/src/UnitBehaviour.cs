@@ -770,8 +770,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 	private void SetMeshColour(UnityEngine.Color colour)
 	{
 		SkinnedMeshRenderer[] componentsInChildren = GetComponentsInChildren<SkinnedMeshRenderer>();
-		SkinnedMeshRenderer[] array = componentsInChildren;
-		foreach (SkinnedMeshRenderer skinnedMeshRenderer in array)
+		foreach (SkinnedMeshRenderer skinnedMeshRenderer in componentsInChildren)
 		{
 			UnityEngine.Material[] materials = skinnedMeshRenderer.materials;
 			foreach (UnityEngine.Material material in materials)
