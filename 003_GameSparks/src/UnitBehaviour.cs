@@ -824,9 +824,9 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		float progress = 1f - (float)MathFixed.Clamp01(m_DropInTimer / m_SpawnAnimTime);
 		float height = UnitControl.s_Instance.m_UnitFallHeightCurve.Evaluate(progress) * 4f;
 		float scaleXZ = UnitControl.s_Instance.m_UnitFallXZCurve.Evaluate(progress);
-		float num2 = UnitControl.s_Instance.m_UnitFallYCurve.Evaluate(progress);
+		float scaleY = UnitControl.s_Instance.m_UnitFallYCurve.Evaluate(progress);
 		m_ModelGameObject.transform.localPosition = new Vector3(m_ModelGameObject.transform.localPosition.x, height, m_ModelGameObject.transform.localPosition.z);
-		m_ModelGameObject.transform.localScale = new Vector3(m_OriginalModelScale.x * scaleXZ, m_OriginalModelScale.y * num2, m_OriginalModelScale.z * scaleXZ);
+		m_ModelGameObject.transform.localScale = new Vector3(m_OriginalModelScale.x * scaleXZ, m_OriginalModelScale.y * scaleY, m_OriginalModelScale.z * scaleXZ);
 		if (m_DropInTimer <= Fix64.Zero)
 		{
 			PickNewState(simTick);
