@@ -878,9 +878,9 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		// same cell is reported at distance zero.
 		if (cellForPosition.m_Objects.Count > 1)
 		{
-			foreach (IFixedCollider @object in cellForPosition.m_Objects)
+			foreach (IFixedCollider fixedCollider in cellForPosition.m_Objects)
 			{
-				GameObject gameObject = @object.gameObject;
+				GameObject gameObject = fixedCollider.gameObject;
 				if (!(gameObject == base.gameObject) && (withTag == string.Empty || gameObject.tag == withTag) && filter(gameObject))
 				{
 					distanceOut = Fix64.Zero;
