@@ -880,11 +880,11 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		{
 			foreach (IFixedCollider fixedCollider in cellForPosition.m_Objects)
 			{
-				GameObject gameObject = fixedCollider.gameObject;
-				if (!(gameObject == base.gameObject) && (withTag == string.Empty || gameObject.tag == withTag) && filter(gameObject))
+				GameObject other = fixedCollider.gameObject;
+				if (!(other == base.gameObject) && (withTag == string.Empty || other.tag == withTag) && filter(other))
 				{
 					distanceOut = Fix64.Zero;
-					return gameObject;
+					return other;
 				}
 			}
 		}
