@@ -894,12 +894,12 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		// either board edge. For example, row 3, direction +1 and range 1 stop at row 6, so rows 3
 		// to 5 are scanned.
 		int endRow = Mathf.Clamp(cellZ + direction * ((int)(long)Fix64.Ceiling(rangeCells) + 2), -1, GameBoard.s_Instance.TotalRows);
-		int num2 = cellZ;
-		while (num2 != endRow)
+		int row = cellZ;
+		while (row != endRow)
 		{
 			GameObject result = null;
 			Fix64 fix = Fix64.MaxValue;
-			BoardCell cell = GameBoard.s_Instance.GetCell(cellForPosition.m_CellX, num2);
+			BoardCell cell = GameBoard.s_Instance.GetCell(cellForPosition.m_CellX, row);
 			foreach (IFixedCollider object2 in cell.m_Objects)
 			{
 				GameObject gameObject2 = object2.gameObject;
@@ -944,7 +944,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 				distanceOut = fix;
 				return result;
 			}
-			num2 += direction;
+			row += direction;
 		}
 		// MaxValue signals that nothing was found.
 		distanceOut = Fix64.MaxValue;
