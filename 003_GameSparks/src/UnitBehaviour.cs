@@ -893,7 +893,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		// The scan covers the current row plus ceil(range) + 2 rows ahead, clamped to one past
 		// either board edge. For example, row 3, direction +1 and range 1 stop at row 6, so rows 3
 		// to 5 are scanned.
-		int endRow = Mathf.Clamp(cellZ + direction * ((int)(long)Fix64.Ceiling(rangeCells) + 2), -1, GameBoard.s_Instance.TotalRows);
+		int endRow = Mathf.Clamp(cellZ + direction * ((int)Fix64.Ceiling(rangeCells) + 2), -1, GameBoard.s_Instance.TotalRows);
 		int row = cellZ;
 		while (row != endRow)
 		{
