@@ -898,7 +898,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		while (row != endRow)
 		{
 			GameObject result = null;
-			Fix64 fix = Fix64.MaxValue;
+			Fix64 nearestDistance = Fix64.MaxValue;
 			BoardCell cell = GameBoard.s_Instance.GetCell(cellForPosition.m_CellX, row);
 			foreach (IFixedCollider object2 in cell.m_Objects)
 			{
@@ -931,9 +931,9 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 						FixedTransform component = gameObject2.GetComponent<FixedTransform>();
 						zDistance = FixVector3.Distance(component.m_Position, m_FixedTransform.m_Position);
 					}
-					if (zDistance < fix)
+					if (zDistance < nearestDistance)
 					{
-						fix = zDistance;
+						nearestDistance = zDistance;
 						result = gameObject2;
 					}
 				}
@@ -941,7 +941,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 			// The first row containing a match wins, even if a later row holds something closer.
 			if ((bool)result)
 			{
-				distanceOut = fix;
+				distanceOut = nearestDistance;
 				return result;
 			}
 			row += direction;
