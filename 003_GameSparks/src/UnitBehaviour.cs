@@ -900,9 +900,9 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 			GameObject result = null;
 			Fix64 nearestDistance = Fix64.MaxValue;
 			BoardCell cell = GameBoard.s_Instance.GetCell(cellForPosition.m_CellX, row);
-			foreach (IFixedCollider object2 in cell.m_Objects)
+			foreach (IFixedCollider fixedCollider in cell.m_Objects)
 			{
-				GameObject gameObject2 = object2.gameObject;
+				GameObject gameObject2 = fixedCollider.gameObject;
 				if (gameObject2 == base.gameObject)
 				{
 					continue;
