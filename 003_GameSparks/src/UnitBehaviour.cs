@@ -902,39 +902,39 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 			BoardCell cell = GameBoard.s_Instance.GetCell(cellForPosition.m_CellX, row);
 			foreach (IFixedCollider fixedCollider in cell.m_Objects)
 			{
-				GameObject gameObject2 = fixedCollider.gameObject;
-				if (gameObject2 == base.gameObject)
+				GameObject otherObject = fixedCollider.gameObject;
+				if (otherObject == base.gameObject)
 				{
 					continue;
 				}
-				if (withTag == string.Empty || gameObject2.tag == withTag)
+				if (withTag == string.Empty || otherObject.tag == withTag)
 				{
-					if (!filter(gameObject2))
+					if (!filter(otherObject))
 					{
 						continue;
 					}
 					Fix64 zDistance;
 					// Units and blocks are measured with Unit.GetZDistance, and any other object
 					// by straight-line distance.
-					if (gameObject2.tag == "Unit")
+					if (otherObject.tag == "Unit")
 					{
-						Unit other = gameObject2.GetComponent<Unit>();
+						Unit other = otherObject.GetComponent<Unit>();
 						zDistance = Unit.GetZDistance(GetUnit(), other);
 					}
-					else if (gameObject2.tag == "Block")
+					else if (otherObject.tag == "Block")
 					{
-						Block other2 = gameObject2.GetComponent<Block>();
+						Block other2 = otherObject.GetComponent<Block>();
 						zDistance = Unit.GetZDistance(GetUnit(), other2);
 					}
 					else
 					{
-						FixedTransform component = gameObject2.GetComponent<FixedTransform>();
+						FixedTransform component = otherObject.GetComponent<FixedTransform>();
 						zDistance = FixVector3.Distance(component.m_Position, m_FixedTransform.m_Position);
 					}
 					if (zDistance < nearestDistance)
 					{
 						nearestDistance = zDistance;
-						result = gameObject2;
+						result = otherObject;
 					}
 				}
 			}
