@@ -923,8 +923,8 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 					}
 					else if (otherObject.tag == "Block")
 					{
-						Block other2 = otherObject.GetComponent<Block>();
-						zDistance = Unit.GetZDistance(GetUnit(), other2);
+						Block otherBlock = otherObject.GetComponent<Block>();
+						zDistance = Unit.GetZDistance(GetUnit(), otherBlock);
 					}
 					else
 					{
