@@ -928,8 +928,8 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 					}
 					else
 					{
-						FixedTransform component = otherObject.GetComponent<FixedTransform>();
-						zDistance = FixVector3.Distance(component.m_Position, m_FixedTransform.m_Position);
+						FixedTransform otherTransform = otherObject.GetComponent<FixedTransform>();
+						zDistance = FixVector3.Distance(otherTransform.m_Position, m_FixedTransform.m_Position);
 					}
 					if (zDistance < nearestDistance)
 					{
