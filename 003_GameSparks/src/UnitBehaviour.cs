@@ -955,20 +955,20 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 	{
 		return GetNearest(rangeCells, "Unit", out friendlyDist, delegate(GameObject other)
 		{
-			Unit component = other.GetComponent<Unit>();
-			if (component == null)
+			Unit otherUnit = other.GetComponent<Unit>();
+			if (otherUnit == null)
 			{
 				return false;
 			}
-			if (component.GetUnitBehaviour() == null || !component.GetUnitBehaviour().enabled)
+			if (otherUnit.GetUnitBehaviour() == null || !otherUnit.GetUnitBehaviour().enabled)
 			{
 				return false;
 			}
-			if (!component.GetUnitBehaviour().IsAlive())
+			if (!otherUnit.GetUnitBehaviour().IsAlive())
 			{
 				return false;
 			}
-			return component.m_Owner == m_Unit.m_Owner;
+			return otherUnit.m_Owner == m_Unit.m_Owner;
 		});
 	}
 
