@@ -277,7 +277,6 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 
 	private void SimUpdateInternal(SimulationTick simTick)
 	{
-		Unit unit = GetUnit();
 		if (m_Unit != null)
 		{
 			if (m_Unit.m_Duration > Fix64.Zero)
@@ -426,7 +425,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 				m_DeathTimer -= simTick.m_FixedDeltaTime;
 				if (m_DeathTimer <= Fix64.Zero)
 				{
-					unit.m_TargetPosition = m_FixedTransform.m_Position;
+					m_Unit.m_TargetPosition = m_FixedTransform.m_Position;
 					// After the 1.5 second delay set in BeginDeathState, the body sinks 1 unit per
 					// second. It is destroyed once y drops below -2, about 2 seconds later if it
 					// started at y = 0.
@@ -484,7 +483,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 		m_SpeedModifiers.Clear();
 		// Any state other than a moving one leaves the speed at zero, so the unit stays put.
 		// MoveTowards never overshoots the target position.
-		m_FixedTransform.m_Position = FixVector3.MoveTowards(m_FixedTransform.m_Position, unit.m_TargetPosition, simTick.m_FixedDeltaTime * moveSpeed);
+		m_FixedTransform.m_Position = FixVector3.MoveTowards(m_FixedTransform.m_Position, m_Unit.m_TargetPosition, simTick.m_FixedDeltaTime * moveSpeed);
 	}
 
 	void ISimulatedObject.SimLateUpdate(SimulationTick tick)
