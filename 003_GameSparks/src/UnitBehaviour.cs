@@ -208,8 +208,7 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 			m_RunningParticle.transform.localPosition = Vector3.zero;
 			m_RunningParticle.Stop(withChildren: true, ParticleSystemStopBehavior.StopEmittingAndClear);
 		}
-		IUnitState[] customStates = m_CustomStates;
-		foreach (IUnitState obj in customStates)
+		foreach (IUnitState obj in m_CustomStates)
 		{
 			obj.enabled = false;
 		}
@@ -536,10 +535,9 @@ public class UnitBehaviour : MonoBehaviour, ISimulatedObject
 	private void PickNewState(SimulationTick simTick)
 	{
 		Block block = null;
-		IUnitState[] customStates = m_CustomStates;
 		// Custom states are checked first, in array order, and the first one whose ShouldBegin
 		// returns true wins.
-		foreach (IUnitState unitState in customStates)
+		foreach (IUnitState unitState in m_CustomStates)
 		{
 			if (unitState.ShouldBegin(this, simTick))
 			{
