@@ -655,8 +655,8 @@ public class Backend
             }
 
             // The order is swapped on purpose: the callback gets online first, then total.
-            int usersTotal  = (int) response.ScriptData.GetInt( "total" ).GetValueOrDefault( 0 );
-            int usersOnline = (int) response.ScriptData.GetInt( "online" ).GetValueOrDefault( 0 );
+            int usersTotal  = response.ScriptData.GetInt( "total" ).GetValueOrDefault( 0 );
+            int usersOnline = response.ScriptData.GetInt( "online" ).GetValueOrDefault( 0 );
 
             if( onComplete != null )
             {
@@ -679,9 +679,9 @@ public class Backend
 
             HandlePlayerUpdates( response.ScriptData );
 
-            string subject = (string) response.ScriptData.GetString( "inviteSubject" );
-            string message = (string) response.ScriptData.GetString( "inviteMessage" );
-            string url     = (string) response.ScriptData.GetString( "inviteUrl" );
+            string subject = response.ScriptData.GetString( "inviteSubject" );
+            string message = response.ScriptData.GetString( "inviteMessage" );
+            string url     = response.ScriptData.GetString( "inviteUrl" );
 
             if( onComplete != null )
             {
@@ -757,7 +757,7 @@ public class Backend
         {
             if( response.HasErrors )
             {
-                int error = (int) response.Errors.GetInt( "code" ).GetValueOrDefault( 0 );
+                int error = response.Errors.GetInt( "code" ).GetValueOrDefault( 0 );
                 string message = response.Errors.GetString( "message" );
                 // Error code 8001 goes back to the caller as a message and does not trigger the
                 // connection-lost popup.
@@ -780,7 +780,7 @@ public class Backend
             if( acceptFriendResult != null )
             {
                 string displayName  = acceptFriendResult.GetString( "name" );
-                int avatarId        = (int) acceptFriendResult.GetInt( "avatarId" ).GetValueOrDefault( 7000 );
+                int avatarId        = acceptFriendResult.GetInt( "avatarId" ).GetValueOrDefault( 7000 );
                 // A missing avatarId also falls back to 7000.
                 AvatarAssetLinks.Avatar avatar = GlobalConfig.Instance.GetAvatarAssets( avatarId );
                 ToastManager.Instance.AddToast( "Accepted friend request from " + displayName, avatar.m_smallImage );
@@ -857,7 +857,7 @@ public class Backend
 
             // When newMap is set, the map was replaced and the dig has no result, so no reward is
             // passed.
-            bool newMap = (bool) response.ScriptData.GetBoolean( "newMap" ).GetValueOrDefault( false );
+            bool newMap = response.ScriptData.GetBoolean( "newMap" ).GetValueOrDefault( false );
             if( newMap )
             {
                 if( onComplete != null )
@@ -875,7 +875,7 @@ public class Backend
                     return;
                 }
 
-                bool success        = (bool) digResult.GetBoolean( "success" ).GetValueOrDefault( false );
+                bool success        = digResult.GetBoolean( "success" ).GetValueOrDefault( false );
 
                 // The local mined-cell state is updated before analytics and the callback run.
                 if( success )
@@ -884,7 +884,7 @@ public class Backend
                     localUser.OnMinedCell( cellX, cellZ );
                 }
 
-                string reason       = (string) digResult.GetString( "reason" );
+                string reason       = digResult.GetString( "reason" );
 
                 GameSparks.Core.GSData playerRewardData = response.ScriptData.GetGSData( "playerReward" );
 
@@ -1100,7 +1100,7 @@ public class Backend
        
         // A missing or zero serverUTC leaves the clock offset untouched, so the last known offset
         // keeps applying.
-        long serverUTC = (long) rootData.GetLong( "serverUTC" ).GetValueOrDefault( 0 );
+        long serverUTC = rootData.GetLong( "serverUTC" ).GetValueOrDefault( 0 );
         
         GameSparks.Core.GSData playerDetailsData    = rootData.GetGSData( "playerDetails" );
         GameSparks.Core.GSData playerDecksData      = rootData.GetGSData( "playerDecks" );
@@ -1225,7 +1225,7 @@ public class Backend
 
             // News state keys are news ids stored as strings. Keys that do not parse as integers
             // are skipped.
-            GameSparks.Core.GSData state = (GameSparks.Core.GSData)newsStateData.GetGSData( "state" );
+            GameSparks.Core.GSData state = newsStateData.GetGSData( "state" );
             if( state != null )
             {
                 var keys = state.BaseData.Keys;
