@@ -318,21 +318,21 @@ public class BlockControl : MonoBehaviour
 
         // Each health stage visual is a child at the block origin; only the full health one starts
         // active, SetVisual switches them later.
-        block.m_Visual100 = Instantiate(m_BlockDictionary[type].m_Prefab) as GameObject;
+        block.m_Visual100 = Instantiate(m_BlockDictionary[type].m_Prefab);
         block.m_Visual100.transform.SetParent(block.transform);
         block.m_Visual100.transform.localPosition = Vector3.zero;
 
-        block.m_Visual75 = Instantiate(m_BlockDictionary[type].m_Prefab75) as GameObject;
+        block.m_Visual75 = Instantiate(m_BlockDictionary[type].m_Prefab75);
         block.m_Visual75.transform.SetParent(block.transform);
         block.m_Visual75.transform.localPosition = Vector3.zero;
         block.m_Visual75.SetActive(false);
 
-        block.m_Visual50 = Instantiate(m_BlockDictionary[type].m_Prefab50) as GameObject;
+        block.m_Visual50 = Instantiate(m_BlockDictionary[type].m_Prefab50);
         block.m_Visual50.transform.SetParent(block.transform);
         block.m_Visual50.transform.localPosition = Vector3.zero;
         block.m_Visual50.SetActive(false);
 
-        block.m_Visual25 = Instantiate(m_BlockDictionary[type].m_Prefab25) as GameObject;
+        block.m_Visual25 = Instantiate(m_BlockDictionary[type].m_Prefab25);
         block.m_Visual25.transform.SetParent(block.transform);
         block.m_Visual25.transform.localPosition = Vector3.zero;
         block.m_Visual25.SetActive(false);

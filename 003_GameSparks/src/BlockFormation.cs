@@ -38,7 +38,7 @@ public class BlockFormation : MonoBehaviour
                 {
                     // Indicators are placed relative to the centre cell, so grid column 0 sits at
                     // local x -2.
-                    m_CellIndicators[a] = (GameObject)Instantiate(BlockControl.s_Instance.GetBlockData(blockType).m_PlacementPrefab, GameManager.s_Instance.m_DynamicObjectsRoot);
+                    m_CellIndicators[a] = Instantiate(BlockControl.s_Instance.GetBlockData(blockType).m_PlacementPrefab, GameManager.s_Instance.m_DynamicObjectsRoot);
                     m_CellIndicators[a].transform.SetParent(transform);
 
                     m_CellIndicators[a].transform.localPosition = new Vector3(i - 2, 0, j - 2);
@@ -47,7 +47,7 @@ public class BlockFormation : MonoBehaviour
 
                     if (haveCannotPlaceIndicators)
                     {
-                        m_CellCannotPlaceIndicators[a] = (GameObject)Instantiate(BlockControl.s_Instance.m_CannotPlaceBlockIndicatorObject, GameManager.s_Instance.m_DynamicObjectsRoot);
+                        m_CellCannotPlaceIndicators[a] = Instantiate(BlockControl.s_Instance.m_CannotPlaceBlockIndicatorObject, GameManager.s_Instance.m_DynamicObjectsRoot);
                         m_CellCannotPlaceIndicators[a].transform.SetParent(transform);
                         m_CellCannotPlaceIndicators[a].transform.localPosition = new Vector3(i - 2, 0, j - 2);
                         m_CellCannotPlaceIndicators[a].layer = gameObject.layer;

@@ -441,7 +441,7 @@ public class ConnectionManager : NetworkManager
 	{
 		ConnectionLog.Msg("OnServerAddPlayer - spawning player prefab");
 
-		var player = (GameObject)GameObject.Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
+		var player = GameObject.Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
 		NetworkServer.ReplacePlayerForConnection(conn, player, playerControllerId);
 	}
 

@@ -239,7 +239,7 @@ public class GameBoard : MonoBehaviour {
 			for (int z = 0; z < HEIGHT; z++) {
 				Fix64 fixed_z = (Fix64)z;
 				pos = new FixVector3(minX + fixed_x * m_CellSize, Fix64.Zero, minZ + fixed_z * m_CellSize);
-				go = (GameObject)GameObject.Instantiate(m_CellPrefab, Vector3.zero, Quaternion.identity);
+				go = GameObject.Instantiate(m_CellPrefab, Vector3.zero, Quaternion.identity);
 				go.transform.SetParent(transform, true);
 				go.transform.localScale = new Vector3((float)m_CellSize, (float)m_CellSize, (float)m_CellSize);
 				go.name = "Cell(" + x + "," + z + ")";

@@ -18,7 +18,7 @@ public class ManaCastIndicator : MonoBehaviour
         {
 		    if (_Instance == null)
             {
-			    _Instance = GameObject.FindObjectOfType<ManaCastIndicator>() as ManaCastIndicator;
+			    _Instance = GameObject.FindObjectOfType<ManaCastIndicator>();
 		    }
             return _Instance;
         } 

@@ -30,7 +30,7 @@ public class NewsScreenController : MonoBehaviour
     {
         ClearChildren();
 
-        NewsDetailsComponent instance = (NewsDetailsComponent)Instantiate(m_DetailsPrefab, m_ItemListRoot);
+        NewsDetailsComponent instance = Instantiate(m_DetailsPrefab, m_ItemListRoot);
         instance.Init(this, item);
     }
 
@@ -50,7 +50,7 @@ public class NewsScreenController : MonoBehaviour
 		{
 			foreach (var newsItem in items)
 			{
-				var instance = (NewsListItemComponent)Instantiate(m_ItemPrefab, m_ItemListRoot);
+				var instance = Instantiate(m_ItemPrefab, m_ItemListRoot);
 				instance.Init(this, newsItem);
 			}
 		}
