@@ -399,10 +399,7 @@ public class BrickWarsUser
         TimeSpan unlockTime = GetChestSlotTimeToUnlock(slotIndex);
 
         // Get the configuration for the current chest
-        var chestConfig = GlobalConfig.Instance.GetChestDetails(m_SlotChests[slotIndex].ChestId);
-
-        // Cast it as a chest details
-        ChestDetails chestDetails = chestConfig as ChestDetails;
+        ChestDetails chestDetails = GlobalConfig.Instance.GetChestDetails(m_SlotChests[slotIndex].ChestId);
 
         // Can't find that chest, return free
         if (chestDetails == null)
