@@ -169,7 +169,7 @@ public class MiningMap : MonoBehaviour
         m_XORRandom.Seed( m_MapDetails.m_BaseSeed + GetCellIndex( x, z ) );
         int value = m_BlockGacha.Roll( ( int min, int max ) =>
         {
-            return (int)( m_XORRandom.next() % max );
+            return m_XORRandom.next() % max;
         } );
 
         // Rolled values without a configured block type fall back to Dirt; ones outside the enum

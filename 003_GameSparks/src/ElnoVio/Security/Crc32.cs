@@ -29,7 +29,7 @@ namespace ElnoVio.Security
 
                     if ( ( temp & 1 ) == 1 )
                     {
-                        temp = ( uint )( ( temp >> 1 ) ^ poly );
+                        temp = ( temp >> 1 ) ^ poly;
                     }
                     else
                     {
@@ -52,7 +52,7 @@ namespace ElnoVio.Security
             {
 
                 byte index = ( byte )( ( ( crc ) & 0xff ) ^ bytes[i] );
-                crc = ( uint )( ( crc >> 8 ) ^ table[index] );
+                crc = ( crc >> 8 ) ^ table[index];
             }
             return ~crc;
         }
