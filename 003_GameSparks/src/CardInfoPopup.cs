@@ -330,7 +330,7 @@ public class CardInfoPopup : MonoBehaviour
                 
         // Rows may have been shown or hidden above, so the layout is marked for a rebuild to close
         // the gaps.
-        LayoutRebuilder.MarkLayoutForRebuild(((Component)m_LayoutGroup).transform as RectTransform);
+        LayoutRebuilder.MarkLayoutForRebuild(m_LayoutGroup.transform as RectTransform);
 
         // Create a crafting recipe
         CraftingRecipe craftingRecipe = new CraftingRecipe();

@@ -384,7 +384,7 @@ public class ConnectionManager : NetworkManager
 		if (isActiveAndEnabled && matchMaker != null && m_CurrentMatch != null && m_CurrentMatch.networkId != NetworkID.Invalid)
 		{
 			ConnectionLog.Msg("Destroying Match", false);
-			matchMaker.DropConnection(m_CurrentMatch.networkId, m_CurrentMatch.nodeId, 0, (NetworkMatch.BasicResponseDelegate)delegate (bool success, string extendedInfo)
+			matchMaker.DropConnection(m_CurrentMatch.networkId, m_CurrentMatch.nodeId, 0, delegate (bool success, string extendedInfo)
 			{
 			});
 		}

@@ -61,9 +61,9 @@ public class RowLaserBehaviour : MonoBehaviour, ISimulatedObject
             foreach(IFixedCollider other in cell.m_Objects)
             {
                 // Friendly units are hit as well; no owner filter is applied.
-                if(((Component)other).tag == "Unit")
+                if(other.tag == "Unit")
                 {
-                    Unit unit = ((Component)other).GetComponent<Unit>();
+                    Unit unit = other.GetComponent<Unit>();
                     if(unit != null)
                     {
                         unit.GetUnitBehaviour().Damage(gameObject, damage, DamageUtils.Type.Generic, true);
