@@ -206,13 +206,13 @@ public class CardDetails
     {
         if (atLevel == 0) return Fix64.Zero;
         // The cast through long turns the integer stat into an exact Fix64 value.
-        return (Fix64)(long)m_LevelData[atLevel].attack;
+        return (Fix64)m_LevelData[atLevel].attack;
     }
 
     public Fix64 GetHitPoints(int atLevel)
     {
         if (atLevel == 0) return Fix64.Zero;
-        return (Fix64)(long)m_LevelData[atLevel].hit_points;
+        return (Fix64)m_LevelData[atLevel].hit_points;
     }
 
     public Fix64 GetDuration_1(int atLevel)

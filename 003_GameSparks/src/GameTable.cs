@@ -45,7 +45,7 @@ public class GameTable
         public Fix64 base_unit_move_speed_fixed
         {
             // Stored in tenths: a setting of 25 gives a fixed-point speed of 2.5.
-            get { return (Fix64)(long)base_unit_move_speed / (Fix64)10L; }
+            get { return (Fix64)base_unit_move_speed / (Fix64)10L; }
         }
     }
 }

@@ -277,7 +277,7 @@ public class PlayerAI : MonoBehaviour
         GameManager.s_Instance.m_Simulation.AddUserCommand(userCommand);
 
         // Played unit, do these:
-        m_Player.ChargeMana((Fix64)(long)usedMove.m_Card.Details.ManaCost);
+        m_Player.ChargeMana((Fix64)usedMove.m_Card.Details.ManaCost);
         m_Hand.DrawUnitCard(usedMove.m_FromHandSlot);
         PutHandToUI();
         m_UnitSnooze = m_Persona.m_UnitSnoozeRange.GetRandomValue();
@@ -309,7 +309,7 @@ public class PlayerAI : MonoBehaviour
         }
         // Value is attack per mana point, capped at 1: attack 6 on a 3-mana card gives 2, clamped
         // to 1; attack 2 on 4 mana gives 0.5.
-        move.m_Value = (float)MathFixed.Clamp01(card.Attack/*Mana vs mana cost*/  / (Fix64)(long)card.Details.ManaCost);
+        move.m_Value = (float)MathFixed.Clamp01(card.Attack/*Mana vs mana cost*/  / (Fix64)card.Details.ManaCost);
 
         // Then take into account what units we already have on the field to decide the deploy cell:
 
@@ -1233,7 +1233,7 @@ public class PlayerAI : MonoBehaviour
 
         // Computed after SetDeck so the average uses the deck just built; an empty deck would
         // divide by zero.
-        m_DeckAverageAttack = averageAttack / (Fix64)(long)m_Player.CurrentDeck.m_Cards.Count;
+        m_DeckAverageAttack = averageAttack / (Fix64)m_Player.CurrentDeck.m_Cards.Count;
     }
 
     private void InvokeReadyAIPlayer()
