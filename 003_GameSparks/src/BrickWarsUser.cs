@@ -815,8 +815,7 @@ public class BrickWarsUser
 
     public int GetCardLevel(int cardId)
     {
-        int level = GetItemCount(cardId);
-        return level;
+        return GetItemCount(cardId);
     }
     #endregion
     // Mining-related functionality

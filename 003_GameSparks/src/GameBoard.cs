@@ -487,8 +487,8 @@ public class GameBoard : MonoBehaviour {
 		cell.m_Block.transform.localPosition = Vector3.zero;
 		cell.m_Block.transform.SetParent(cell.transform, false);
 		cell.m_Block.m_Owner = owner;
-		int playerId = owner; // sets to 0 for local player or 1 for remote player.
-		cell.m_Block.gameObject.layer = LayerMask.NameToLayer("Player" + playerId + "_Blocks");
+		// owner is 0 for the local player or 1 for the remote player.
+		cell.m_Block.gameObject.layer = LayerMask.NameToLayer("Player" + owner + "_Blocks");
 		if (block.m_SpawnSound != null) {
 			block.m_SpawnSound.Play(AudioManager.Instance, block.transform.position);
 		}

@@ -439,11 +439,10 @@ public class GameManager : MonoBehaviour
     {
         ConnectionLog.Msg(string.Format("CreateRemotePlayer({0})", playerId));
 
-        int otherPlayerId = playerId;
-        m_Players[otherPlayerId] = Instantiate(m_PlayerPrefab).GetComponent<Player>();
-        m_Players[otherPlayerId].name = "Player [Remote]";
-        m_Players[otherPlayerId].Init(otherPlayerId, null, false);
-        return m_Players[otherPlayerId];
+        m_Players[playerId] = Instantiate(m_PlayerPrefab).GetComponent<Player>();
+        m_Players[playerId].name = "Player [Remote]";
+        m_Players[playerId].Init(playerId, null, false);
+        return m_Players[playerId];
     }
 
     void SetupAIPlayer()
@@ -480,8 +479,7 @@ public class GameManager : MonoBehaviour
             // slot 0 in that case.
             if (ConnectionManager.Instance != null)
             {
-                int peerId = ConnectionManager.Instance.LocalPeerId;
-                return peerId;
+                return ConnectionManager.Instance.LocalPeerId;
             }
             else
             {

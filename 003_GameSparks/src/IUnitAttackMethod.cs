@@ -161,7 +161,6 @@ public class IUnitAttackMethod : MonoBehaviour
             return null;
         }
 
-        Block block = ret.GetComponent<Block>();
-        return block;
+        return ret.GetComponent<Block>();
     }
 }

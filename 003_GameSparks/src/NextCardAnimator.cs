@@ -52,10 +52,8 @@ public class NextCardAnimator : MonoBehaviour {
 	
 	float easeOut(float time, float from, float to, float duration)
 	{
-		float valueChange = to;
 		float easeTime =	(time / duration) - 1.0f;
-		time = easeTime;
-		return valueChange * ((easeTime * time * time) + 1.0f) + from;
+		return to * ((easeTime * easeTime * easeTime) + 1.0f) + from;
 	}
 
 	/// <summary>
@@ -63,10 +61,8 @@ public class NextCardAnimator : MonoBehaviour {
 	/// </summary>
 	float easeIn(float t, float b, float c, float d)
 	{
-		float valueChange = c;
 		float easeTime = t / d;
-		t = easeTime;
-		return valueChange * easeTime * t * t + b;
+		return c * easeTime * easeTime * easeTime + b;
 	}
 
 	void Update()

@@ -286,8 +286,7 @@ public class PlayerAI : MonoBehaviour
     }
     private int GetLaneRankToConsider()
     {
-        int laneIndex = m_LanePickWeightDie.Roll();
-        return laneIndex;
+        return m_LanePickWeightDie.Roll();
     }
 
     private Move GetBestAttackForCardOnLane(Deck.Card card, int lane)

@@ -117,8 +117,7 @@ public class Simulation
 
     public int RandomRange( int min, int max )
     {
-        int result = m_RandomSource.NextInt( min, max );
-        return result;
+        return m_RandomSource.NextInt( min, max );
     }
 
     int m_CurrentNameId;

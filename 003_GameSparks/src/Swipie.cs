@@ -235,11 +235,10 @@ public class Swipie : MonoBehaviour
         float UISpaceMove = Mathf.Sign(delta.x);
 
         Vector2 localDragUnnormalised;
-        RectTransform rt = m_ContentRootTransform;
         // Absolute pixel deltas are mapped into the root's local space and normalised to its rect,
         // so that the fraction of the width dragged equals the fraction of a page moved.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, new Vector2(Mathf.Abs(delta.x), Mathf.Abs(delta.y)), m_ContentRootTransform.GetComponentInParent<Canvas>().worldCamera, out localDragUnnormalised);
-        Vector2 localDrag = Rect.PointToNormalized(rt.rect, localDragUnnormalised);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(m_ContentRootTransform, new Vector2(Mathf.Abs(delta.x), Mathf.Abs(delta.y)), m_ContentRootTransform.GetComponentInParent<Canvas>().worldCamera, out localDragUnnormalised);
+        Vector2 localDrag = Rect.PointToNormalized(m_ContentRootTransform.rect, localDragUnnormalised);
 
         float modifiedMove = localDrag.x * UISpaceMove;
         // Dragging right gives a positive move and lowers the page, bringing earlier pages into

@@ -54,11 +54,10 @@ public class WallController : MonoBehaviour {
 
 	public int m_Show = 0;
 	private void SetForPoints(int points) {
-		int realPoints = points;
-		m_Show = realPoints;
+		m_Show = points;
 		foreach (DamageState ds in m_DamageStates) {
 			// Ranges are inclusive; overlapping ranges show several visuals and gaps show none.
-			ds.m_VisualObject.SetActive(realPoints >= ds.m_ScoreRange.m_Min && realPoints <= ds.m_ScoreRange.m_Max);
+			ds.m_VisualObject.SetActive(points >= ds.m_ScoreRange.m_Min && points <= ds.m_ScoreRange.m_Max);
 		}
 	}
 
