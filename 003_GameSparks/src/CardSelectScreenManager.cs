@@ -308,8 +308,6 @@ public class CardSelectScreenManager : MonoBehaviour
         cards.AddRange(deck.m_Cards);
         FilterCardList(ref cards, m_ShowCardType);
 
-        var user = BrickWarsUser.GetLocalUser();
-
         // Deck slots beyond the filtered card count are hidden, not destroyed, so they can be
         // reused on the next refresh.
         for (int i = 0, c = m_CurrentDeckSlots.Count; i < c; i++)

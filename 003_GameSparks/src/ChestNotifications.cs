@@ -26,8 +26,6 @@ public class ChestNotifications
         //Schedule a notification for when the player's stamina is fully recharged
         if (GlobalConfig.Instance.m_GameTable != null && GlobalConfig.Instance.m_MiningTable != null)
         {
-            // Computed but never used in the delay below.
-            TimeSpan rechargeTime = Backend.ServerUTCDateTime - user.MiningStaminaLastRechargedTime;
             float currentStamina = user.GetMiningStamina();
             float maxStamina = (float)GlobalConfig.Instance.m_GameTable.GameData.max_mining_stamina;
             float rechargeRate = (float)GlobalConfig.Instance.m_GameTable.GameData.mining_stamina_recharge_time;

@@ -369,11 +369,9 @@ public class ConnectionManager : NetworkManager
 		}
 		else
 		{
-			int i = 0;
 			foreach (var client in NetworkClient.allClients)
 			{
 				client.Send((short)MessageTypes.CustomPacket, message);
-				i++;
 			}
 		}
 	}

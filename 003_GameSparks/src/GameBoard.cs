@@ -537,7 +537,7 @@ public class GameBoard : MonoBehaviour {
 		}
 
 		if (spawnDeathEffect && bd.m_DeathEffect != null) {
-			GameObject death = GameManager.s_Instance.m_Simulation.Spawn(bd.m_DeathEffect, block.m_Cell.m_FixedTransform.m_Position, Quaternion.identity);
+			GameManager.s_Instance.m_Simulation.Spawn(bd.m_DeathEffect, block.m_Cell.m_FixedTransform.m_Position, Quaternion.identity);
 		}
 
 		block.m_Cell.m_Block = null;

@@ -22,7 +22,6 @@ public class MiningFullStaminaTimeDisplay : MonoBehaviour
 		
 		System.TimeSpan timeSinceLastStamina = Backend.ServerUTCDateTime - userData.MiningStaminaLastRechargedTime;		
 		
-		float currentStamina = m_User.GetMiningStamina();
 		float maxStamina = GlobalConfig.Instance.m_GameTable.GameData.max_mining_stamina;
 		float timeToRecharge = GlobalConfig.Instance.m_GameTable.GameData.mining_stamina_recharge_time;
 		

@@ -175,8 +175,6 @@ public class PlayerAI : MonoBehaviour
         int laneRank         = GetLaneRankToConsider();
         // Attack and defence use the same rank index but may point at different lanes, since the
         // two arrays are sorted independently.
-        float attackWeight   = m_LaneAttackPriority[laneRank].m_Weight;
-        float defenceWeight  = m_LaneThreat[laneRank].m_Weight;
         int attackLane       = m_LaneAttackPriority[laneRank].m_Lane;
         int defenceLane      = m_LaneThreat[laneRank].m_Lane;
 

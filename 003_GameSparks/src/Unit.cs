@@ -107,7 +107,7 @@ public class Unit : MonoBehaviour
     public void Init(int x, int z, int ownerId, Deck.Card card)
     {
         m_FixedTransform = GetComponent<FixedTransform>();
-        UnitBehaviour behaviour = GetUnitBehaviour();
+        GetUnitBehaviour();
 
         m_CurrentLane = x;
         m_CurrentRow = z;
@@ -115,7 +115,7 @@ public class Unit : MonoBehaviour
         m_TargetRow = z;
         m_Owner = ownerId;
         gameObject.layer = LayerMask.NameToLayer("Player" + ownerId + "_Units");
-        BoardCell cell = GetCell();
+        GetCell();
 
         m_TargetPosition = m_FixedTransform.m_Position;
         m_Attack = card.Attack;
