@@ -126,7 +126,7 @@ public class RewardChestComponent : MonoBehaviour
 
         if (m_LockedStateObject != null)
         {
-            m_LockedStateObject.SetActive(isLocked ? true : false);
+            m_LockedStateObject.SetActive(isLocked);
         }
 
         if (m_UnlockedStateObject != null)
