@@ -208,7 +208,7 @@ public class BrickWarsUser
     /// <summary>
     /// Special blocks are kept as the inventory count of item 2999 rather than as a currency.
     /// </summary>
-    public int SpecialBlocksBalance { get { return GetItemCount(2999); } }
+    public int SpecialBlocksBalance { get { return GetItemCount(Constants.ManaBlockInventoryId); } }
 
     public int CurrencyBalance(string currencyCode) {
         if (currencyCode == "coins")

@@ -9,7 +9,7 @@ public class RewardChestAvailableCondition : TutorialCondition
         {
             BrickWarsUser user = BrickWarsUser.GetLocalUser();
             // Compares the count of item 2999 with the progression threshold from the game config.
-            return user.GetItemCount(2999) >= GlobalConfig.Instance.GetGameConfig().SpecialBrickChestProgression;
+            return user.GetItemCount(Constants.ManaBlockInventoryId) >= GlobalConfig.Instance.GetGameConfig().SpecialBrickChestProgression;
         }
     }
 }

@@ -26,7 +26,7 @@ public class RewardChestComponent : MonoBehaviour
         ui_interact_main_screen.Submit(ui_interact_main_screen.location.chest_reward);
         
         BrickWarsUser user = BrickWarsUser.GetLocalUser();
-        int currentChests = user.GetItemCount(2999);
+        int currentChests = user.GetItemCount(Constants.ManaBlockInventoryId);
         int requiredChests = GlobalConfig.Instance.GetGameConfig().SpecialBrickChestProgression;
 
         // The same lock test as PopulateUI, repeated here so that a click on a locked chest sends
@@ -103,7 +103,7 @@ public class RewardChestComponent : MonoBehaviour
     void PopulateUI()
     {
         BrickWarsUser user = BrickWarsUser.GetLocalUser();
-        int currentChests = user.GetItemCount(2999);
+        int currentChests = user.GetItemCount(Constants.ManaBlockInventoryId);
         int requiredChests = GlobalConfig.Instance.GetGameConfig().SpecialBrickChestProgression;
 
         // A required count of zero gives Infinity or NaN before the clamp. For example, 3 of 10

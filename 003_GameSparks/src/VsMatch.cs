@@ -175,8 +175,8 @@ public class VsMatch : MonoBehaviour
 
                 m_MatchAnalytic.SetResult(result);
                 m_MatchAnalytic.arena_xp_earn = reward.m_ArenaXP;
-                m_MatchAnalytic.normal_bricks_earn = reward.GetItemCount(Identifiers.ItemId_Begin);
-                m_MatchAnalytic.mana_bricks_earn = reward.GetItemCount(2999);
+                m_MatchAnalytic.normal_bricks_earn = reward.GetItemCount(Constants.NormalBlockInventoryId);
+                m_MatchAnalytic.mana_bricks_earn = reward.GetItemCount(Constants.ManaBlockInventoryId);
                 m_MatchAnalytic.Submit();
 
                 if (OnGameComplete != null)

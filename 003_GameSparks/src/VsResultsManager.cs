@@ -88,8 +88,8 @@ public class VsResultsManager : MonoBehaviour
         // A positive XP gets a "+". Zero or negative XP shows without a sign.
         m_ArenaXPAwardedText.text = (showReward.m_ArenaXP <= 0 ? "" : "+") + showReward.m_ArenaXP.ToString();
 
-        m_SpecialBlocksAwardedText.text = "+" + showReward.GetItemCount(2999).ToString();
-        m_NormalBlocksAwardedText.text = "+" + showReward.GetItemCount(2000).ToString();
+        m_SpecialBlocksAwardedText.text = "+" + showReward.GetItemCount(Constants.ManaBlockInventoryId).ToString();
+        m_NormalBlocksAwardedText.text = "+" + showReward.GetItemCount(Constants.NormalBlockInventoryId).ToString();
 
         if(m_RewardGlowObject != null)
         {
