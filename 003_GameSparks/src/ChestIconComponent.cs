@@ -27,7 +27,7 @@ public class ChestIconComponent : MonoBehaviour
              "4002 - Copper Chest\n" +
              "4003 - Silver Chest\n" +
              "4004 - Gold Chest")]
-    private int m_ChestId = 4000;
+    private int m_ChestId = Constants.FreeChestId;
 
     public int ChestId
     {
@@ -51,7 +51,7 @@ public class ChestIconComponent : MonoBehaviour
         var details = GlobalConfig.Instance.GetChestDetails(m_ChestId);
         // An id with no config entry falls back to the free chest art rather than showing nothing.
         if (details == null)
-            details = GlobalConfig.Instance.GetChestDetails(4000); // Free chest
+            details = GlobalConfig.Instance.GetChestDetails(Constants.FreeChestId); // Free chest
 
         if (details == null)
             return;

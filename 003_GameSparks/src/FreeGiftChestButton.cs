@@ -75,7 +75,7 @@ public class FreeGiftChestButton : MonoBehaviour
 
         // The popup is shown before the server call returns, then receives the reward in the
         // callback.
-        m_ChestRewardPopup.Show(4000);
+        m_ChestRewardPopup.Show(Constants.FreeChestId);
 
         Backend.Instance.OpenFreeChest((PlayerRewardUpdate reward) =>
         {
@@ -87,10 +87,10 @@ public class FreeGiftChestButton : MonoBehaviour
             {
                 itemIds[i] = reward.m_Items[i].Code;
             }
-            new BrickWars.Analytics.Events.open_chest().Submit(BrickWars.Analytics.Events.open_chest.chest_type.free_chest, 4000, itemIds, 0);
+            new BrickWars.Analytics.Events.open_chest().Submit(BrickWars.Analytics.Events.open_chest.chest_type.free_chest, Constants.FreeChestId, itemIds, 0);
 
             //Share stats~
-            const int ChestId = 4000;
+            const int ChestId = Constants.FreeChestId;
             int coinCount = reward.GetCurrencyCount("coins");
             int gemCount = reward.GetCurrencyCount("gems");
             // Gacha earnings are sent only for currencies with a positive amount.

@@ -39,7 +39,7 @@ public class RewardChestComponent : MonoBehaviour
         }
 
         // The popup is shown before the backend replies; the reward is filled in by the callback.
-        m_ChestRewardPopup.Show(4001);
+        m_ChestRewardPopup.Show(Constants.RewardChestId);
 
         Backend.Instance.OpenRewardChest((PlayerRewardUpdate reward) =>
         {
@@ -52,11 +52,11 @@ public class RewardChestComponent : MonoBehaviour
                 items[i] = reward.m_Items[i].Code;
             }
 
-            new BrickWars.Analytics.Events.open_chest().Submit(open_chest.chest_type.reward_chest, 4001, items, 0);
+            new BrickWars.Analytics.Events.open_chest().Submit(open_chest.chest_type.reward_chest, Constants.RewardChestId, items, 0);
 
             // Track all the coins and gems from the reward chest as earn_gacha events
 
-            int chestItem = 4001;
+            int chestItem = Constants.RewardChestId;
             // Only positive amounts are tracked, so there are no zero-value earn events.
             int coins = reward.GetCurrencyCount("coins");
             int gems = reward.GetCurrencyCount("gems");
