@@ -292,13 +292,13 @@ public class BlockControl : MonoBehaviour
     /// </summary>
     public int GetCardIdForBlockType(int blockType)
     {
-        int blockCardId = blockType + 1500;
+        int blockCardId = blockType + Identifiers.BlockCardId_Begin;
 
         return blockCardId;
     }
     public int GetBlockTypeFromCardId(int blockCardId)
     {
-        int blockType = blockCardId - 1500;
+        int blockType = blockCardId - Identifiers.BlockCardId_Begin;
 
         return blockType;
     }

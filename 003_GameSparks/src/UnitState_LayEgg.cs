@@ -58,7 +58,7 @@ public class UnitState_LayEgg : IUnitState
         m_Wait -= simTick.m_FixedDeltaTime;
         if(m_Wait <= Fix64.Zero)
         {
-            int eggCardId = 1505;
+            int eggCardId = Constants.EggBlockId;
             Deck.Card card = new Deck.Card(null, GlobalConfig.Instance.GetCardDetails(eggCardId), behaviour.GetUnit().m_CardLevel);
             GameBoard.CellCoord cellCoord = GameBoard.s_Instance.GetCellCoordForPosition(FixedTransform.m_Position);
             GameBoard.s_Instance.SpawnBlock(card, BlockControl.s_Instance.GetBlockType("EggBlock"),

@@ -235,7 +235,7 @@ public class VsMatch : MonoBehaviour
 			return;
 		}
 		
-		if ( card.CardId == 1506 )
+		if ( card.CardId == Constants.ManaBlockId )
 		{
 			// Special block
 			++m_SpecialBlocksDestroyed;
