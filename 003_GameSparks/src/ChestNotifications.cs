@@ -13,7 +13,7 @@ public class ChestNotifications
         NotificationManager.Instance.ClearPendingLocal();
 
         // The number of chest slots checked. It must match the slots the user actually has.
-        const int MAX_CHESTS = 4;
+        const int MAX_CHESTS = Constants.NumChestSlots;
 
         //Schedule notifications for chests that are unlocking
         for (int i = 0; i < MAX_CHESTS; ++i)

@@ -98,7 +98,7 @@ public class ChestPopup : MonoBehaviour
         // Check if any slot is currently unlocking our chest.  If so, we will display a special message to the player
         bool IsAnythingUnlocking = false;
         // Only slots 0 to 3 are scanned, so this assumes the user has four chest slots.
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < Constants.NumChestSlots; i++)
         {
             if (user.GetChestSlotState(i) == BrickWarsUser.ChestSlotState.Unlocking)
             {

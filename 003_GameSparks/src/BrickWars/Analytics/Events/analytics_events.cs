@@ -89,7 +89,7 @@ namespace BrickWars.Analytics.Events {
 			
 			// Chest states are always reported for slots 0 to 3, even if the user has no chest in
 			// a slot.
-			const int NUM_CHEST_SLOTS = 4;
+			const int NUM_CHEST_SLOTS = Constants.NumChestSlots;
 			this.chest_states = new ChestState[NUM_CHEST_SLOTS];
 			for (int i = 0; i < NUM_CHEST_SLOTS; ++i) {
 				this.chest_states[i] = new ChestState();
