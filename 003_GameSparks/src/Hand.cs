@@ -12,7 +12,7 @@ public class Hand
 
     Deck  m_SourceDeck;
     
-    private Deck.Card[] m_UnitCards = new Deck.Card[3];
+    private Deck.Card[] m_UnitCards = new Deck.Card[Constants.HandSize];
     private Deck.Card   m_NextUnitCard;
     private int         m_UnitDeckIndex;
     
@@ -80,7 +80,7 @@ public class Hand
 		Deck.Card card = new Deck.Card( BrickWarsUser.GetLocalUser(), details, cardLevel );
 		
 		// Slots 0 to 2 are the hand, and any higher slot replaces the next card.
-		if(slot < 3)
+		if(slot < Constants.HandSize)
         {
 			m_UnitCards[slot] = card;
         }
@@ -192,7 +192,7 @@ public class Hand
     public void PopulateUI(ref UnitButton[] unitButtons, ref UnitButton nextUnitButton)
     {
         // Assumes there are at least three buttons, matching the fixed size of m_UnitCards.
-        for(int i = 0; i < 3; ++i)
+        for(int i = 0; i < Constants.HandSize; ++i)
         {
             unitButtons[i].Configure(m_UnitCards[i]);
         }

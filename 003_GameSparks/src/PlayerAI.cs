@@ -77,7 +77,7 @@ public class PlayerAI : MonoBehaviour
             public bool m_CanUse;
         }
 
-        public Card[] m_Cards = new Card[3];
+        public Card[] m_Cards = new Card[Constants.HandSize];
     }
 
     [System.Serializable]
@@ -96,7 +96,7 @@ public class PlayerAI : MonoBehaviour
     public List<int> m_PlayDefenceLane = new List<int>();
     public List<int> m_PlayAttackLane = new List<int>();
 
-    public float[] m_SlotBestMoveValue = new float[3] { 0f, 0f, 0f };
+    public float[] m_SlotBestMoveValue = new float[Constants.HandSize] { 0f, 0f, 0f };
 
     public void Tick()
     {
@@ -113,7 +113,7 @@ public class PlayerAI : MonoBehaviour
         m_Mana = m_Player.ManaInt;
         m_BlockTimer = (float)m_Player.FormationTimer;
 
-        for (int handSlot = 0; handSlot < 3; handSlot++)
+        for (int handSlot = 0; handSlot < Constants.HandSize; handSlot++)
         {
             m_HandDisplay.m_Cards[handSlot].m_Name = m_Hand.GetUnitCard(handSlot).CardDisplayName;
             m_HandDisplay.m_Cards[handSlot].m_CanUse = m_Mana >= m_Hand.GetUnitCard(handSlot).Details.ManaCost;
