@@ -211,12 +211,12 @@ public class BrickWarsUser
     public int SpecialBlocksBalance { get { return GetItemCount(Constants.ManaBlockInventoryId); } }
 
     public int CurrencyBalance(string currencyCode) {
-        if (currencyCode == "coins")
+        if (currencyCode == Constants.CoinId)
         {
             return CoinBalance;
         }
 
-        if (currencyCode == "gems")
+        if (currencyCode == Constants.GemsId)
         {
             return GemBalance;
         }
@@ -229,8 +229,8 @@ public class BrickWarsUser
     {
         // A missing field sets the balance to 0 rather than keeping the old value; OnBankChanged
         // is not raised here.
-        CoinBalance = data.GetInt("coins") ?? 0;
-        GemBalance = data.GetInt("gems") ?? 0;
+        CoinBalance = data.GetInt(Constants.CoinId) ?? 0;
+        GemBalance = data.GetInt(Constants.GemsId) ?? 0;
     }
 
     // Handle chests

@@ -183,8 +183,8 @@ public class CardInfoPopup : MonoBehaviour
     {
         // Only "coins" and "gems" map directly. Any other id is logged and reported as coins, so
         // the analytics event is still sent.
-        if (currencyId == "coins") return spend.currency.coins;
-        if (currencyId == "gems") return spend.currency.gems;
+        if (currencyId == Constants.CoinId) return spend.currency.coins;
+        if (currencyId == Constants.GemsId) return spend.currency.gems;
 
         Debug.LogError("unknown currency code for analytics: " + currencyId);
         return spend.currency.coins;
@@ -348,7 +348,7 @@ public class CardInfoPopup : MonoBehaviour
                 craftingRecipe.m_Ingredients.Add(new CraftingRecipe.Ingredient(Int32.Parse(itemCost.Key), itemCost.Value));
             }
             // set up button label
-            m_UpgradeCostText.text = levelData.currency_cost["coins"].ToString("N0");
+            m_UpgradeCostText.text = levelData.currency_cost[Constants.CoinId].ToString("N0");
         }
 
         if (m_UseButton != null)

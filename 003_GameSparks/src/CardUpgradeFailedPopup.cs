@@ -48,7 +48,7 @@ public class CardUpgradeFailedPopup : MonoBehaviour
 
 
         var coinBalance = user.CoinBalance;
-        var coinCost = levelData.CurrencyCost("coins");
+        var coinCost = levelData.CurrencyCost(Constants.CoinId);
         m_CoinRequirementText.text = string.Format("Coins {0} / {1}", coinBalance.ToString("N0"), coinCost.ToString("N0"));
         // The coin line is shown only when coins are what's lacking.
         m_CoinRequirementText.gameObject.SetActive(coinBalance < coinCost);

@@ -55,12 +55,12 @@ public class ChestDetails
     {
         // Throws KeyNotFoundException if the row defines no "coins" reward. The same applies to
         // "gems" below.
-        get { return m_data.currency_rewards["coins"]; }
+        get { return m_data.currency_rewards[Constants.CoinId]; }
     }
 
     public ChestTable.Row.CurrencyReward GemRewards
     {
-        get { return m_data.currency_rewards["gems"]; }
+        get { return m_data.currency_rewards[Constants.GemsId]; }
     }
 
     public float OpeningCost

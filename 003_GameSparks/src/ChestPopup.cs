@@ -230,17 +230,17 @@ public class ChestPopup : MonoBehaviour
 
             new Events.open_chest().Submit(Events.open_chest.chest_type.slot_chest, chestId,rewardItemIds, secondsToUnlock);
 
-            int coins = reward.GetCurrencyCount("coins");
-            int gems = reward.GetCurrencyCount("gems");
+            int coins = reward.GetCurrencyCount(Constants.CoinId);
+            int gems = reward.GetCurrencyCount(Constants.GemsId);
 
             if (coins > 0)
             {
-                new Events.earn_gacha("coins", coins, chestId).Submit();
+                new Events.earn_gacha(Constants.CoinId, coins, chestId).Submit();
             }
 
             if (gems > 0)
             {
-                new Events.earn_gacha("gems", gems, chestId).Submit();
+                new Events.earn_gacha(Constants.GemsId, gems, chestId).Submit();
             }
         });
     }

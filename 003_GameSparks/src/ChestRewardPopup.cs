@@ -85,13 +85,13 @@ public class ChestRewardPopup : MonoBehaviour
     {
         if(m_CoinsAmountText != null)
         {
-            int amount = reward.GetCurrencyCount("coins");
+            int amount = reward.GetCurrencyCount(Constants.CoinId);
             m_CoinsAmountText.text = amount.ToString("N0");
         }
 
         if(m_GemsAmountText != null)
         {
-            int amount = reward.GetCurrencyCount("gems");
+            int amount = reward.GetCurrencyCount(Constants.GemsId);
             m_GemsAmountText.text = amount.ToString("N0");
         }
 

@@ -91,17 +91,17 @@ public class FreeGiftChestButton : MonoBehaviour
 
             //Share stats~
             const int ChestId = Constants.FreeChestId;
-            int coinCount = reward.GetCurrencyCount("coins");
-            int gemCount = reward.GetCurrencyCount("gems");
+            int coinCount = reward.GetCurrencyCount(Constants.CoinId);
+            int gemCount = reward.GetCurrencyCount(Constants.GemsId);
             // Gacha earnings are sent only for currencies with a positive amount.
             if(coinCount > 0)
             {
-                new BrickWars.Analytics.Events.earn_gacha("coins", coinCount, ChestId).Submit();
+                new BrickWars.Analytics.Events.earn_gacha(Constants.CoinId, coinCount, ChestId).Submit();
             }
 
             if (gemCount > 0)
             {
-                new BrickWars.Analytics.Events.earn_gacha("gems", gemCount, ChestId).Submit();
+                new BrickWars.Analytics.Events.earn_gacha(Constants.GemsId, gemCount, ChestId).Submit();
             }
 
         });

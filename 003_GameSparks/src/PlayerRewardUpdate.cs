@@ -27,11 +27,11 @@ public class PlayerRewardUpdate
 		{
 			get
 			{
-				if( Code == "coins" )
+				if( Code == Constants.CoinId )
 				{
 					return GlobalConfig.Instance.m_CoinIcon;
 				}
-				if( Code == "gems" )
+				if( Code == Constants.GemsId )
 				{
 					return GlobalConfig.Instance.m_GemIcon;
 				}

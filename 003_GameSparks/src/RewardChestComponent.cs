@@ -58,17 +58,17 @@ public class RewardChestComponent : MonoBehaviour
 
             int chestItem = Constants.RewardChestId;
             // Only positive amounts are tracked, so there are no zero-value earn events.
-            int coins = reward.GetCurrencyCount("coins");
-            int gems = reward.GetCurrencyCount("gems");
+            int coins = reward.GetCurrencyCount(Constants.CoinId);
+            int gems = reward.GetCurrencyCount(Constants.GemsId);
 
             if (coins > 0)
             {
-                new BrickWars.Analytics.Events.earn_gacha("coins", coins, chestItem).Submit();
+                new BrickWars.Analytics.Events.earn_gacha(Constants.CoinId, coins, chestItem).Submit();
             }
 
             if (gems > 0)
             {
-                new BrickWars.Analytics.Events.earn_gacha("gems", gems, chestItem).Submit();
+                new BrickWars.Analytics.Events.earn_gacha(Constants.GemsId, gems, chestItem).Submit();
             }
         });
 

@@ -161,16 +161,16 @@ public class VsMatch : MonoBehaviour
                 // unlocked.
                 m_UnlockedArenaId = reward.m_UnlockedArenaId;
 
-                var coinCount = reward.GetCurrencyCount("coins");
-                var gemCount = reward.GetCurrencyCount("gems");
+                var coinCount = reward.GetCurrencyCount(Constants.CoinId);
+                var gemCount = reward.GetCurrencyCount(Constants.GemsId);
 
                 if (coinCount != 0)
                 {
-                    new earn_arena("coins", coinCount, m_CurrentArena.ArenaId).Submit();
+                    new earn_arena(Constants.CoinId, coinCount, m_CurrentArena.ArenaId).Submit();
                 }
                 if (gemCount != 0)
                 {
-                    new earn_arena("gems", gemCount, m_CurrentArena.ArenaId).Submit();
+                    new earn_arena(Constants.GemsId, gemCount, m_CurrentArena.ArenaId).Submit();
                 }
 
                 m_MatchAnalytic.SetResult(result);

@@ -83,7 +83,7 @@ public class VsResultsManager : MonoBehaviour
 
     void PopulateUI(PlayerRewardUpdate showReward)
     {    
-        m_CoinAwardText.text = "+" + showReward.GetCurrencyCount("coins").ToString();
+        m_CoinAwardText.text = "+" + showReward.GetCurrencyCount(Constants.CoinId).ToString();
 
         // A positive XP gets a "+". Zero or negative XP shows without a sign.
         m_ArenaXPAwardedText.text = (showReward.m_ArenaXP <= 0 ? "" : "+") + showReward.m_ArenaXP.ToString();
