@@ -54,7 +54,7 @@ public class SocialScreenController : MonoBehaviour
 
         // m_CurrentChallenge is only set once the callback runs. A cancel before then has nothing
         // to withdraw.
-        ChallengeManager.Instance.CreateChallenge("FriendMatch", playerId, delegate(ChallengeManager.Challenge challenge)
+        ChallengeManager.Instance.CreateChallenge(ChallengeManager.ChallengeCode_FriendMatch, playerId, delegate(ChallengeManager.Challenge challenge)
         {
             m_CurrentChallenge = challenge;
         });
