@@ -139,7 +139,7 @@ public class ArenaSelectController : MonoBehaviour
         if (m_PendingArenaUnlockId != 0)
         {
             // Converts the id to a page index by subtracting 5000, e.g. id 5002 gives page 2.
-            int arenaIndex = m_PendingArenaUnlockId - 5000;
+            int arenaIndex = m_PendingArenaUnlockId - Identifiers.ArenaId_Begin;
             StartCoroutine(UnlockArenaSequence(arenaIndex));
 
             m_PendingArenaUnlockId = 0;

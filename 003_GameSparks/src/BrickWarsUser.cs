@@ -674,7 +674,7 @@ public class BrickWarsUser
         int preceedingArenaId = arenaId - 1;
 
         // The first arena is always unlocked
-        if (preceedingArenaId < 5000)
+        if (preceedingArenaId < Identifiers.ArenaId_Begin)
         {
             return true;
         }

@@ -289,7 +289,7 @@ public class ChallengeManager : MonoBehaviour
         // offers it.
         RemoveChallenge(message.Challenge.ChallengeId, RemovedReason.Other);
 
-        var arena = GlobalConfig.Instance.GetArenaDetails(5000 /*Friend match*/);
+        var arena = GlobalConfig.Instance.GetArenaDetails(Identifiers.ArenaId_Begin /*Friend match*/);
 
         VsMatch.Instance.OnEnteringArena(arena);
         VsMatch.Instance.OnStartedChallenge(message.Challenge.ChallengeId);

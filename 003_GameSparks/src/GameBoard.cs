@@ -85,7 +85,7 @@ public class GameBoard : MonoBehaviour {
 
 		m_FixedTransform = GetComponent<FixedTransform>();
 		m_FixedTransform.m_Position = FixVector3.FromVector3(transform.position);
-		int arenaId = 5000;
+		int arenaId = Identifiers.ArenaId_Begin;
 		if (VsMatch.Instance != null && VsMatch.Instance.m_CurrentArena != null) {
 			arenaId = VsMatch.Instance.m_CurrentArena.ArenaId;
 		}

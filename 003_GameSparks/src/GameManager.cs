@@ -659,8 +659,8 @@ public class GameManager : MonoBehaviour
 
             case GameState.WARMUP:
             {
-                // 5000 is used when no arena is set.
-                int arenaId = 5000;
+                // The first arena's id is used when no arena is set.
+                int arenaId = Identifiers.ArenaId_Begin;
                 if (VsMatch.Instance.m_CurrentArena != null)
                 {
                      arenaId = VsMatch.Instance.m_CurrentArena.ArenaId;

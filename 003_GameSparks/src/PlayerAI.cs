@@ -1090,7 +1090,7 @@ public class PlayerAI : MonoBehaviour
         {
             return VsMatch.Instance.m_CurrentArena.ArenaId;
         }
-        return 5000;    // HARDCODED: Default to 1V1 deck
+        return Identifiers.ArenaId_Begin;    // HARDCODED: Default to 1V1 deck
     }
 
     private List<CardDetails> GetAvailableCards(int inArena)

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class StartAIMatch : TutorialStep {
 
-    public int ArenaId = 5000;
+    public int ArenaId = Identifiers.ArenaId_Begin;
 
     public override void PerformStep() {
         //Setup arena properties

@@ -90,7 +90,7 @@ public class VsMatch : MonoBehaviour
 
         // Falls back to the lowest arena id when none was entered.
         if (m_CurrentArena == null)
-            m_CurrentArena = GlobalConfig.Instance.GetArenaDetails(5000);
+            m_CurrentArena = GlobalConfig.Instance.GetArenaDetails(Identifiers.ArenaId_Begin);
         if (m_CurrentArena != null)
         {
 			Backend.Instance.GameBegin(m_CurrentArena.ArenaId, () => 
@@ -122,7 +122,7 @@ public class VsMatch : MonoBehaviour
 
         // Falls back to the lowest arena id when none was entered.
         if (m_CurrentArena == null)
-			m_CurrentArena = GlobalConfig.Instance.GetArenaDetails(5000);
+			m_CurrentArena = GlobalConfig.Instance.GetArenaDetails(Identifiers.ArenaId_Begin);
 
 		string opponentId = "";
 		Player remotePlayer = Player.GetRemotePlayer();
