@@ -9,7 +9,7 @@ public class AvatarSelectionContainer : MonoBehaviour
     {
         // Creates one button per avatar id from 7000 upward, stopping at the first id with no
         // assets, so ids must be contiguous.
-        for(int i = 7000; i < 7999; ++i)
+        for(int i = Identifiers.AvatarId_Begin; i < Identifiers.AvatarId_End; ++i)
         {
             AvatarAssetLinks.Avatar avatar = GlobalConfig.Instance.GetAvatarAssets(i);
 
