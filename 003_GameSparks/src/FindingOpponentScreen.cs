@@ -27,8 +27,8 @@ public class FindingOpponentScreen : MonoBehaviour
         // match.
         ConnectionManager.Instance.Reset();
         {
-            // Arena to search in: 5000 is the first arena.
-            int arenaId = 5000;
+            // Arena to search in: the first arena.
+            int arenaId = Identifiers.ArenaId_Begin;
             MatchMaking.Instance.FindMatch("OneVsOne", arenaId, OnFoundMatch, OnMatchmakingFailed);
             m_SearchingTime = 0.0f;
         }
