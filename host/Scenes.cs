@@ -103,20 +103,13 @@ namespace Host
 				var label = UI("Label", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 				label.text = page.Substring(4);
 				button.GetComponent<ShelfButton>().m_LabelComponent = label;
-				if (page == "scn_Forge")
+				// The pages whose button carries a badge, each with the setter that counts for it.
+				var badgeSetter = page == "scn_Forge" ? typeof(ForgeItemNotificationSetter) : page == "scn_Cards" ? typeof(CardUpgradeNotificationSetter)
+					: page == "scn_News" ? typeof(UnreadNewsNotificationSetter) : null;
+				if (badgeSetter != null)
 				{
 					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-					button.AddComponent<ForgeItemNotificationSetter>();
-				}
-				if (page == "scn_Cards")
-				{
-					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-					button.AddComponent<CardUpgradeNotificationSetter>();
-				}
-				if (page == "scn_News")
-				{
-					button.GetComponent<BasicButton>().m_SubElements.m_NotificationText = UI("Badge", button.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-					button.AddComponent<UnreadNewsNotificationSetter>();
+					button.AddComponent(badgeSetter);
 				}
 				shelf.m_Buttons.Add(button.GetComponent<ShelfButton>());
 			}
