@@ -354,7 +354,8 @@ namespace Host
 				button.m_CallToActionAnimatiom = "CallToAction";
 				button.m_UnitImage = UI("Image", go.transform, typeof(Image)).GetComponent<Image>();
 				button.m_TimerOverlay = UI("Timer", go.transform, typeof(Image)).GetComponent<Image>();
-				button.m_SelectedIndicator = UI("Selected", go.transform);
+				button.m_SelectedIndicator = UI("Selected", go.transform, typeof(Image));
+				button.m_SelectedIndicator.GetComponent<Image>().color = Color.yellow;
 				var trigger = go.GetComponent<EventTrigger>();
 				foreach (var pair in new[] { (EventTriggerType.PointerDown, "OnTouchDown"), (EventTriggerType.Drag, "Reposition"), (EventTriggerType.PointerUp, "OnTouchReleased"), (EventTriggerType.EndDrag, "OnDragFinished"), (EventTriggerType.PointerClick, "OnClicked") })
 				{

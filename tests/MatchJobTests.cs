@@ -132,7 +132,8 @@ namespace Tests
 			string[] match = s_IntoAIMatch.Concat(new[] { "console ai_units", "console ai_blocks", "console force_player_card 1001", "console toggle_end_game", "wait 3",
 				"tap UnitButton0", "touch cell 4 1", "skip 1", "tap UnitButton1", "touch cell 6 1", "skip 15", "console set_time 40", "skip 15", "skip 30", "wait 1",
 				"tap ContinueButton", FrontEnd, "wait 3", "player", "pause", "resume", "wait 2" }).ToArray();
-			string first = Run(match);
+			// A second match in the same game: only the card picked last shows as selected.
+			string first = Run(match.Concat(s_IntoAIMatch.Skip(2)).Concat(new[] { "wait 3", "tap UnitButton0", "tap BlockButton", "look Bottom" }).ToArray());
 			string second = Run(match);
 
 			Assert.Contains("AI Units Disabled", first);
@@ -147,7 +148,8 @@ namespace Tests
 			Assert.Equal(2, Directory.GetFiles(Path.Combine(m_Data, "persistent"), "Replay_*.replay").Length);
 			Assert.Contains("coins 110 gems 20", first);
 			Assert.Contains("chest slot 1: Chest 4002 [4002] Locked", first);
-			Func<string, string[]> result = o => o.Split('\n').Where(l => l.Contains("Score/Text") || l.Contains("VsResults/") && !l.Contains("/Name:")).ToArray();
+			Assert.Equal(new[] { "BlockButton" }, Regex.Matches(first.Substring(Index(first, "> look Bottom")), @"(\w+)/Selected: ").Select(m => m.Groups[1].Value));
+			Func<string, string[]> result = o => o.Remove(Index(o, "> player")).Split('\n').Where(l => l.Contains("Score/Text") || l.Contains("VsResults/") && !l.Contains("/Name:")).ToArray();
 			Assert.Equal(result(first), result(second));
 			HostProcess.WaitFor(() => Events("match").Count >= 2, 10);
 			Assert.All(Events("match"), e => Assert.Equal("win", e["result"].GetValue<string>()));

@@ -55,12 +55,9 @@ public abstract class BaseDeployButton : MonoBehaviour
     /// </summary>
     public static void SelectButton(BaseDeployButton selectedButton)
     {
-        // The button list is found once and cached, so buttons created later are never deselected
-        // here.
-        if (m_AllButtons == null)
-        {
-            m_AllButtons = FindObjectsOfType<BaseDeployButton>();
-        }
+        // The button list is found again on each call, so the buttons of a reloaded scene are the
+        // ones deselected.
+        m_AllButtons = FindObjectsOfType<BaseDeployButton>();
 
         if (m_AllButtons != null)
         {
