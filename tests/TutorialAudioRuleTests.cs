@@ -251,6 +251,34 @@ namespace Tests
 			Frames(0.1f);
 		}
 
+		[Fact]
+		public void ACueAddedAtTheStartPlaysAndStoppingMidCrossfadeOrEndingANonLoopingPlaylistLeavesNoMusic()
+		{
+			var player = MusicPlayer.Instance ?? new GameObject("MusicPlayer").AddComponent<MusicPlayer>();
+			Func<string[]> playing = () => player.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name).ToArray();
+			player.Play(Playlist(MusicPlaylist.PlayOrder.Sequential, "V1", "V2"));
+			player.PlayNextTrack();
+			Assert.Equal(new[] { "S" }, Names(Started(() => player.Play(Track("S"), 0f, 0f, true, MusicPlayer.PlayBehaviour.AddToPlaylistStart))));
+
+			// The outgoing S is halfway through its fade when the music is stopped.
+			player.Play(Track("W"), 1f, 1f, true);
+			Frames(0.3f);
+			player.StopPlayback(0.2f);
+			Frames(0.4f);
+			Assert.Empty(playing());
+
+			var once = Playlist(MusicPlaylist.PlayOrder.Sequential, "X1", "X2");
+			once.m_loopType = MusicPlaylist.LoopType.None;
+			once.m_fadeOutTime = 0.2f;
+			var errors = new List<string>();
+			Action<LogType, string> log = (type, text) => { if (type == LogType.Exception) errors.Add(text); };
+			Debug.OnLog += log;
+			try { Assert.Equal(new[] { "X1", "X2" }, Names(Started(() => { player.Play(once); Frames(2.5f); }))); }
+			finally { Debug.OnLog -= log; }
+			Assert.Empty(errors);
+			Assert.Empty(playing());
+		}
+
 		// ---- muting ----
 
 		[Fact]

@@ -113,6 +113,7 @@ public class MusicPlayer : MonoBehaviour
         {
             case PlayBehaviour.AddToPlaylistStart:
                 m_playlist.m_tracks.Insert(0, cue);
+                m_playlist.CurrentTrackIndex = 0;
                 break;
             case PlayBehaviour.AddToPlaylistEnd:
                 m_playlist.m_tracks.Add(cue);
@@ -182,6 +183,9 @@ public class MusicPlayer : MonoBehaviour
     {
         StopFading();
         m_fadeOutRoutine = StartCoroutine(AudioUtils.FadeOut(m_source, fadeOutTime));
+        // The outgoing track of a crossfade still running fades out too; it is held as the
+        // crossfade so StopFading ends it.
+        m_crossfadeCoroutine = StartCoroutine(AudioUtils.FadeOut(m_fadingOutSource, fadeOutTime));
     }
 
     // =========== Private implementation ====================================================
@@ -194,8 +198,8 @@ public class MusicPlayer : MonoBehaviour
     }
 
     /// <summary>
-    /// An index of -1 lets the playlist pick the next track by its loop type. It returns false only
-    /// when the index is past the end; a null cue is not checked here.
+    /// An index of -1 lets the playlist pick the next track by its loop type. It returns false when
+    /// the index is past the end or the playlist has no next track, before the sources are swapped.
     /// </summary>
     private bool SetupNextTrack(int index = -1)
     {
@@ -209,6 +213,12 @@ public class MusicPlayer : MonoBehaviour
         {
             m_source = CreateAudioSource();
             m_fadingOutSource = CreateAudioSource();
+        }
+
+        MusicCue clipSetup = m_playlist.GetClip(index);
+        if (clipSetup == null)
+        {
+            return false;
         }
 
         // The playback time of the outgoing source is captured before the swap, for
@@ -225,7 +235,6 @@ public class MusicPlayer : MonoBehaviour
         m_fadingOutSource = m_source;
         m_source = temp;
 
-        MusicCue clipSetup = m_playlist.GetClip(index);
         m_source.clip = clipSetup.m_audioClip;
         m_source.volume = clipSetup.m_volume;
         m_source.outputAudioMixerGroup = clipSetup.m_audioMixerGroup;
@@ -278,13 +287,15 @@ public class MusicPlayer : MonoBehaviour
 
     /// <summary>
     /// Waits, then moves on to the next track by the playlist's loop rule and starts the next
-    /// crossfade.
+    /// crossfade; a playlist that does not loop ends with its last track.
     /// </summary>
     private IEnumerator EndSongCrossFade(float delay, float fadeInTime, float fadeOutTime, bool crossfade)
     {
         yield return new WaitForSeconds(delay);
-        SetupNextTrack();
-        StartCrossfade(fadeInTime, fadeOutTime, crossfade);
+        if (SetupNextTrack())
+        {
+            StartCrossfade(fadeInTime, fadeOutTime, crossfade);
+        }
     }
 
     private void StopFading()
