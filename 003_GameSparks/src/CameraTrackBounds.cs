@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Drives an off-centre orthographic projection in screen pixel units for the match canvas.
+/// Drives an orthographic projection in screen pixel units for the match canvas.
 /// </summary>
 public class CameraTrackBounds : MonoBehaviour 
 {
@@ -22,9 +22,9 @@ public class CameraTrackBounds : MonoBehaviour
 		// Centres the camera on the screen at z -10 each frame so a resize is picked up.
 		transform.position = new Vector3(Screen.width/2.0f, Screen.height/2.0f, -10.0f);
 
-		// Left uses width/2.5 but right uses width/2, so the view is asymmetric; at width 1000,
-		// left is -400 and right is 500.
-		float left = -(Screen.width/2.5f);
+		// The view spans the screen's width either side of the centre; at width 1000, left is -500
+		// and right is 500.
+		float left = -(Screen.width/2.0f);
         float right = Screen.width/2.0f;
         float top = Screen.height/2.0f;
         float bottom = -(Screen.height / 2.0f);
