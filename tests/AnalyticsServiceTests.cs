@@ -42,7 +42,9 @@ namespace Tests
 				.SelectMany(File.ReadAllLines).Select(l => JsonDocument.Parse(l).RootElement).ToList();
 			var written = lines.Single(e => e.GetProperty("event_type").GetString() == "test_timed");
 			Assert.Equal(2f, written.GetProperty("data").GetProperty("duration").GetSingle(), 2);
-			Assert.Equal(timed.sequence_id_start + 1, timed.sequence_id_end);
+			// The sequence ids in between belong to the events emitted meanwhile (a heartbeat falls due every 10 s of game time).
+			int between = lines.Count(e => e.GetProperty("sequence").GetInt32() > timed.sequence_id_start && e.GetProperty("sequence").GetInt32() < timed.sequence_id_end);
+			Assert.Equal(timed.sequence_id_start + 1 + between, timed.sequence_id_end);
 			Assert.Equal(timed.sequence_id_end, written.GetProperty("sequence").GetInt32());
 			Assert.False(written.GetProperty("data").TryGetProperty("m_startTime", out _));
 			var ranged = lines.Where(e => e.GetProperty("event_type").GetString() == "test_ranged").ToList();
