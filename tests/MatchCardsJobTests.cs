@@ -16,7 +16,7 @@ namespace Tests
 	public class MatchCardsJobTests : JobTest
 	{
 		static readonly string[] s_Into = { FrontEnd, "skip 1", "gui Debug", "gui Place enemy blocks", "gui Place enemy units", "gui AI Play Units", "gui AI Play Blocks",
-			"key Tab", "tap BattleButton", "skip 1", "tap EnterArenaButton", "skip 1", "tap PlayAIButton", "wait-scene Gameplay", "wait 0.5", "skip 8" };
+			"key Tab", "tap BattleButton", "skip 1", "tap EnterArenaButton", "skip 1", "tap PlayAIButton", "wait-scene Gameplay", "wait 0.5", "skip 10" };
 
 		public MatchCardsJobTests()
 		{
@@ -91,7 +91,7 @@ namespace Tests
 			foreach (int lane in new[] { 2, 4, 5, 6, 7 }) commands.AddRange(Drop("BlockButton", lane, 9));
 			commands.AddRange(Drop("BlockButton", 2, 10));
 			commands.AddRange(new[] { "tap BlockButton", "touch cell 8 3", "skip 2", "console damage_blocks", "skip 1", "board" });
-			commands.AddRange(Force(1004, "0 1").Skip(1).Concat(new[] { "tap UnitButton0", "touch cell 2 4" }));
+			commands.AddRange(Force(1004, "0 6").Skip(1).Concat(new[] { "tap UnitButton0", "touch cell 2 4" }));
 			commands.AddRange(Force(1006, "9 1").Concat(new[] { "tap UnitButton0", "touch cell 4 4" }));
 			commands.AddRange(Force(1009, "0 4").Concat(new[] { "tap UnitButton0", "touch cell 6 4" }));
 			commands.AddRange(Force(1010, "9 4").Concat(new[] { "tap UnitButton0", "touch cell 8 1" }));
