@@ -55,13 +55,13 @@ public abstract class BaseDeployButton : MonoBehaviour
     /// </summary>
     public static void SelectButton(BaseDeployButton selectedButton)
     {
-        // The button list is found again on each call, so the buttons of a reloaded scene are the
-        // ones deselected.
-        m_AllButtons = FindObjectsOfType<BaseDeployButton>();
+        // The button list is found on each call, so the buttons of a reloaded scene are the ones
+        // deselected.
+        BaseDeployButton[] allButtons = FindObjectsOfType<BaseDeployButton>();
 
-        if (m_AllButtons != null)
+        if (allButtons != null)
         {
-            foreach (BaseDeployButton button in m_AllButtons)
+            foreach (BaseDeployButton button in allButtons)
             {
                 button.OnDeselectCard();
 
@@ -326,6 +326,4 @@ public abstract class BaseDeployButton : MonoBehaviour
     private Material m_DefaultMaterial;
     private Material m_DesaturatedMaterial;
     private Material m_MaterialInstance;
-
-    private static BaseDeployButton[] m_AllButtons;
 }
